@@ -1,0 +1,18 @@
+namespace QuataNex.Common.Protocols.E120.Payloads
+{
+    /// <summary>
+    /// The request holds only the two bytes inherited from GET_IDENTIFY_ENDPOINT, so PDL is fixed
+    /// at 2.
+    /// </summary>
+    [RdmPayload(Constants.RDM_COMMAND_CLASS.GET, Constants.RDM_PID.DISCOVERY_STATE, Min_PDL = 2, Max_PDL = 2, StandardDocument = StandardDocuments.E137_7, FormalName = "GET_DISCOVERY_STATE", HelpfulName = "", Description = "", PageNumber = "30")]
+    public class GET_DISCOVERY_STATE : GET_IDENTIFY_ENDPOINT
+    {
+        public GET_DISCOVERY_STATE(IBuffer packet) : base(packet)
+        {
+        }
+
+        public GET_DISCOVERY_STATE() : base()
+        {
+        }
+    }
+}

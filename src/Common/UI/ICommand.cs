@@ -1,0 +1,12 @@
+using QuataNex.Common.Options;
+using System.Resources;
+using System.Windows.Forms;
+
+namespace QuataNex.Common.UI {
+    /// <summary>
+    /// A UI action with no arguments and no result.
+    /// </summary>
+    public interface ICommand {
+        void RunCommand();
+    }
+}

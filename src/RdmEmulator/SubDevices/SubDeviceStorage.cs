@@ -1,0 +1,113 @@
+using QuataNex.Common.Protocols.E120;
+using QuataNex.Common.Protocols.E120.Constants;
+using QuataNex.Common.Protocols.E120.Payloads;
+using QuataNex.Common.Protocols.E137_1;
+using QuataNex.RdmEmulator.SubDevices;
+using log4net;
+using log4net.Appender;
+using System;
+using System.Collections.Generic;
+using QuataNex.Common.Protocols.E137_7;
+
+namespace QuataNex.RdmEmulator.SubDevices
+{
+    /// <summary>
+    /// Holds a root device's sub devices by index, along with the PID handlers and personalities
+    /// they all share.
+    /// </summary>
+    public class SubDeviceStorage : IEnumerable<IEmulatedSubDevice>
+    {
+        protected IEmulatedRdmDevice RootDevice { get; }
+        protected Dictionary<ushort, IEmulatedSubDevice> storage;
+        public DmxPersonalityStorage personalityStorage;
+        
+        protected object storageLock = new object();
+
+        public SubDeviceStorage(IEmulatedRdmDevice host)
+        {
+            this.RootDevice = host;
+            this.PidHandlerStorage = new PidHandlerStorage(host);
+            storage = new Dictionary<ushort, IEmulatedSubDevice>();
+            personalityStorage = new DmxPersonalityStorage(RootDevice.Log);
+        }
+
+
+        /// <summary>
+        /// The count is cast to byte, so more than 255 sub devices wraps around; for example, 256
+        /// gives 0.
+        /// </summary>
+        public virtual byte Count
+        {
+            get
+            {
+                if (this.storage.Count > 65534)
+                {
+                    throw new Exception($"Too many sub devices for {RootDevice}.");
+                }
+                return (byte)this.storage.Count;
+            }
+        }
+
+        public IEmulatedSubDevice this[ushort subDeviceIndex]
+        {
+            get
+            {
+
+                // Index 0 gives the root device, 0xFFFF is refused because it is the broadcast
+                // index, and any other unknown index gives null.
+                if (subDeviceIndex == 0) // Index zero is the root device. 
+                {
+                    return this.RootDevice;
+                }
+
+                if (subDeviceIndex == 0xFFFF)
+                {
+                    RootDevice.Log.Error("Can not get sub device 0xffff this is reserved as a broadcast address.");
+                    return null;
+                }
+
+                if (this.storage.ContainsKey(subDeviceIndex))
+                {
+                    return this.storage[subDeviceIndex];
+                }
+                else
+                {
+                    return null;
+                }
+            }
+        }
+
+
+        
+        #region enumerator
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => this.storage.Values.GetEnumerator();
+        public IEnumerator<IEmulatedSubDevice> GetEnumerator() => this.storage.Values.GetEnumerator();
+        #endregion
+
+        /// <summary>
+        /// Uses Dictionary.Add, so a repeated sub-device index throws.
+        /// </summary>
+        internal void AddSubDevices(params RdmSubDevice[] rdmSubDevices)
+        {
+            foreach (var subDevice in rdmSubDevices)
+            {
+                this.storage.Add(subDevice.SubDeviceIndex, subDevice);
+            }
+        }
+
+        internal PidHandlerStorage PidHandlerStorage {get;}
+  
+
+        internal ushort[] SupportedPids(bool IncludeRequiredPids)
+        {
+            return this.PidHandlerStorage.SupportedPids(IncludeRequiredPids);
+        }
+
+        public byte PersonalityCount { get { return this.personalityStorage.PersonalityCount; } }
+
+        public DmxPersonality GetPersonality(byte index)
+        {
+            return this.personalityStorage[index];
+        }
+    }
+}
