@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using QuataNex.Common.Ethernet;
 
 namespace QuataNex.Common {
     /// <summary>

@@ -1,4 +1,3 @@
-using BizArk.Core.StringHelpers;
 using System;
 using System.ComponentModel.DataAnnotations;
 

@@ -6,7 +6,7 @@ using QuataNex.Common;
 using TreeksLicensingLibrary2;
 using TreeksLicensingLibrary2.EasyIntegration;
 
-using Logging = QuataNex.LPE.Logging;
+using Logging = QuataNex.Logging;
 
 namespace QuataNex.LPE {
     static class Licencing {
@@ -118,7 +118,7 @@ namespace QuataNex.LPE {
 
             // A valid licence whose features match none of the three keeps unlicensed details, so
             // feature checks still fail.
-            if (LicenceDetails.Type == LicenceType.Unlicenced) {
+            if (LicenceDetails.Type == LicenceType.UNLICENSED) {
                 Logging.MainApplicationLog.Error("Licence details could not be correctly processed.");
             }
 

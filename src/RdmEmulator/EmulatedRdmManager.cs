@@ -2,8 +2,7 @@ using Newtonsoft.Json;
 using QuataNex.Common;
 using QuataNex.Common.Protocols.E120;
 using QuataNex.Common.Protocols.E133.RPT;
-using QuataNex.Common.Protocols.E137_7;
-using QuataNex.LPE.Licencing;
+using static QuataNex.LPE.Licencing;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -74,8 +73,9 @@ namespace QuataNex.RdmEmulator
 
         public static IEmulatedRdmDevice GetDevice(int index)
         {
-            // Throws KeyNotFoundException for an index that was never registered.
-            return EmulatedRdmDevicesByIndex[index]; 
+            // Gives null for an index that was never registered.
+            EmulatedRdmDevicesByIndex.TryGetValue(index, out var device);
+            return device;
         }
 
         public static IEnumerable<IEmulatedRdmDevice> GetAll()
@@ -113,8 +113,8 @@ namespace QuataNex.RdmEmulator
 
         public static int CountConnectedResponders()
         {
-            // DefaultResponder instances are online but not counted toward the licence limit.
-            return EmulatedRdmDevicesByIndex.Values.Where((n) => n.IsOnline).Where((n) => !(n is DefaultResponder)).Count(); // Only count responders, not defaults.
+            // Default responders are online but not counted toward the licence limit.
+            return EmulatedRdmDevicesByIndex.Values.Where((n) => n.IsOnline).Where((n) => !(n is IDefaultResponder)).Count(); // Only count responders, not defaults.
         }
 
         public static bool CanConnect()
@@ -122,6 +122,21 @@ namespace QuataNex.RdmEmulator
             // True while the online count is below the licence maximum; with a maximum of 5 the
             // sixth connection is refused.
             return CountConnectedResponders() < LicenceDetails.MaxRdmResponders;
+        }
+
+        /// <summary>
+        /// Connects a responder a user asked for, if the licence allows one more.
+        /// </summary>
+        public static void Connect(IEmulatedRdmDevice device)
+        {
+            if (CanConnect())
+            {
+                device.Connect();
+            }
+            else
+            {
+                Logging.MainApplicationLog.Warn($"RDM responder {device.DeviceIndex} not connected: the licence allows {LicenceDetails.MaxRdmResponders} connected responders.");
+            }
         }
 
 

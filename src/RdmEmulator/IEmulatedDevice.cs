@@ -3,16 +3,13 @@ using QuataNex.Common;
 using QuataNex.Common.Ticks;
 using QuataNex.Common.Protocols.E120;
 using QuataNex.Common.Protocols.E120.Payloads;
-using QuataNex.Common.Protocols.E120.PIDhelpers.DataBags;
 using QuataNex.RdmEmulator.Sensors;
 using QuataNex.RdmEmulator.SubDevices;
 using Zalratec.USB;
 using System.Runtime.CompilerServices;
 using QuataNex.Common.Protocols.E117;
 using QuataNex.LPE.Core;
-using QuataNex.RdmEmulator.ProcessBindings;
 using QuataNex.RdmEmulator.StorageTypes;
-using QuataNex.Common.Protocols.E120.PIDhelpers;
 
 namespace QuataNex.RdmEmulator {
     /// <summary>

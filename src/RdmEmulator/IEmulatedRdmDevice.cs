@@ -2,7 +2,6 @@ using log4net;
 using QuataNex.Common.Ticks;
 using QuataNex.Common.Protocols.E120;
 using QuataNex.Common.Protocols.E120.Payloads;
-using QuataNex.Common.Protocols.E120.PIDhelpers.DataBags;
 using QuataNex.RdmEmulator.Sensors;
 using QuataNex.RdmEmulator.SubDevices;
 using Zalratec.USB;
@@ -11,10 +10,7 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using QuataNex.Common.Protocols.E117;
 using QuataNex.LPE.Core;
-using QuataNex.RdmEmulator.ProcessBindings;
 using QuataNex.RdmEmulator.StorageTypes;
-using QuataNex.Common.Protocols.E120.PIDhelpers;
-using QuataNex.Common.Protocols.E120.Helpers;
 using QuataNex.Common;
 
 namespace QuataNex.RdmEmulator {

@@ -1,5 +1,5 @@
 using QuataNex.Common.Protocols.E120;
-using QuataNex.Common.Protocols.E120.Constants;
+using static QuataNex.Common.Protocols.E120.Constants;
 using QuataNex.Common.Protocols.E120.Payloads;
 using QuataNex.RdmEmulator.PidHandlers;
 using System;
@@ -24,9 +24,16 @@ namespace QuataNex.RdmEmulator
 
         protected ushort[] supportedPidsWithMandatory;
 
-        public PidHandlerStorage(IEmulatedRdmDevice host)
+        /// <summary>
+        /// True for the table shared by the sub-devices: its host is the root, while its handlers
+        /// find their stores on the addressed sub-device.
+        /// </summary>
+        private readonly bool forSubDevices;
+
+        public PidHandlerStorage(IEmulatedRdmDevice host, bool forSubDevices = false)
         {
             this.Host = host;
+            this.forSubDevices = forSubDevices;
         }
 
         /// <summary>
@@ -75,10 +82,11 @@ namespace QuataNex.RdmEmulator
             }
 
             // Every storage type the handler declares must already be attached to the host, so
-            // stores have to be set before handlers are added.
+            // stores have to be set before handlers are added. The sub-devices' table is not
+            // checked against the root's stores.
             foreach (var storageRequirement in AHandler.GetStorageRequirements(handler))
             {
-                if (!Host.HasStorage(storageRequirement))
+                if (!forSubDevices && !Host.HasStorage(storageRequirement))
                 {
                     this.Host.Log.Error($"Can not add pid {pid} as this responder is missing storage type {storageRequirement}");
                     return;

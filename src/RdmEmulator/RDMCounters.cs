@@ -1,7 +1,7 @@
 using Newtonsoft.Json;
 using QuataNex.Common;
 using QuataNex.Common.Protocols.E120;
-using QuataNex.Common.Protocols.E120.Constants;
+using static QuataNex.Common.Protocols.E120.Constants;
 using QuataNex.Common.Protocols.E120.Payloads;
 using System.Collections.Generic;
 using System.Linq;

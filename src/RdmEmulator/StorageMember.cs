@@ -1,5 +1,4 @@
 using QuataNex.Common.Protocols.E120;
-using QuataNex.Common.Protocols.E137_1;
 using System;
 using System.Security.Policy;
 

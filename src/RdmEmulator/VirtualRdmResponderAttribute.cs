@@ -9,15 +9,17 @@ namespace QuataNex.RdmEmulator
         public LicenceType LicenceType { get; }
         public string Description { get; }
         public bool CanBeAdded { get; }
+        public bool ExtraNetworking { get; }
         /// <summary>
         /// Describes an emulated responder template; CanBeAdded defaults to true.
         /// </summary>
-        public VirtualRdmResponderAttribute(string templateName, LicenceType licenceType, string description = "", bool canBeAdded = true)
+        public VirtualRdmResponderAttribute(string name, LicenceType licence, string description = "", bool canBeAdded = true, bool extraNetworking = false)
         {
-            TemplateName = templateName;
-            LicenceType = licenceType;
+            TemplateName = name;
+            LicenceType = licence;
             Description = description;
             CanBeAdded = canBeAdded;
+            ExtraNetworking = extraNetworking;
         }
     }
 }

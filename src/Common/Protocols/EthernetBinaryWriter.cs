@@ -248,12 +248,9 @@ namespace QuataNex.Common.Protocols
         {
             if (ipAddress.AddressFamily == AddressFamily.InterNetwork)
             {
-                // IPAddress.Address holds the bytes in network order on a little-endian host, and
-                // WriteOctet reverses them. An address family other than IPv4 or IPv6 writes
-                // nothing.
-                uint address = (uint)ipAddress.Address;
-
-                WriteOctet(address);
+                // GetAddressBytes is already in network order. An address family other than IPv4
+                // or IPv6 writes nothing.
+                Write(ipAddress.GetAddressBytes());
             }
             else if (ipAddress.AddressFamily == AddressFamily.InterNetworkV6)
             {

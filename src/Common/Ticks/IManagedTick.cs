@@ -1,5 +1,4 @@
 using log4net;
-using QuataNex.Common.Extensions;
 
 namespace QuataNex.Common.Ticks {
     /// <summary>

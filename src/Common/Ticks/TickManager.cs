@@ -567,6 +567,11 @@ namespace QuataNex.Common.Ticks
                 // Not running Windows 8 or higher.
                 IsAvailable = false;
             }
+            catch (DllNotFoundException)
+            {
+                // Not running Windows.
+                IsAvailable = false;
+            }
         }
     }
 

@@ -1,6 +1,5 @@
 using BizArk.ConsoleApp;
 using log4net;
-using Newtonsoft.Json.Schema;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -34,7 +33,11 @@ namespace QuataNex.Common.UI
                 
                 // The first word selects the command type; the rest is rejoined and re-split so
                 // quoted arguments are handled by the command line splitter.
-                return parser.Parse(CmdLineSplitter.SplitCommandLine(string.Join(" ", cmds.Skip(1))));
+                var results = parser.Parse(CmdLineSplitter.SplitCommandLine(string.Join(" ", cmds.Skip(1))));
+                var args = (CommandLineBase)results.Args;
+                args.Errors = results.Errors;
+                args.CommandArguments = string.Join(" ", cmds.Skip(1));
+                return args;
             }
             catch (Exception ex)
             {

@@ -1,7 +1,3 @@
-using QuataNex.Common.Options;
-using System.Resources;
-using System.Windows.Forms;
-
 namespace QuataNex.Common.UI {
     /// <summary>
     /// A UI action with no arguments and no result.

@@ -18,8 +18,8 @@ namespace QuataNex.Common.UI
     public class JsonCommands
     {
         [JsonProperty("commands", Required = Required.Always)]
-        List<torvatiaJsonCommand> commands { get; set; }
-        struct torvatiaJsonCommand
+        public List<torvatiaJsonCommand> commands { get; set; }
+        public struct torvatiaJsonCommand
         {
             public string command;
             public object arguments;

@@ -46,9 +46,7 @@ namespace QuataNex.Common.UI
                 text = "{\"Error\":\"" + ex.Message + "\"}";
             }
 
-            Console.WriteLine("*** " + type.Name);
-            Console.WriteLine(text ?? "");
-            Console.WriteLine("");
+            Logging.MainApplicationLog.Debug("*** " + type.Name + Environment.NewLine + (text ?? ""));
 
             // A failed build is cached too, so the error text is returned on every later request
             // for that type.

@@ -1,17 +1,10 @@
-using LPE.ProcessTasks;
 using QuataNex.Common;
-using QuataNex.Common.IO;
 using QuataNex.Common.Ticks;
 using QuataNex.Common.UI;
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
 using System.Timers;
-using LPE.UDPReceivePort;
-using CommonExtensions = QuataNex.Common.CommonExtensions;
-using QuataNex.LPE.Core.SharedCommands;
-using LPE.Utility;
-using Telbeza.TORVATIA.PacketAnalyzer;
 
 namespace QuataNex.LPE.Core {
     public class LibrarySetup : SubLibrary, IManagedTick {
@@ -114,8 +107,8 @@ namespace QuataNex.LPE.Core {
             var nicIndex = -1;
             NetworkCard[] networkCards = new NetworkCard[0];
             try {
-                // Discovery is not run here, so DiscoveryPending is handled as a failure.
-                var discoverIfNeeded = false;
+                // Waits for discovery, so the card list is built before the card is chosen.
+                var discoverIfNeeded = true;
                 networkCards = PCapReceivePort.GetDeviceList(out NetworkCardSearchResult searchResult, discoverIfNeeded);
 
                 switch (searchResult) {

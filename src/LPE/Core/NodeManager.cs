@@ -10,7 +10,7 @@ using QuataNex.Common.Ethernet;
 using QuataNex.Common.Protocols.E133.RPT;
 using System.ComponentModel.DataAnnotations;
 using Newtonsoft.Json;
-using Licencing;
+using static QuataNex.LPE.Licencing;
 
 namespace QuataNex.LPE.Core
 {
@@ -142,11 +142,11 @@ namespace QuataNex.LPE.Core
 		}
 
 		/// <summary>
-		/// The index is 1-based, matching RegisterNode. Zero or an index past the end throws.
+		/// The index is 1-based, matching RegisterNode. Zero or an index past the end gives null.
 		/// </summary>
 		public static INode GetNode(int index)
 		{
-			return RegisteredNodes[index - 1];
+			return index > 0 && index <= RegisteredNodes.Count ? RegisteredNodes[index - 1] : null;
 		}
 
 		public static INode[] GetAllNodes()

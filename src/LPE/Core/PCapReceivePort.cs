@@ -370,7 +370,7 @@ namespace QuataNex.LPE.Core {
         .Device;
 
       // Don't try to close this, as it will fail
-      this.NIC.Open(DeviceModes.Promiscuous, 1000);
+      this.NIC.Open(DeviceModes.Promiscuous | DeviceModes.MaxResponsiveness, 1000);
       // Set up non-blocking IO
       this.NIC.NonBlockingMode = true;
 
@@ -381,7 +381,7 @@ namespace QuataNex.LPE.Core {
       this.NIC = nic.Device;
 
       // Don't try to close this, as it will fail
-      this.NIC.Open(DeviceModes.Promiscuous, 1000);
+      this.NIC.Open(DeviceModes.Promiscuous | DeviceModes.MaxResponsiveness, 1000);
       // Set up non-blocking IO
       this.NIC.NonBlockingMode = true;
     }
@@ -786,7 +786,7 @@ namespace QuataNex.LPE.Core {
     }
 
     public string AdapterName() {
-      return this.NIC != null ? this.NIC.Interface.FriendlyName : this.NIC.Name;
+      return this.NIC != null ? this.NIC.Interface.FriendlyName ?? this.NIC.Name : null;
     }
 
   }

@@ -7,13 +7,9 @@ using System.Threading;
 using QuataNex.LPE.Core.Protocols.ArtNet;
 using System.Net.NetworkInformation;
 using PacketDotNet;
-using QuataNex.LPE.Core.Protocols.ArtNetDiscovery;
-using QuataNex.Common.Protocols.ArtNetDiscovery;
-using QuataNex.LPE.Core.Protocols.ArtPoll;
+using QuataNex.Common.Ethernet;
 
-using QuataNex.LPE.Core.Configuration;
 using Newtonsoft.Json;
-using QuataNex.LPE.Core.Protocols.ArtNetAddress;
 using SharpPcap.LibPcap;
 using SharpPcap;
 using Newtonsoft.Json.Linq;

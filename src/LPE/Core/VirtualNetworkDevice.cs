@@ -7,14 +7,9 @@ using System.Net;
 using System.Net.NetworkInformation;
 using QuataNex.LPE.Core.NetworkStacks;
 using QuataNex.LPE.Core.NetworkStacks.TCP;
-using QuataNex.LPE.Core.NetworkStacks.TCP.TcpOptions;
 using QuataNex.LPE.Core.Protocols.HTTP;
 using QuataNex.LPE.Core.Protocols.HTTP.WebServices;
-using QuataNex.LPE.Core.TransmitionDelay;
-using QuataNex.LPE.Core.UdpSockets;
-using QuataNex.LPE.Core.Utils;
 using QuataNex.Common.Ethernet;
-using QuataNex.LPE.Core.Protocols.DNS.Constants;
 using System.Buffers.Binary;
 
 namespace QuataNex.LPE.Core {

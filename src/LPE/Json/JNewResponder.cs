@@ -114,7 +114,7 @@ namespace QuataNex.LPE.Json
                         newResponder.GatewayPort = port;
                         if (AutoConnect)
                         {
-                            newResponder.Connect();
+                            EmulatedRdmManager.Connect(newResponder);
                         }
                     }
                 }

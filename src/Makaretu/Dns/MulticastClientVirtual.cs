@@ -1,6 +1,5 @@
 using log4net;
 using QuataNex.LPE.Core;
-using QuataNex.LPE.Core.NetworkStacks.IGMP;
 using QuataNex.LPE.Core.NetworkStacks.UDP;
 using System;
 using System.Collections.Generic;

@@ -1,8 +1,7 @@
 using System;
 using System.Collections.Generic;
 using QuataNex.Common.Protocols.E120;
-using QuataNex.Common.Protocols.E120.Constants;
-using QuataNex.Common.Protocols.E120.Packets;
+using static QuataNex.Common.Protocols.E120.Constants;
 using QuataNex.LPE.Core;
 
 namespace QuataNex.RdmEmulator.PidHandlers

@@ -1,6 +1,5 @@
 using QuataNex.Common.Protocols.E120;
-using QuataNex.Common.Protocols.E120.Constants;
-using QuataNex.Common.Protocols.E120.Packets;
+using static QuataNex.Common.Protocols.E120.Constants;
 using QuataNex.LPE.Core;
 using QuataNex.RdmEmulator.StorageTypes;
 

@@ -1,8 +1,8 @@
 using System;
 using System.Linq;
 using QuataNex.Common.Protocols.E120;
-using QuataNex.Common.Protocols.E120.Constants;
-using QuataNex.Common.Protocols.E120.DmxPersonality;
+using static QuataNex.Common.Protocols.E120.Constants;
+using static QuataNex.Common.Protocols.E120.DmxPersonality;
 using QuataNex.Common.Protocols.E120.Payloads;
 
 namespace QuataNex.RdmEmulator.PidHandlers

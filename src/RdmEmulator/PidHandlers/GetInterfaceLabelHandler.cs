@@ -1,6 +1,5 @@
 using QuataNex.Common.Protocols.E120;
-using QuataNex.Common.Protocols.E120.Language;
-using QuataNex.Common.Protocols.E120.Constants;
+using static QuataNex.Common.Protocols.E120.Constants;
 using QuataNex.Common.Protocols.E120.Payloads;
 using System;
 using QuataNex.LPE.Core;

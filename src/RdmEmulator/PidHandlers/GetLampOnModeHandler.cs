@@ -1,7 +1,7 @@
 using System;
 using QuataNex.Common.Protocols.E120;
 using QuataNex.Common.Protocols.E120.Payloads;
-using QuataNex.Common.Protocols.E120.Constants;
+using static QuataNex.Common.Protocols.E120.Constants;
 
 
 namespace QuataNex.RdmEmulator.PidHandlers {

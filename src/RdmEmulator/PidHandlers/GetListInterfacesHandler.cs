@@ -1,10 +1,8 @@
 using QuataNex.Common.Protocols.E120;
-using QuataNex.Common.Protocols.E120.Language;
-using QuataNex.Common.Protocols.E120.Constants;
+using static QuataNex.Common.Protocols.E120.Constants;
 using QuataNex.Common.Protocols.E120.Payloads;
 using System;
 using QuataNex.LPE.Core;
-using BizArk.Core.CollectionExt;
 using QuataNex.RdmEmulator.StorageTypes;
 
 namespace QuataNex.RdmEmulator.PidHandlers {

@@ -1,7 +1,7 @@
 using System.Net;
 using QuataNex.Common.Ethernet;
 using QuataNex.Common.Protocols.E120;
-using QuataNex.Common.Protocols.E120.Constants;
+using static QuataNex.Common.Protocols.E120.Constants;
 using QuataNex.Common.Protocols.E120.Payloads;
 using QuataNex.Common.Protocols.E133.RPT;
 using QuataNex.RdmEmulator.StorageTypes;

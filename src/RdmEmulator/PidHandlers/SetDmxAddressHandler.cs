@@ -1,5 +1,5 @@
 using QuataNex.Common.Protocols.E120;
-using QuataNex.Common.Protocols.E120.Constants;
+using static QuataNex.Common.Protocols.E120.Constants;
 using QuataNex.Common.Protocols.E120.Payloads;
 using QuataNex.RdmEmulator.StorageTypes;
 
@@ -30,12 +30,12 @@ namespace QuataNex.RdmEmulator.PidHandlers
             if (rdmPacket.Payload is SET_DMX_START_ADDRESS payload)
             {
 
-                // Zero and anything above 510 are refused before any store is looked up; for
-                // example 1 and 510 pass, while 0 and 511 are refused.
+                // Zero and anything above 512 are refused before any store is looked up; for
+                // example 1 and 512 pass, while 0 and 513 are refused.
                 if (payload.DMX512Address == 0) {
                     return Nack(rdmPacket, RDM_NACK_REASONS.DATA_OUT_OF_RANGE);
                 }
-                if(payload.DMX512Address > 510) {
+                if(payload.DMX512Address > 512) {
                     return Nack(rdmPacket, RDM_NACK_REASONS.DATA_OUT_OF_RANGE);
                 }
                 

@@ -1,7 +1,7 @@
 using System;
 using QuataNex.Common.Protocols.E120;
 using QuataNex.Common.Protocols.E120.Payloads;
-using QuataNex.Common.Protocols.E120.Constants;
+using static QuataNex.Common.Protocols.E120.Constants;
 using QuataNex.RdmEmulator.StorageTypes;
 
 namespace QuataNex.RdmEmulator.PidHandlers
@@ -36,11 +36,11 @@ namespace QuataNex.RdmEmulator.PidHandlers
             SET_DMX_START_ADDRESS request = rdmPacket.Payload as SET_DMX_START_ADDRESS;
             if (request != null)
             {
-                // Zero and anything above 510 are rejected before any store is touched, so a NACK
+                // Zero and anything above 512 are rejected before any store is touched, so a NACK
                 // leaves every address unchanged.
                 if (request.DMX512Address == 0)
                     return this.Nack(rdmPacket, RDM_NACK_REASONS.DATA_OUT_OF_RANGE);
-                if (request.DMX512Address > 510)
+                if (request.DMX512Address > 512)
                     return this.Nack(rdmPacket, RDM_NACK_REASONS.DATA_OUT_OF_RANGE);
 
                 DmxAddressStore store = null;

@@ -1,6 +1,6 @@
 using QuataNex.Common.Protocols.E120;
 using QuataNex.Common.Protocols.E120.Payloads;
-using QuataNex.Common.Protocols.E120.Constants;
+using static QuataNex.Common.Protocols.E120.Constants;
 
 namespace QuataNex.RdmEmulator.PidHandlers
 {

@@ -1,6 +1,6 @@
 using QuataNex.Common.Protocols.E120;
 using QuataNex.Common.Protocols.E120.Payloads;
-using QuataNex.Common.Protocols.E120.Constants;
+using static QuataNex.Common.Protocols.E120.Constants;
 
 namespace QuataNex.RdmEmulator.PidHandlers {
     /// <summary>
@@ -35,8 +35,7 @@ namespace QuataNex.RdmEmulator.PidHandlers {
                     this.RootDevice.SubDevices[rdmPacket.SubDevice]?.GetShardData<StorageTypes.DeviceInfoStore>()?.IdentifyMode.Set(request.IdentifyMode, false);
                 }
 
-                // The acknowledgement reuses the identify-device response payload type.
-                SET_RESPONSE_IDENTIFY_DEVICE response = new SET_RESPONSE_IDENTIFY_DEVICE();
+                SET_RESPONSE_IDENTIFY_MODE response = new SET_RESPONSE_IDENTIFY_MODE();
                 return new RdmResponseInfo(rdmPacket, response);
             }
 

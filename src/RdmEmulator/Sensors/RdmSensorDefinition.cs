@@ -1,5 +1,5 @@
 using Newtonsoft.Json;
-using QuataNex.Common.Protocols.E120.Constants;
+using static QuataNex.Common.Protocols.E120.Constants;
 using System;
 
 namespace QuataNex.RdmEmulator.Sensors

@@ -47,7 +47,7 @@ namespace QuataNex.RdmEmulator.StandardResponders
             SetSharedStorage(new StorageTypes.DmxAddressStore(this));            
             // The label number is taken and then advanced, so constructing an instance always uses
             // up a number, even if its label is later changed.
-            SetSharedStorage(new StorageTypes.DeviceInfoStore(this, 130, 258, 2, modelDescription: "Emulated V1", productDetailIdStrings: "Emulated CMY Moving Wash", manufacturerLabel: "QuataNex (Emulated)", deviceLabel: $"CMY Wash {C++}"));
+            SetSharedStorage(new StorageTypes.DeviceInfoStore(this, 130, 258, 2, softwareVersionLabel: "Emulated V1", deviceModelDescription: "Emulated CMY Moving Wash", manufacturerLabel: "QuataNex (Emulated)", deviceLabel: $"CMY Wash {C++}"));
             SetSharedStorage(new StorageTypes.DeviceCounterStore(this));
             SetSharedStorage(new StorageTypes.MovingSettingsStore(this));
             SetSharedStorage(new StorageTypes.DisplaySettingsStore(this));

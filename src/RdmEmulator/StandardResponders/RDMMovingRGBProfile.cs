@@ -38,7 +38,7 @@ namespace QuataNex.RdmEmulator.StandardResponders
             SetSharedStorage(new StorageTypes.DmxAddressStore(this));
             // The third numeric argument is 1, which matches the single personality added in
             // SetupPersonalities.
-            SetSharedStorage(new StorageTypes.DeviceInfoStore(this, 145, 258, 1, modelDescription: "Emulated V1", productDetailIdStrings: "Emulated RGB Moving Profile", manufacturerLabel: "QuataNex (Emulated)", deviceLabel: $"RGB Profile {C++}"));            
+            SetSharedStorage(new StorageTypes.DeviceInfoStore(this, 145, 258, 1, softwareVersionLabel: "Emulated V1", deviceModelDescription: "Emulated RGB Moving Profile", manufacturerLabel: "QuataNex (Emulated)", deviceLabel: $"RGB Profile {C++}"));            
             SetSharedStorage(new StorageTypes.DeviceCounterStore(this));
             SetSharedStorage(new StorageTypes.MovingSettingsStore(this));
             SetSharedStorage(new StorageTypes.DisplaySettingsStore(this));

@@ -40,7 +40,7 @@ namespace QuataNex.RdmEmulator.StandardResponders
             SetSharedStorage(new StorageTypes.DmxAddressStore(this));            
             // The third numeric argument is 1, which matches the one personality added below. The
             // label number is used and advanced once per instance.
-            SetSharedStorage(new StorageTypes.DeviceInfoStore(this, 146, 258, 1, modelDescription: "Emulated V1", productDetailIdStrings: "Emulated RGB Moving Wash", manufacturerLabel: "QuataNex (Emulated)", deviceLabel: $"RGB Wash {C++}"));
+            SetSharedStorage(new StorageTypes.DeviceInfoStore(this, 146, 258, 1, softwareVersionLabel: "Emulated V1", deviceModelDescription: "Emulated RGB Moving Wash", manufacturerLabel: "QuataNex (Emulated)", deviceLabel: $"RGB Wash {C++}"));
             SetSharedStorage(new StorageTypes.DeviceCounterStore(this));
             SetSharedStorage(new StorageTypes.MovingSettingsStore(this));
             SetSharedStorage(new StorageTypes.DisplaySettingsStore(this));

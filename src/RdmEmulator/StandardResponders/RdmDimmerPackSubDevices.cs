@@ -146,17 +146,17 @@ namespace QuataNex.RdmEmulator.StandardResponders
         {
             // The root personality has six primary slots, one per circuit (slots 0 to 5).
             this.personalityStorage.AddPersonality(null,
-                new DmxPersonality.DmxSlot(0, RDM_SLOT_ID_DEFINITION.SLOT_PRIMARY),
-                new DmxPersonality.DmxSlot(1, RDM_SLOT_ID_DEFINITION.SLOT_PRIMARY),
-                new DmxPersonality.DmxSlot(2, RDM_SLOT_ID_DEFINITION.SLOT_PRIMARY),
-                new DmxPersonality.DmxSlot(3, RDM_SLOT_ID_DEFINITION.SLOT_PRIMARY),
-                new DmxPersonality.DmxSlot(4, RDM_SLOT_ID_DEFINITION.SLOT_PRIMARY),
-                new DmxPersonality.DmxSlot(5, RDM_SLOT_ID_DEFINITION.SLOT_PRIMARY)
+                new DmxPersonality.DmxSlot(0, RDM_SLOT_ID_DEFINITION.SD_INTENSITY),
+                new DmxPersonality.DmxSlot(1, RDM_SLOT_ID_DEFINITION.SD_INTENSITY),
+                new DmxPersonality.DmxSlot(2, RDM_SLOT_ID_DEFINITION.SD_INTENSITY),
+                new DmxPersonality.DmxSlot(3, RDM_SLOT_ID_DEFINITION.SD_INTENSITY),
+                new DmxPersonality.DmxSlot(4, RDM_SLOT_ID_DEFINITION.SD_INTENSITY),
+                new DmxPersonality.DmxSlot(5, RDM_SLOT_ID_DEFINITION.SD_INTENSITY)
             );
 
             // Each sub-device exposes a single primary slot, matching one circuit.
             this.SubDevices.personalityStorage.AddPersonality(null,
-                new DmxPersonality.DmxSlot(0, RDM_SLOT_ID_DEFINITION.SLOT_PRIMARY)
+                new DmxPersonality.DmxSlot(0, RDM_SLOT_ID_DEFINITION.SD_INTENSITY)
             );
 
         }

@@ -1,7 +1,6 @@
 using QuataNex.Common;
 using QuataNex.Common.Protocols.E120;
-using QuataNex.Common.Protocols.E120.DmxPersonality;
-using QuataNex.Common.Protocols.E137_7;
+using static QuataNex.Common.Protocols.E120.DmxPersonality;
 using QuataNex.RdmEmulator.PidHandlers;
 using QuataNex.RdmEmulator.StorageTypes;
 

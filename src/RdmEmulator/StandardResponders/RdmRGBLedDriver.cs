@@ -103,10 +103,10 @@ namespace QuataNex.RdmEmulator.StandardResponders
             //Setup personalities.
             this.SubDevices.personalityStorage.AddPersonality("8 bit RGB", new DmxPersonality.DmxSlot[]
                 {
-                    new DmxPersonality.DmxSlot(slotOffset++, Constants.RDM_SLOT_ID_DEFINITION.PRIMARY),
-                    new DmxPersonality.DmxSlot(slotOffset++, Constants.RDM_SLOT_ID_DEFINITION.SECONDARY_RED),
-                    new DmxPersonality.DmxSlot(slotOffset++, Constants.RDM_SLOT_ID_DEFINITION.SECONDARY_GREEN),
-                    new DmxPersonality.DmxSlot(slotOffset++, Constants.RDM_SLOT_ID_DEFINITION.SECONDARY_BLUE)
+                    new DmxPersonality.DmxSlot(slotOffset++, Constants.RDM_SLOT_ID_DEFINITION.SD_INTENSITY),
+                    new DmxPersonality.DmxSlot(slotOffset++, Constants.RDM_SLOT_ID_DEFINITION.SD_COLOR_ADD_RED),
+                    new DmxPersonality.DmxSlot(slotOffset++, Constants.RDM_SLOT_ID_DEFINITION.SD_COLOR_ADD_GREEN),
+                    new DmxPersonality.DmxSlot(slotOffset++, Constants.RDM_SLOT_ID_DEFINITION.SD_COLOR_ADD_BLUE)
                 }
             );
 
@@ -116,14 +116,14 @@ namespace QuataNex.RdmEmulator.StandardResponders
             // red, green and blue slots just before it, so adding or reordering slots means
             // updating these offsets too.
             this.SubDevices.personalityStorage.AddPersonality("16 bit RGB", new DmxPersonality.DmxSlot[]{
-                    new DmxPersonality.DmxSlot(slotOffset++, Constants.RDM_SLOT_ID_DEFINITION.PRIMARY),
-                    new DmxPersonality.DmxSlot(slotOffset++, Constants.RDM_SLOT_ID_TYPE.FINE, 0, Constants.RDM_SLOT_ID_DEFINITION.PRIMARY),
-                    new DmxPersonality.DmxSlot(slotOffset++, Constants.RDM_SLOT_ID_DEFINITION.SECONDARY_RED),
-                    new DmxPersonality.DmxSlot(slotOffset++, Constants.RDM_SLOT_ID_TYPE.FINE, 2, Constants.RDM_SLOT_ID_DEFINITION.SECONDARY_RED),
-                    new DmxPersonality.DmxSlot(slotOffset++, Constants.RDM_SLOT_ID_DEFINITION.SECONDARY_GREEN),
-                    new DmxPersonality.DmxSlot(slotOffset++, Constants.RDM_SLOT_ID_TYPE.FINE, 4, Constants.RDM_SLOT_ID_DEFINITION.SECONDARY_GREEN),
-                    new DmxPersonality.DmxSlot(slotOffset++, Constants.RDM_SLOT_ID_DEFINITION.SECONDARY_BLUE),
-                    new DmxPersonality.DmxSlot(slotOffset++, Constants.RDM_SLOT_ID_TYPE.FINE, 6, Constants.RDM_SLOT_ID_DEFINITION.SECONDARY_BLUE)
+                    new DmxPersonality.DmxSlot(slotOffset++, Constants.RDM_SLOT_ID_DEFINITION.SD_INTENSITY),
+                    new DmxPersonality.DmxSlot(slotOffset++, Constants.RDM_SLOT_ID_TYPE.ST_SEC_FINE, 0, Constants.RDM_SLOT_ID_DEFINITION.SD_INTENSITY),
+                    new DmxPersonality.DmxSlot(slotOffset++, Constants.RDM_SLOT_ID_DEFINITION.SD_COLOR_ADD_RED),
+                    new DmxPersonality.DmxSlot(slotOffset++, Constants.RDM_SLOT_ID_TYPE.ST_SEC_FINE, 2, Constants.RDM_SLOT_ID_DEFINITION.SD_COLOR_ADD_RED),
+                    new DmxPersonality.DmxSlot(slotOffset++, Constants.RDM_SLOT_ID_DEFINITION.SD_COLOR_ADD_GREEN),
+                    new DmxPersonality.DmxSlot(slotOffset++, Constants.RDM_SLOT_ID_TYPE.ST_SEC_FINE, 4, Constants.RDM_SLOT_ID_DEFINITION.SD_COLOR_ADD_GREEN),
+                    new DmxPersonality.DmxSlot(slotOffset++, Constants.RDM_SLOT_ID_DEFINITION.SD_COLOR_ADD_BLUE),
+                    new DmxPersonality.DmxSlot(slotOffset++, Constants.RDM_SLOT_ID_TYPE.ST_SEC_FINE, 6, Constants.RDM_SLOT_ID_DEFINITION.SD_COLOR_ADD_BLUE)
             });
             return;
         }

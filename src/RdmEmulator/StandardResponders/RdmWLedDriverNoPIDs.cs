@@ -68,7 +68,7 @@ namespace QuataNex.RdmEmulator.StandardResponders
                 null,
                 new DmxPersonality.DmxSlot[]
                 {
-                    new DmxPersonality.DmxSlot(0, Constants.RDM_SLOT_ID_DEFINITION.PRIMARY),
+                    new DmxPersonality.DmxSlot(0, Constants.RDM_SLOT_ID_DEFINITION.SD_INTENSITY),
                 }
             );
             return;

@@ -68,15 +68,15 @@ namespace QuataNex.RdmEmulator.StandardResponders
 
             //Setup personalities.
             this.personalityStorage.AddPersonality("8 bit", new DmxPersonality.DmxSlot[]{
-                    new DmxPersonality.DmxSlot(slotOffset++, Constants.RDM_SLOT_ID_DEFINITION.PRIMARY),
+                    new DmxPersonality.DmxSlot(slotOffset++, Constants.RDM_SLOT_ID_DEFINITION.SD_INTENSITY),
             });
 
             //Setup personalities.
             slotOffset = 0;
             // The FINE slot references offset 0, its coarse PRIMARY slot.
             this.personalityStorage.AddPersonality("16 bit", new DmxPersonality.DmxSlot[]{
-                    new DmxPersonality.DmxSlot(slotOffset++, Constants.RDM_SLOT_ID_DEFINITION.PRIMARY),
-                    new DmxPersonality.DmxSlot(slotOffset++, Constants.RDM_SLOT_ID_TYPE.FINE, 0, Constants.RDM_SLOT_ID_DEFINITION.PRIMARY),
+                    new DmxPersonality.DmxSlot(slotOffset++, Constants.RDM_SLOT_ID_DEFINITION.SD_INTENSITY),
+                    new DmxPersonality.DmxSlot(slotOffset++, Constants.RDM_SLOT_ID_TYPE.ST_SEC_FINE, 0, Constants.RDM_SLOT_ID_DEFINITION.SD_INTENSITY),
             });
             return;
         }

@@ -1,4 +1,4 @@
-using QuataNex.Common.Protocols.E120.Constants;
+using static QuataNex.Common.Protocols.E120.Constants;
 using QuataNex.Common.Protocols.E120.Payloads;
 
 
@@ -27,7 +27,7 @@ namespace QuataNex.RdmEmulator.StorageTypes {
             get;
         }
 
-        public DeviceCounterStore(IEmulatedSubDevice host, uint? hours, uint? powerCycles, uint? lampHours, uint? strikes) : base(host) {
+        public DeviceCounterStore(IEmulatedSubDevice host, uint? hours = 0, uint? powerCycles = 0, uint? lampHours = 0, uint? strikes = 0) : base(host) {
             // Device reads the host passed to the base constructor, so the sub-device index is
             // already known here.
             if (Device.SubDeviceIndex != 0) {

@@ -1,4 +1,4 @@
-using QuataNex.Common.Protocols.E120.Constants;
+using static QuataNex.Common.Protocols.E120.Constants;
 using QuataNex.Common.Protocols.E120.Payloads;
 
 namespace QuataNex.RdmEmulator.StorageTypes {
@@ -43,10 +43,10 @@ namespace QuataNex.RdmEmulator.StorageTypes {
             get;
         }
 
-        public DeviceInfoStore(IEmulatedSubDevice host, ushort modelId, ushort productCategory, uint softwareVersion, string softwareVersionLabel,
-            string deviceModelDescription = null, string manufacturerLabel = null, string deviceLabel = null) : base(host) {
-            ModelId = new ReadOnlyStorageMember<ushort>(modelId);
-            ProductCategory = new ReadOnlyStorageMember<ushort>(productCategory);
+        public DeviceInfoStore(IEmulatedSubDevice owner, ushort deviceModel, ushort deviceProductCategory, uint softwareVersion, string softwareVersionLabel,
+            string deviceModelDescription = null, string manufacturerLabel = null, string deviceLabel = null) : base(owner) {
+            ModelId = new ReadOnlyStorageMember<ushort>(deviceModel);
+            ProductCategory = new ReadOnlyStorageMember<ushort>(deviceProductCategory);
             SoftwareVersion = new ReadOnlyStorageMember<uint>(softwareVersion);
             SoftwareVersionLabel = new ReadOnlyStorageMember<string>(softwareVersionLabel);
             DeviceModelDescription = new ReadOnlyStorageMember<string>(deviceModelDescription);

@@ -1,4 +1,4 @@
-using QuataNex.Common.Protocols.E120.Constants;
+using static QuataNex.Common.Protocols.E120.Constants;
 using QuataNex.Common.Protocols.E120.Payloads;
 
 namespace QuataNex.RdmEmulator.StorageTypes {

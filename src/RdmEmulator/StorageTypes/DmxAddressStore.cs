@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
-using QuataNex.Common.Protocols.E120.Language;
-using QuataNex.Common.Protocols.E120.Constants;
+using static QuataNex.Common.Protocols.E120.Constants;
 using QuataNex.Common.Protocols.E120.Payloads;
 
 

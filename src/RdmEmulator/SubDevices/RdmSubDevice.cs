@@ -1,10 +1,7 @@
 using log4net;
 using Newtonsoft.Json;
 using QuataNex.Common.Protocols.E120;
-using QuataNex.Common.Protocols.E120.Constants;
-using QuataNex.Common.Protocols.E137_1;
-using QuataNex.Common.Protocols.E137_7;
-using QuataNex.Common.Protocols.E137_7.Payloads.Responder;
+using static QuataNex.Common.Protocols.E120.Constants;
 using QuataNex.RdmEmulator.Sensors;
 using QuataNex.RdmEmulator.StorageTypes;
 using System;

@@ -1,13 +1,11 @@
 using QuataNex.Common.Protocols.E120;
-using QuataNex.Common.Protocols.E120.Constants;
+using static QuataNex.Common.Protocols.E120.Constants;
 using QuataNex.Common.Protocols.E120.Payloads;
-using QuataNex.Common.Protocols.E137_1;
 using QuataNex.RdmEmulator.SubDevices;
 using log4net;
 using log4net.Appender;
 using System;
 using System.Collections.Generic;
-using QuataNex.Common.Protocols.E137_7;
 
 namespace QuataNex.RdmEmulator.SubDevices
 {
@@ -26,7 +24,7 @@ namespace QuataNex.RdmEmulator.SubDevices
         public SubDeviceStorage(IEmulatedRdmDevice host)
         {
             this.RootDevice = host;
-            this.PidHandlerStorage = new PidHandlerStorage(host);
+            this.PidHandlerStorage = new PidHandlerStorage(host, true);
             storage = new Dictionary<ushort, IEmulatedSubDevice>();
             personalityStorage = new DmxPersonalityStorage(RootDevice.Log);
         }

@@ -3,8 +3,6 @@ using QuataNex.Common.Protocols.E120;
 using QuataNex.RdmEmulator;
 using QuataNex.RdmEmulator.SubDevices;
 using System.Collections.Concurrent;
-using QuataNex.Common.Protocols.E120.PIDhelpers;
-using QuataNex.Common.Protocols.E120.PIDhelpers.DataBags;
 
 namespace Zalratec.USB {
     /// <summary>

@@ -1,6 +1,5 @@
 using log4net;
 using Newtonsoft.Json;
-using QuataNex.Models.Common.Data;
 using System;
 using System.IO;
 using System.Linq;
@@ -22,6 +21,8 @@ namespace QuataNex.Common.Protocols.ArtNet
         public Constants.OpCodes OpCode { get; private set; }
 
         public override string ToString() => GetType().Name + " " + base.ToString();
+
+        public byte[] ToArray() => EthernetBinaryWriter.ToArray(this);
 
         protected static readonly ILog Log = LogManager.GetLogger("Art-Net", "Art-Net Parser");
         internal virtual void ReadPacket(EthernetBinaryReader r)

@@ -41,11 +41,10 @@ namespace QuataNex.Common.Protocols.ArtNet
             // name.
             Command = (IPProgCommandFlags)r.ReadByte();
             Filler4 = r.ReadByte();
-            // The address and the mask are both read with the same true argument that WritePacket
-            // passes when writing them.
-            ProgIp = r.ReadIPv4Address(true);
-            ProgSm = r.ReadIPv4Address(true);
-            ProgPort = r.ReadUInt16();
+            // The address and the mask are both read big-endian, as WritePacket writes them.
+            ProgIp = r.ReadIPv4Address(false);
+            ProgSm = r.ReadIPv4Address(false);
+            ProgPort = r.ReadOctet2();
             Spare = r.ReadBytes(8);
         }
 
@@ -61,8 +60,8 @@ namespace QuataNex.Common.Protocols.ArtNet
             w.Write(Filler2);
             w.Write((byte)Command);
             w.Write(Filler4);
-            w.Write(ProgIp, true);
-            w.Write(ProgSm, true);
+            w.Write(ProgIp, false);
+            w.Write(ProgSm, false);
             w.WriteOctet(ProgPort);
             w.Write(Spare);
         }

@@ -42,7 +42,7 @@ namespace QuataNex.Common.Protocols.ArtNet
             ProgIp = r.ReadIPv4Address(false);
             ProgSm = r.ReadIPv4Address(false);
 
-            ProgPort = r.ReadUInt16();
+            ProgPort = r.ReadOctet2();
             Status = r.ReadByte();
             Spare = r.ReadBytes(7);
         }
@@ -59,8 +59,8 @@ namespace QuataNex.Common.Protocols.ArtNet
             w.Write(Filler2);
             w.Write(Filler3);
             w.Write(Filler4);
-            w.Write(ProgIp, true);
-            w.Write(ProgSm, true);
+            w.Write(ProgIp, false);
+            w.Write(ProgSm, false);
             w.WriteOctet(ProgPort);
             w.Write(Status);
             w.Write(Spare);

@@ -47,9 +47,9 @@ namespace QuataNex.Common.Protocols.ArtNet
 
         public byte Priority { get; set; }
 
-        //field Bit 4 must be enabled to use.
+        //Used when Bit 5 (targeted mode) is set.
         public UInt16 TargetPortAddressTop { get; set; }
-        //field Bit 4 must be enabled to use.
+        //Used when Bit 5 (targeted mode) is set.
         public UInt16 TargetPortAddressBottom { get; set; }
         //Only Used from Art Net 3 & 4
         public UInt16 SenderEstaManufacturer { get; set; }
@@ -68,17 +68,14 @@ namespace QuataNex.Common.Protocols.ArtNet
             TalkToMe = r.ReadByte();
             Priority = r.ReadByte();
 
-            // The two target port addresses are present only when bit 4 of TalkToMe is set.
-            if ((Flags & 0b00010000) == 0b00010000) //Bit 4 
-            {
-                // Shorter polls from older senders end early. The method returns at the first
-                // field that cannot be read, so that field and all later ones keep their previous
-                // values.
-                if (!r.TryRead(r.ReadUInt16, (data) => TargetPortAddressTop = data, 2)) return;
-                if (!r.TryRead(r.ReadUInt16, (data) => TargetPortAddressBottom = data, 2)) return;
-            }
-            if (!r.TryRead(r.ReadUInt16, (data) => SenderEstaManufacturer = data, 2)) return; //Only Used from Art Net 3 & 4 
-            r.TryRead(r.ReadUInt16, (data) => SenderOem = data, 2); //Only Used from Art Net 4
+            // The target port addresses are always present in Art-Net 4 polls; bit 5 of TalkToMe
+            // says whether they apply. Shorter polls from older senders end early. The method
+            // returns at the first field that cannot be read, so that field and all later ones
+            // keep their previous values. All four fields are big-endian.
+            if (!r.TryRead(r.ReadOctet2, (data) => TargetPortAddressTop = data, 2)) return;
+            if (!r.TryRead(r.ReadOctet2, (data) => TargetPortAddressBottom = data, 2)) return;
+            if (!r.TryRead(r.ReadOctet2, (data) => SenderEstaManufacturer = data, 2)) return; //Only Used from Art Net 3 & 4 
+            r.TryRead(r.ReadOctet2, (data) => SenderOem = data, 2); //Only Used from Art Net 4
         }
 
         /// <summary>
@@ -94,15 +91,11 @@ namespace QuataNex.Common.Protocols.ArtNet
 
             // The ArtNet1 layout stops after TalkToMe and Priority.
             if (length == ArtPollLengths.ArtNet1) return;
-            if ((Flags & 0b00010000) == 0b00010000) //Bit 4 
-            {
-                w.Write(TargetPortAddressTop);
-                w.Write(TargetPortAddressBottom);
-            }
-            // With ArtNet4_de and bit 4 clear, only 14 bytes are written, not 18.
+            w.WriteOctet(TargetPortAddressTop);
+            w.WriteOctet(TargetPortAddressBottom);
             if (length == ArtPollLengths.ArtNet4_de) return;
-            w.Write(SenderEstaManufacturer); //Only Used from Art Net 3 & 4 
-            w.Write(SenderOem); //Only Used from Art Net 4
+            w.WriteOctet(SenderEstaManufacturer); //Only Used from Art Net 3 & 4 
+            w.WriteOctet(SenderOem); //Only Used from Art Net 4
         }
     }
 }

@@ -54,6 +54,11 @@ namespace QuataNex.Common.Protocols.ArtNet
         public const ushort Art_Net_DefaultPort = 6454; //http://www.iana.org/assignments/port-numbers
 
         /// <summary>
+        /// The Art-Net UDP port, the same value as Art_Net_DefaultPort.
+        /// </summary>
+        public const ushort ARTNET_PORT = Art_Net_DefaultPort;
+
+        /// <summary>
         /// Protocol version as per Page 8
         /// </summary>
         public const byte Art_Net_ProtocolVersion = 14;
@@ -712,6 +717,21 @@ namespace QuataNex.Common.Protocols.ArtNet
             /// Send ArtTodRequest.
             /// </summary>
             AtcFlush = 0x01
+        }
+
+        /// <summary>
+        /// ArtIpProg Command field bits
+        /// </summary>
+        [Flags]
+        public enum IPProgCommandFlags : byte
+        {
+            Port = 0x01,
+            SubnetMask = 0x02,
+            IPAddress = 0x04,
+            SetToDefault = 0x08,
+            Gateway = 0x10,
+            EnableDHCP = 0x40,
+            PROGRAM = 0x80,
         }
 
         /// <summary>

@@ -21,7 +21,7 @@ namespace QuataNex.Common.Protocols.ArtNet
         {
             OemListings = new Dictionary<ushort, OemListing>();
 
-            FileInfo fileinfo = new FileInfo("Protocols\\ArtNet\\Art-NetOemCodes.h");
+            FileInfo fileinfo = new FileInfo(Path.Combine("Protocols", "ArtNet", "Art-NetOemCodes.h"));
             if (fileinfo.Exists)
                 ReadOemCodes(fileinfo);
             else

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using QuataNex.Common.ClassExtentions;
 using QuataNex.Common.Protocols.E120;
 using QuataNex.Common.Ticks;
 

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using QuataNex.Common.Protocols.E120;
 using QuataNex.Common.Protocols.E120.Payloads;
-using QuataNex.Common.ClassExtentions;
 
 namespace QuataNex.Common.Protocols.E111
 {

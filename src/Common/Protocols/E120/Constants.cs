@@ -124,6 +124,23 @@ namespace QuataNex.Common.Protocols.E120
         public const UInt16 RDM_SUB_DEVICE_ALL_CALL = 0xffff;
 
         /// <summary>
+        /// The root and all-call sub-device numbers as an enum.
+        /// </summary>
+        public enum RDM_DEFINED_SUBDEVICE : UInt16
+        {
+            ROOT = RDM_ROOT_SUB_DEVICE,
+            ALL_SUBDEVICES = RDM_SUB_DEVICE_ALL_CALL
+        }
+
+        public static class RDM_ADDRESSING
+        {
+            public static class SUB_DEVICE_AND_SENSOR
+            {
+                public const UInt16 ALL_DEVICES = RDM_SUB_DEVICE_ALL_CALL;
+            }
+        }
+
+        /// <summary>
         /// Sensor number 0xFF addresses all sensors, so real sensor numbers stop at 0xFE.
         /// </summary>
         public const byte RDM_ALL_SENSORS = 0xFF;
@@ -216,6 +233,15 @@ namespace QuataNex.Common.Protocols.E120
             SET = 0x30,
             [Description("Set Response")]
             SET_RESPONSE = 0x31,
+        }
+
+        /// <summary>
+        /// The request command classes as bytes, to compare with a packet's command class.
+        /// </summary>
+        public static class RDM_CC
+        {
+            public const byte GET_COMMAND = (byte)RDM_COMMAND_CLASS.GET;
+            public const byte SET_COMMAND = (byte)RDM_COMMAND_CLASS.SET;
         }
 
         /// <summary>

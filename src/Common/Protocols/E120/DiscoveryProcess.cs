@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using static QuataNex.Common.Constants;
 
 namespace QuataNex.Common.Protocols.E120
 {

@@ -1,4 +1,5 @@
-using QuataNex.Common.Logging;
+using static QuataNex.Logging;
+using static QuataNex.Common.Protocols.E120.Constants;
 using System.Linq;
 
 namespace QuataNex.Common.Protocols.E120

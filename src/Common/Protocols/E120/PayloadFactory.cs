@@ -3,7 +3,6 @@ using System.Linq;
 
 namespace QuataNex.Common.Protocols.E120
 {
-    using Messaging;
     using Protocols.E120.Payloads;
     using static Constants;
 
@@ -22,9 +21,9 @@ namespace QuataNex.Common.Protocols.E120
 
             switch (commandClass)
             {
-                case (byte)RDM_COMMAND_CLASS.DISCOVERY_COMMAND_RESPONSE:
-                case (byte)RDM_COMMAND_CLASS.GET_COMMAND_RESPONSE:
-                case (byte)RDM_COMMAND_CLASS.SET_COMMAND_RESPONSE:
+                case (byte)RDM_COMMAND_CLASS.DISCOVERY_RESPONSE:
+                case (byte)RDM_COMMAND_CLASS.GET_RESPONSE:
+                case (byte)RDM_COMMAND_CLASS.SET_RESPONSE:
 
                     // For any response class, ACK_TIMER and NACK_REASON payloads are built from
                     // the response type, whatever the PID.

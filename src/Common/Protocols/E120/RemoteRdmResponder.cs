@@ -375,7 +375,7 @@ namespace QuataNex.Common.Protocols.E120
                     break;
 
                 case States.PollQueuedMessage:
-                    PacketExchange.TransmitPacketAsync(new RdmPacket(this.Uid, this.Port.PortUid, 0, new GET_QUEUED_MESSAGE(Constants.RDM_STATUS_TYPES.STATUS_ADVISORY)));
+                    PacketExchange.TransmitPacketAsync(new RdmPacket(this.Uid, this.Port.PortUid, 0, new GET_QUEUED_MESSAGE(Constants.RDM_STATUS_TYPES.RDM_STATUS_ADVISORY)));
                     State = States.ProcessQueuedMessages;
                     break;
 

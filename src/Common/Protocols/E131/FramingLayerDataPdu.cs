@@ -16,9 +16,9 @@ namespace QuataNex.Common.Protocols.E131
         public const ushort SOURCE_NAME_LENGTH = 64;
 
         /// <summary>
-        /// Vector 4 passed to the base class.
+        /// The 4-octet framing vector VECTOR_E131_DATA_PACKET.
         /// </summary>
-        public FramingLayerDataPdu() : base(4)
+        public FramingLayerDataPdu() : base(Constants.VECTOR_E131_DATA_PACKET)
         {
 
         }

@@ -59,7 +59,7 @@ namespace QuataNex.Common.Protocols.E133
 
         /// <summary>
         /// Manufacturer 0xFFFC with an all-ones device id gives the same UID as the RPT.Constants
-        /// value 0xFFFF_FFFF_FFFC.
+        /// value 0xFFFC_FFFF_FFFF.
         /// </summary>
         public static QuataNex.Common.Protocols.E120.RdmUid RPT_ALL_CONTROLLERS =
             new E120.RdmUid(0xFFFC, 0xFFFF_FFFF);

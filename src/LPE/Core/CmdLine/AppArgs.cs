@@ -1,6 +1,5 @@
 using BizArk.ConsoleApp;
 using QuataNex.Common.UI;
-using QuataNex.LPE.Core.NetworkStacks.Ethernet;
 
 namespace QuataNex.LPE.Core.CmdLine
 {

@@ -1,9 +1,8 @@
 using BizArk.ConsoleApp;
 using QuataNex.Common;
-using QuataNex.Common.Protocols.E111.Constants;
+using MergeModes = QuataNex.Common.Protocols.E111.Constants.MergeModes;
 using QuataNex.Common.UI;
 using QuataNex.LPE.Core.Protocols.ArtNet;
-using QuataNex.LPE.Core.Protocols.ArtNet.Headers;
 using System;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
@@ -133,6 +132,11 @@ namespace QuataNex.LPE.Core.CmdLine
 
             //An index doesn't guarantee that a node exists at that index
             INode node = NodeManager.GetNode(Index);
+            if (node == null)
+            {
+                Log.Error($"No node at index {Index}: " + CommandIdentifer + " " + CommandArguments);
+                return;
+            }
 
             // Merge options take effect only when both a binding and a valid port were resolved.
             var bNodeIsImplementedAndExists = false;
@@ -144,7 +148,6 @@ namespace QuataNex.LPE.Core.CmdLine
 
             VirtualArtNetPort port = null;
 
-            // The node may be null here, because the index is not checked before these calls.
             if (Connect && Disconnect)
             {
                 Log.Error("Syntax error, can not connect and disconnect devices at the same time " + CommandIdentifer + " " + CommandArguments);
@@ -167,7 +170,7 @@ namespace QuataNex.LPE.Core.CmdLine
                 {
                     try
                     {
-                        Process.Start("http://" + ipAddress + "/");
+                        Process.Start(new ProcessStartInfo("http://" + ipAddress + "/") { UseShellExecute = true });
                     }
                     catch (Exception exception)
                     {
@@ -264,7 +267,7 @@ namespace QuataNex.LPE.Core.CmdLine
             }
             else
             {
-                // Neither node nor this cast is null-checked before the collapse state is set.
+                // This cast is not null-checked before the collapse state is set.
                 IJsonCollapsable collapsable = node as IJsonCollapsable;
                 if (Expand)
                 {

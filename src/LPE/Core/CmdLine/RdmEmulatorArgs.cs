@@ -69,7 +69,7 @@ namespace QuataNex.LPE.Core.CmdLine
                     {
                         if (x.IsOnline == false)
                         {
-                            x.Connect();
+                            EmulatedRdmManager.Connect(x);
                         }
                     }
                 }
@@ -79,7 +79,7 @@ namespace QuataNex.LPE.Core.CmdLine
                     {
                         // Responders of type DefaultResponder are kept online during a global
                         // disconnect.
-                        if (x.IsOnline == true && !(x is DefaultResponder))
+                        if (x.IsOnline == true && !(x is IDefaultResponder))
                         {
                             x.Disconnect();
                         }
@@ -165,7 +165,7 @@ namespace QuataNex.LPE.Core.CmdLine
             }
             else if (Connect == true)
             {
-                node.Connect();
+                EmulatedRdmManager.Connect(node);
             }
             else if (Disconnect == true)
             {

@@ -3,7 +3,6 @@ using Newtonsoft.Json;
 using QuataNex.Common;
 using QuataNex.Common.UI;
 using QuataNex.LPE.Core.CmdLine;
-using QuataNex.LPE.Core.NetworkStacks.Ethernet;
 using QuataNex.LPE.Core.NetworkStacks.TCP.TestNodes;
 using QuataNex.RdmEmulator;
 using PacketDotNet;
@@ -13,10 +12,8 @@ using Newtonsoft.Json.Converters;
 using QuataNex.LPE.Core.Protocols.ArtNet;
 using QuataNex.LPE.Core.NetworkStacks.UDP;
 using QuataNex.Common.Protocols.E133.RPT;
-using QuataNex.LPE.Core.NetworkStacks.DHCP;
 using QuataNex.LPE.Core.NetworkStacks.TCP;
 using System.Runtime.CompilerServices;
-using QuataNex.LPE.Core.NetworkStacks.IGMP;
 
 namespace QuataNex.LPE.Core.Management
 {

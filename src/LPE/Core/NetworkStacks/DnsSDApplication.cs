@@ -1,6 +1,4 @@
-using Common.Storage;
 using Makaretu.Dns;
-using QuataNex.Common.Extensions;
 using QuataNex.Common.Ticks;
 using System;
 using System.Collections.Concurrent;
@@ -35,11 +33,6 @@ namespace QuataNex.LPE.Core.NetworkStacks
         public DnsSDApplication(IVirtualNetworkDevice virtualNetworkDevice, log4net.ILog log, string applicationTickRunnerName) :this(log, applicationTickRunnerName)
         {
             this.multicastService = new MulticastServiceVirtual(virtualNetworkDevice, log);
-        }
-        public DnsSDApplication(Func<IEnumerable<NetworkInterface>, IEnumerable<NetworkInterface>> filter, log4net.ILog log, string applicationTickRunnerName) : this(log, applicationTickRunnerName)
-        {
-            this.multicastService = new Makaretu.Dns.MulticastService(filter);
-            this.multicastService.AnswerReceived += MulticastService_AnswerReceived;
         }
        
 
@@ -218,10 +211,10 @@ namespace QuataNex.LPE.Core.NetworkStacks
             var newCacheFlushState = false;
             // The top bit of the class field is the mDNS cache flush flag. It is cleared so that
             // the class compares as plain IN.
-            if ((record.Class & DnsClass.CacheRecordFlushFlag) == DnsClass.CacheRecordFlushFlag)
+            if ((record.Class & CacheRecordFlushFlag) == CacheRecordFlushFlag)
             {
                 newCacheFlushState = true;
-                record.Class &= ~DnsClass.CacheRecordFlushFlag;
+                record.Class &= ~CacheRecordFlushFlag;
             }
 
             // Only Internet-class records are cached.
@@ -281,9 +274,9 @@ namespace QuataNex.LPE.Core.NetworkStacks
         private void ProcessQuery(Question question, Message msg, IPAddress srcAddress, long tick)
         {
             // The top bit of a question's class is cleared here in the same way as for records.
-            if ((question.Class & DnsClass.CacheRecordFlushFlag) == DnsClass.CacheRecordFlushFlag)
+            if ((question.Class & CacheRecordFlushFlag) == CacheRecordFlushFlag)
             {
-                question.Class &= ~DnsClass.CacheRecordFlushFlag;
+                question.Class &= ~CacheRecordFlushFlag;
             }
 
             switch (question.Class)
@@ -452,8 +445,6 @@ namespace QuataNex.LPE.Core.NetworkStacks
         public void Start()
         {
             multicastService.Start();
-            // The handlers are attached at start. The filter-based constructor has already
-            // attached AnswerReceived once, so in that case responses are handled twice.
             multicastService.AnswerReceived += MulticastService_AnswerReceived;
             multicastService.QueryReceived += MulticastService_QueryReceived;
         }
@@ -988,6 +979,11 @@ namespace QuataNex.LPE.Core.NetworkStacks
             TickManager.CreateRunner(TickRunnerName, TickSleepTime);
         }
         private MulticastServiceBase multicastService;
+
+        /// <summary>
+        /// The top bit of the class field, the mDNS cache flush flag (RFC 6762 section 10.2).
+        /// </summary>
+        private const DnsClass CacheRecordFlushFlag = (DnsClass)0x8000;
         /// <summary>
         /// This field is static, so the post-send hold-off is shared by every instance on the tick
         /// runner.

@@ -1,5 +1,4 @@
 using log4net;
-using QuataNex.LPE.Core.UdpSockets;
 
 namespace QuataNex.LPE.Core.NetworkStacks {
     /// <summary>

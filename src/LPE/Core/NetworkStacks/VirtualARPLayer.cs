@@ -37,7 +37,7 @@ namespace QuataNex.LPE.Core.NetworkStacks
 		{
 			switch (arp.ProtocolAddressType)
 			{
-				case EthernetPacketType.IpV4:
+				case EthernetType.IPv4:
 					switch (arp.Operation)
 					{
 						case ArpOperation.Request:

@@ -64,8 +64,8 @@ namespace QuataNex.LPE.Core.NetworkStacks
 
 					break;
 
-				case IgmpMessageType.MembershipReportVersion1:
-				case IgmpMessageType.MembershipReportVersion2:
+				case IgmpMessageType.MembershipReportIGMPv1:
+				case IgmpMessageType.MembershipReportIGMPv2:
 					var report = igmp as IgmpV2Packet;
 					if (multicastGroupState.TryGetValue(report.GroupAddress.GetHashCode(), out var state))
 					{
@@ -76,7 +76,7 @@ namespace QuataNex.LPE.Core.NetworkStacks
 					}
 					break;
 
-				case IgmpMessageType.MembershipReportVersion3:
+				case IgmpMessageType.MembershipReportIGMPv3:
 					var reportV3 = igmp as IgmpV3MembershipReportPacket;
 					foreach (var record in reportV3.GroupRecords)
 					{
@@ -158,7 +158,7 @@ namespace QuataNex.LPE.Core.NetworkStacks
 								// make a report
 								IgmpV2Packet report = new IgmpV2Packet(new ByteArraySegment(new byte[8]))
 								{
-									Type = IgmpMessageType.MembershipReportVersion2,
+									Type = IgmpMessageType.MembershipReportIGMPv2,
 									MaxResponseTime = 0
 								};
 								var groupBytes = multicastGroup.groupAddress.GetAddressBytes();
@@ -188,33 +188,7 @@ namespace QuataNex.LPE.Core.NetworkStacks
 
 							if (multicastGroup.SendLeave)
 							{
-								// make a leave
-								IgmpV2Packet leave = new IgmpV2Packet(new ByteArraySegment(new byte[8]))
-								{
-									Type = IgmpMessageType.LeaveGroup,
-									MaxResponseTime = 0
-								};
-								var groupBytes = multicastGroup.groupAddress.GetAddressBytes();
-								leave.BytesSegment[4] = groupBytes[0];
-								leave.BytesSegment[5] = groupBytes[1];
-								leave.BytesSegment[6] = groupBytes[2];
-								leave.BytesSegment[7] = groupBytes[3];
-
-								// calculate the checksum
-								IGMPHelper.CalculateIGMPChecksum(leave);
-
-								// address it
-								TransmitInternetPacket packet = new TransmitInternetPacket
-								{
-									SrcMac = networkStack.MAC,
-									DstMac = IGMPHelper.DestinationMacForGroupAddress(IPv4Address.AllSystemsGroup),
-									SrcIP = networkStack.IPv4Address,
-									DstIP = IPv4Address.AllSystemsGroup, // leaves are always sent to the all systems group address as of V2
-									TTL = 1,
-									Packet = leave
-								};
-
-								NetworkProcessor.QueueTransmitPacket(packet);
+								TransmitLeave(multicastGroup.groupAddress);
 								multicastGroup.SendLeave = false;
 							}
 
@@ -222,6 +196,52 @@ namespace QuataNex.LPE.Core.NetworkStacks
 					}
 
 				}
+			}
+		}
+
+		private void TransmitLeave(IPAddress groupAddress)
+		{
+			// make a leave
+			IgmpV2Packet leave = new IgmpV2Packet(new ByteArraySegment(new byte[8]))
+			{
+				Type = IgmpMessageType.LeaveGroup,
+				MaxResponseTime = 0
+			};
+			var groupBytes = groupAddress.GetAddressBytes();
+			leave.BytesSegment[4] = groupBytes[0];
+			leave.BytesSegment[5] = groupBytes[1];
+			leave.BytesSegment[6] = groupBytes[2];
+			leave.BytesSegment[7] = groupBytes[3];
+
+			// calculate the checksum
+			IGMPHelper.CalculateIGMPChecksum(leave);
+
+			// address it
+			TransmitInternetPacket packet = new TransmitInternetPacket
+			{
+				SrcMac = networkStack.MAC,
+				DstMac = IGMPHelper.DestinationMacForGroupAddress(IPv4Address.AllSystemsGroup),
+				SrcIP = networkStack.IPv4Address,
+				DstIP = IPv4Address.AllSystemsGroup, // leaves are always sent to the all systems group address as of V2
+				TTL = 1,
+				Packet = leave
+			};
+
+			NetworkProcessor.QueueTransmitPacket(packet);
+		}
+
+		/// <summary>
+		/// Leaves every group on the wire when the stack disconnects. The membership is kept, and
+		/// OnNetworkReset joins the groups again on reconnect.
+		/// </summary>
+		internal void OnDisconnect()
+		{
+			if (!networkStack.IsConnected) { return; }
+
+			foreach (var groupAddress in GetMulticastSubscriptions())
+			{
+				if (!groupAddress.Equals(IPv4Address.AllSystemsGroup))
+					TransmitLeave(groupAddress);
 			}
 		}
 
@@ -425,6 +445,7 @@ namespace QuataNex.LPE.Core.NetworkStacks
 				{
 					timer.SetDelay(delayTicks);
 					timer.Start();
+					state = State.DelayingMember;
 				}
 			}
 

@@ -1,8 +1,7 @@
-using CommonLDP.Ethernet;
 using log4net;
 using QuataNex.Common;
 using QuataNex.Common.Ethernet;
-using QuataNex.Common.Protocols.E120.Constants;
+using static QuataNex.Common.Protocols.E120.Constants;
 using QuataNex.Common.Ticks;
 using QuataNex.LPE.Core.NetworkStacks.TCP;
 using QuataNex.LPE.Core.NetworkStacks.UDP;
@@ -208,7 +207,7 @@ namespace QuataNex.LPE.Core.NetworkStacks
 
         #region IPv6 Methods
 
-        public IPv6Address IPv6Address => (IPv6Address)IPAddress.IPv6Any;
+        public IPv6Address IPv6Address => new IPv6Address(IPAddress.IPv6Any);
 
         public int IPv6PrefixLength => 0;
 
@@ -421,6 +420,7 @@ namespace QuataNex.LPE.Core.NetworkStacks
         //This is to stop the stack.
         void IConnectable.Disconnect()
         {
+            IGMPLayer.OnDisconnect();
             IsConnected = false;
             this.stopStack();
         }

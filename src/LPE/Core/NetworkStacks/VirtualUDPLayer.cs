@@ -2,7 +2,6 @@ using QuataNex.LPE.Core.NetworkStacks.UDP;
 using System;
 using System.Collections.Generic;
 using System.Net;
-using CommonLDP.Ethernet;
 using PacketDotNet;
 
 namespace QuataNex.LPE.Core.NetworkStacks

@@ -13,9 +13,8 @@ namespace QuataNex.Common.Protocols.E120.Payloads
 
         public DISCOVERY_RESPONSE_MUTE(IBuffer packet) : base(packet)
         {
-            // Here packet.Length is compared against 2 and 8 as if it were the parameter length.
-            if (packet.Length == 0x02) { return; }
-            else if (packet.Length == 0x08)
+            if (this.PDL == 0x02) { return; }
+            else if (this.PDL == 0x08)
             {
                 this.BindingUID = new RdmUid(packet, 06);
             }

@@ -42,8 +42,8 @@ namespace QuataNex.Common.Protocols.E120.Payloads
             }
         }
 
-        public RdmUid LowerBound { get { return new RdmUid(this, 0); } }
-        public RdmUid UpperBound { get { return new RdmUid(this, 6); } }
+        public RdmUid LowerBound { get { return new RdmUid(GetArray(0, 6), 0); } }
+        public RdmUid UpperBound { get { return new RdmUid(GetArray(6, 6), 0); } }
     }
 
     /// <summary>

@@ -66,8 +66,8 @@ namespace QuataNex.Common.Protocols.E120.Payloads
         [RdmField("Static IPv4 Address")]
         public IPv4Address StaticIPv4Address
         {
-            get { return new IPv4Address(GetUInt32((uint)66, false)); }
-            set { SetUInt32((uint)66, value.Address, false); }
+            get { return new IPv4Address(GetUInt32((uint)66, true)); }
+            set { SetUInt32((uint)66, value.Address, true); }
         }
 
         // Explicitly say we are pulling that 128-bit number (16 bytes)
@@ -179,8 +179,8 @@ namespace QuataNex.Common.Protocols.E120.Payloads
         [RdmField("Broker IPv4 Address")]
         public uint BrokerIPv4Address
         {
-            get { return GetUInt32((uint)63, false); }
-            set { SetUInt32((uint)63, value, false); }
+            get { return GetUInt32((uint)63, true); }
+            set { SetUInt32((uint)63, value, true); }
         }
 
         [RdmField("Broker IPv6 Address")]

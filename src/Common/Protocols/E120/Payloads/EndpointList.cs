@@ -111,9 +111,7 @@ namespace QuataNex.Common.Protocols.E120.Payloads
                },
                ( uint index ) =>
                {
-                  // The existence check subtracts one extra 3-byte entry from the PDL before
-                  // comparing against the index.
-                  return ( (this.PDL - 3 - this.HeaderOffset) / 3 ) > index;
+                  return ( (this.PDL - this.HeaderOffset) / 3 ) > index;
                } );
          }
       }

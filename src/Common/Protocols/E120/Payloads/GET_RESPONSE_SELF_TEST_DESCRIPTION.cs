@@ -1,5 +1,4 @@
 using QuataNex.Common.Protocols.E120;
-using QuataNex.Common.Protocols.E120.Helpers;
 using System;
 
 namespace QuataNex.Common.Protocols.E120.Payloads

@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
-using BizArk.Core;
 using QuataNex.Common.Protocols.E120;
-using QuataNex.Common.Protocols.E120.Payloads.Exceptions;
 using Constants = QuataNex.Common.Protocols.E120.Constants;
 
 namespace QuataNex.Common.Protocols.E120.Payloads

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Net.NetworkInformation;
-using static QuataNex.Common.Protocols.E120.Payloads.Constants;
 
 namespace QuataNex.Common.Protocols.E120.Payloads
 {
@@ -472,7 +471,7 @@ namespace QuataNex.Common.Protocols.E120.Payloads
         public GET_RESPONSE_IPV4_CURRENT_ADDRESS() { }
 
         [RdmField("IPv4", ToolTip = "")]
-        public UInt32 IPv4 { get { return GetUInt32(4, false); } set { SetUInt32(4, value, false); } }
+        public UInt32 IPv4 { get { return GetUInt32(4, true); } set { SetUInt32(4, value, true); } }
 
         /// <summary>
         /// Netmask is a single byte rather than a four-byte mask.
@@ -535,7 +534,7 @@ namespace QuataNex.Common.Protocols.E120.Payloads
         public GET_RESPONSE_IPV4_STATIC_ADDRESS() { }
 
         [RdmField("IPv4", ToolTip = "")]
-        public UInt32 IPv4 { get { return GetUInt32(4, false); } set { SetUInt32(4, value, false); } }
+        public UInt32 IPv4 { get { return GetUInt32(4, true); } set { SetUInt32(4, value, true); } }
 
         [RdmField("Netmask", ToolTip = "")]
         public byte Netmask { get { return this[8]; } set { this[8] = value; } }

@@ -4,6 +4,7 @@ namespace QuataNex.Common.Protocols.E120.Payloads
     using System.Collections.Generic;
     using System.Linq;
     using System.Reflection;
+    using QuataNex.Common.Ethernet;
 
     /// <summary>
     /// Class that represents the Responder Data Message. Can represent a request or response.
@@ -210,6 +211,11 @@ namespace QuataNex.Common.Protocols.E120.Payloads
             }
 
             return Helper.CharArrayToStr(fds);
+        }
+
+        public string GetString(uint position, int length)
+        {
+            return GetString(position, (uint)length);
         }
 
         public void SetString(uint position, int avilableLength, int MaxLength, string str)

@@ -1,5 +1,4 @@
 using System;
-using static QuataNex.Common.Constants;
 
 namespace QuataNex.Common.Protocols.E120.Payloads
 {

@@ -2,20 +2,15 @@ using log4net;
 using Makaretu.Dns;
 using Newtonsoft.Json;
 using QuataNex.Common;
-using QuataNex.Common.Options;
 using QuataNex.Common.Protocols.E117;
 using QuataNex.Common.Protocols.E120;
-using QuataNex.Common.Protocols.E120.Constants;
+using static QuataNex.Common.Protocols.E120.Constants;
 using QuataNex.Common.Protocols.E120.Payloads;
-using QuataNex.Common.Protocols.E133.DeviceInfo;
 using QuataNex.Common.Protocols.E133.EPT;
 using QuataNex.Common.Protocols.E133.LLRP;
 using QuataNex.Common.Protocols.E133.RPT;
-using QuataNex.Common.Protocols.E133.RPT.StorageTypes;
-using QuataNex.Common.Protocols.E133.StatusMessages;
 using QuataNex.RdmEmulator;
 using QuataNex.RdmEmulator.StorageTypes;
-using QuataNex.Testing;
 
 namespace QuataNex.Common.Protocols.E133.Broker {
     /// <summary>

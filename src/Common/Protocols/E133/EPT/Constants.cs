@@ -1,4 +1,3 @@
-using QuataNex.Common.Protocols.E133.DeviceInfo;
 
 namespace QuataNex.Common.Protocols.E133.EPT {
     public static class Constants {

@@ -27,7 +27,7 @@ namespace QuataNex.Common.Protocols.E133.EPT
             return base.CalculateDataLength() + (uint)OpaqueData.Length;
         }
 
-        protected override void ReadData(Ethernet.EthernetBinaryReader reader)
+        protected override void ReadData(EthernetBinaryReader reader)
         {
             // The payload runs from the data offset to the end of the PDU. The PDU length is
             // counted from the length field, so LengthOffset is added back before DataOffset is
@@ -36,7 +36,7 @@ namespace QuataNex.Common.Protocols.E133.EPT
             OpaqueData = reader.ReadBytes((int)length);
         }
 
-        protected override void WriteData(Ethernet.EthernetBinaryWriter writer)
+        protected override void WriteData(EthernetBinaryWriter writer)
         {
             writer.Write(OpaqueData);
         }
@@ -54,7 +54,7 @@ namespace QuataNex.Common.Protocols.E133.EPT
         /// The destination CID is read first. The nested PDU is then peeked to pick its type, and
         /// the reader is rewound so the nested PDU can read its own header.
         /// </summary>
-        protected override void ReadData(Ethernet.EthernetBinaryReader reader)
+        protected override void ReadData(EthernetBinaryReader reader)
         {
             DestinationCid = reader.ReadGuid();
             switch ((Constants.EPT_VECTORS)Vector)
@@ -68,7 +68,7 @@ namespace QuataNex.Common.Protocols.E133.EPT
                 case Constants.EPT_VECTORS.STATUS:
                     var statusOffsets = ReadFlagLengthVector(reader, 2, out var statusFlags, out var statusLength, out var statusVector);
                     reader.Position = statusOffsets.LengthOffset;
-                    if (Enum.IsDefined(typeof(Constants.EPT_STATUS_VECTORS), statusVector))
+                    if (Enum.IsDefined(typeof(Constants.EPT_STATUS_VECTORS), (ushort)statusVector))
                     {
                         switch ((Constants.EPT_STATUS_VECTORS)((ushort)statusVector))
                         {
@@ -92,7 +92,7 @@ namespace QuataNex.Common.Protocols.E133.EPT
                 throw new InvalidPacketException("EPT vector is not recognised");
         }
 
-        protected override void WriteData(Ethernet.EthernetBinaryWriter writer)
+        protected override void WriteData(EthernetBinaryWriter writer)
         {
             writer.Write(DestinationCid);
             EptMessage.WritePdu(writer);
@@ -141,7 +141,7 @@ namespace QuataNex.Common.Protocols.E133.EPT
         }
         public EptPdu EptPdu { get; set; }
 
-        protected override void ReadData(Ethernet.EthernetBinaryReader reader)
+        protected override void ReadData(EthernetBinaryReader reader)
         {
             var flagsOffsets = ReadFlagLengthVector(reader, 4, out var flags, out var length, out var vector);
 
@@ -155,7 +155,7 @@ namespace QuataNex.Common.Protocols.E133.EPT
                 throw new InvalidPacketException("Ept vector is not recognised");
         }
 
-        protected override void WriteData(Ethernet.EthernetBinaryWriter writer)
+        protected override void WriteData(EthernetBinaryWriter writer)
         {
             EptPdu.WritePdu(writer);
         }
@@ -197,7 +197,7 @@ namespace QuataNex.Common.Protocols.E133.EPT
         [AcnDataFixedField("Unknown Vector", 4)]
         public uint UnknownVector { get; set; }
 
-        protected override void ReadData(Ethernet.EthernetBinaryReader reader)
+        protected override void ReadData(EthernetBinaryReader reader)
         {
             UnknownVector = reader.ReadOctet4();
             // Whatever remains after the 4-byte vector field is the status string. For example, a
@@ -208,7 +208,7 @@ namespace QuataNex.Common.Protocols.E133.EPT
             StatusMessage = reader.ReadNullTerminatedString(len); 
         }
 
-        protected override void WriteData(Ethernet.EthernetBinaryWriter writer)
+        protected override void WriteData(EthernetBinaryWriter writer)
         {
             writer.WriteOctet(UnknownVector);
             writer.WriteUtf8String(StatusMessage, StatusMessage.Length);
@@ -221,7 +221,7 @@ namespace QuataNex.Common.Protocols.E133.EPT
         [AcnDataFixedField("Unknown CID", 16)]
         public Guid UnknownCid { get; set; }
 
-        protected override void ReadData(Ethernet.EthernetBinaryReader reader)
+        protected override void ReadData(EthernetBinaryReader reader)
         {
             this.UnknownCid = reader.ReadGuid();
             // The same rule as for the unknown-vector status, but after a 16-byte CID.
@@ -231,7 +231,7 @@ namespace QuataNex.Common.Protocols.E133.EPT
             StatusMessage = reader.ReadNullTerminatedString(len);
         }
 
-        protected override void WriteData(Ethernet.EthernetBinaryWriter writer)
+        protected override void WriteData(EthernetBinaryWriter writer)
         {
             writer.Write(UnknownCid);
             writer.WriteUtf8String(StatusMessage, StatusMessage.Length);

@@ -90,6 +90,7 @@ namespace QuataNex.Common.Protocols.E133.LLRP
         /// the same data as the device it fronts.
         /// </summary>
         public override T GetShardData<T>() => Target.Component.DefaultResponder.GetShardData<T>();
+        protected override bool HasStorage(Type store) => Target.Component.DefaultResponder.HasStorage(store);
         public override bool IsConnected => Target?.IsConnected ?? false;
         public Guid Cid => Target.Cid;
 
@@ -220,7 +221,7 @@ namespace QuataNex.Common.Protocols.E133.LLRP
             {
                 // Falls back to parsing the raw UDP payload when the network layer has not already
                 // decoded it as an LLRP packet.
-                packet = AcnPacket.ReadPacket(new Ethernet.EthernetBinaryReader(udpPacket.GetUdpPayloadData())) as LlrpPacket;
+                packet = AcnPacket.ReadPacket(new EthernetBinaryReader(udpPacket.GetUdpPayloadData())) as LlrpPacket;
             }
             if (packet == null)
             {

@@ -95,7 +95,7 @@ namespace QuataNex.Common.Protocols.E133.LLRP
         /// The vector is peeked so the matching LlrpPdu can be built. The reader is then rewound to
         /// the length field so that ReadPdu parses the whole PDU header again.
         /// </summary>
-        protected override void ReadData(Ethernet.EthernetBinaryReader reader)
+        protected override void ReadData(EthernetBinaryReader reader)
         {
             var lenOffsets = AcnPdu.ReadFlagLengthVector(reader, 4, out var flags, out var length, out var vector);
             reader.Position = lenOffsets.LengthOffset;
@@ -111,7 +111,7 @@ namespace QuataNex.Common.Protocols.E133.LLRP
                 throw new InvalidPacketException("LLRP Vector is not recognised");
             }
         }
-        protected override void WriteData(Ethernet.EthernetBinaryWriter writer)
+        protected override void WriteData(EthernetBinaryWriter writer)
         {
             LlrpPdu.WritePdu(writer);
         }
@@ -149,14 +149,14 @@ namespace QuataNex.Common.Protocols.E133.LLRP
 
         public AcnPdu LlrpMessage { get; set; }
 
-        protected override void ReadData(Ethernet.EthernetBinaryReader reader)
+        protected override void ReadData(EthernetBinaryReader reader)
         {
             DestinationCid = reader.ReadGuid();
             TransactionNumber = reader.ReadOctet4();
             LlrpMessage.ReadPdu(reader);
         }
 
-        protected override void WriteData(Ethernet.EthernetBinaryWriter writer)
+        protected override void WriteData(EthernetBinaryWriter writer)
         {
             writer.Write(DestinationCid);
             writer.WriteOctet(TransactionNumber);
@@ -184,7 +184,7 @@ namespace QuataNex.Common.Protocols.E133.LLRP
 
         public List<RdmUid> KnownUIDs { get; private set; } = new List<RdmUid>();
 
-        protected override void ReadData(Ethernet.EthernetBinaryReader reader)
+        protected override void ReadData(EthernetBinaryReader reader)
         {
             // 17 is the smallest PDU length that still holds the header and the lower UID, upper
             // UID and filter. Anything shorter cannot be read.
@@ -209,11 +209,11 @@ namespace QuataNex.Common.Protocols.E133.LLRP
             }
         }
 
-        protected override void WriteData(Ethernet.EthernetBinaryWriter writer)
+        protected override void WriteData(EthernetBinaryWriter writer)
         {
             writer.Write(LowerUID);
             writer.Write(UpperUID);
-            writer.Write(Filter);
+            writer.WriteOctet(Filter);
             // Writing keeps the same 200-UID cap that ReadData enforces.
             if(KnownUIDs.Count <= Constants.LLRP_KNOWN_UID_SIZE)
             {
@@ -244,14 +244,14 @@ namespace QuataNex.Common.Protocols.E133.LLRP
         [AcnDataFixedField("Component Type", 1)]
         public byte ComponentType { get; set; }
 
-        protected override void ReadData(Ethernet.EthernetBinaryReader reader)
+        protected override void ReadData(EthernetBinaryReader reader)
         {
             UID = reader.ReadUid();
             MAC = reader.ReadMac();
             ComponentType = reader.ReadByte();
         }
 
-        protected override void WriteData(Ethernet.EthernetBinaryWriter writer)
+        protected override void WriteData(EthernetBinaryWriter writer)
         {
             writer.Write(UID);
             writer.Write(MAC);

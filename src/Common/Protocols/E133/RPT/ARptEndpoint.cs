@@ -5,7 +5,6 @@ using QuataNex.Common.Protocols.E120.Payloads;
 using QuataNex.Common.Protocols.E133.LLRP;
 using QuataNex.Common.Ticks;
 using QuataNex.LPE.Core;
-using QuataNex.LPE.Core.Protocols.E120;
 using QuataNex.LPE.TORVATIA_Core.Protocols.RDMNet;
 using QuataNex.RdmEmulator;
 

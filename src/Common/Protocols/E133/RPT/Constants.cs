@@ -9,12 +9,12 @@ namespace QuataNex.Common.Protocols.E133.RPT
 
         /// <summary>
         /// Broadcast UIDs are 48-bit values with the manufacturer in the top 16 bits, so
-        /// 0xFFFF_FFFF_FFFC is manufacturer 0xFFFC with device 0xFFFFFFFF.
+        /// 0xFFFC_FFFF_FFFF is manufacturer 0xFFFC with device 0xFFFFFFFF.
         /// </summary>
-        public const ulong RPT_ALL_CONTROLLERS = 0xFFFF_FFFF_FFFC;
+        public const ulong RPT_ALL_CONTROLLERS = 0xFFFC_FFFF_FFFF;
         public static readonly RdmUid RptAllControllers = new RdmUid(RPT_ALL_CONTROLLERS);
 
-        private const ulong RPT_ALL_DEVICES = 0xFFFF_FFFF_FFFD;
+        private const ulong RPT_ALL_DEVICES = 0xFFFD_FFFF_FFFF;
         public static readonly RdmUid RptAllDevices = new RdmUid(RPT_ALL_DEVICES);
 
         public const ulong RPT_ALL_MID_DEVICES = 0xFFFF_FFFF_FFFE;

@@ -1,12 +1,8 @@
 using log4net;
-using QuataNex.Common.Options;
 using QuataNex.Common.Protocols.E117;
 using QuataNex.Common.Protocols.E133;
 using QuataNex.Common.Protocols.E133.Broker;
-using QuataNex.Common.Protocols.E133.RPT.StorageTypes;
 using QuataNex.LPE.Core;
-using QuataNex.LPE.Core.Discovery;
-using QuataNex.LPE.Core.Protocols.DNS.Constants;
 using QuataNex.RdmEmulator;
 
 namespace QuataNex.Common.Protocols.E133.RPT {

@@ -1,5 +1,4 @@
 using QuataNex.Common.Protocols.E120;
-using QuataNex.Common.Protocols.E133.RPT.StorageTypes;
 using QuataNex.LPE.Core;
 namespace QuataNex.Common.Protocols.E133.RPT {
     /// <summary>

@@ -1,7 +1,6 @@
 using log4net;
 using QuataNex.Common.Protocols.E117;
 using QuataNex.Common.Protocols.E120;
-using QuataNex.Common.Protocols.E133.RPT.StorageTypes;
 using QuataNex.RdmEmulator;
 using System;
 

@@ -1,23 +1,15 @@
 using log4net;
-using QuataNex.Common.Options;
 using QuataNex.Common.Protocols.E117;
 using QuataNex.Common.Protocols.E120;
 using QuataNex.Common.Protocols.E120.Payloads;
 using QuataNex.Common.Protocols.E133.Broker;
-using QuataNex.Common.Protocols.E133.DeviceInfo;
 using QuataNex.Common.Protocols.E133.LLRP;
-using QuataNex.Common.Protocols.E133.LLRP.StorageTypes;
-using QuataNex.Common.Protocols.E133.RPT.StorageTypes;
 using QuataNex.LPE.Core;
-using QuataNex.LPE.Core.Color;
 using QuataNex.LPE.Core.NetworkStacks;
 using QuataNex.LPE.Core.NetworkStacks.TCP;
-using QuataNex.LPE.Core.UdpSockets;
 using QuataNex.RdmEmulator;
 using QuataNex.RdmEmulator.Sensors;
 using QuataNex.RdmEmulator.StorageTypes;
-using QuataNex.Testing;
-using Constants = QuataNex.Common.Protocols.E133.Broker.Constants;
 
 namespace QuataNex.Common.Protocols.E133.RPT {
 
@@ -39,9 +31,9 @@ namespace QuataNex.Common.Protocols.E133.RPT {
         /// </summary>
         bool SendMessageToBroker(AcnPacket acnPacket);
         /// <summary>
-        /// The reason given is the Broker constants enum, due to the alias at the top of the file.
+        /// The reason given is the Broker constants enum.
         /// </summary>
-        void DisconnectFromBroker(Constants.DisconectReasons reason);
+        void DisconnectFromBroker(Broker.Constants.DisconectReasons reason);
 
         string SearchDomain {  get; set; }
 

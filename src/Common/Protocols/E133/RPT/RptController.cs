@@ -3,7 +3,7 @@ using QuataNex.Common.Protocols.E120;
 using QuataNex.Common.Protocols.E133;
 using QuataNex.Common.Protocols.E133.Broker;
 using QuataNex.Common.Protocols.E133.LLRP;
-using QuataNex.Common.Protocols.E133.LLRP.Constants;
+using static QuataNex.Common.Protocols.E133.LLRP.Constants;
 using QuataNex.Common.Ticks;
 using QuataNex.LPE.Core.Protocols.E117;
 using System;

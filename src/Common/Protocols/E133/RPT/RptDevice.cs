@@ -2,11 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using QuataNex.Common.Ethernet;
-using QuataNex.Common.Logging;
 using QuataNex.Common.Protocols.E117;
 using QuataNex.Common.Protocols.E120;
 using QuataNex.Common.Protocols.E133.LLRP;
-using QuataNex.Common.Protocols.E133.LLRP.Constants;
+using static QuataNex.Common.Protocols.E133.LLRP.Constants;
 using QuataNex.Common.Ticks;
 using QuataNex.Common.UI;
 using QuataNex.LPE.Core;
@@ -189,6 +188,10 @@ namespace QuataNex.Common.Protocols.E133.RPT
 			get => false;
 			set { }
 		}
+
+		public void ResetCounters() { }
+
+		public void ClearCounters() { }
 		#endregion
 
 		#region Overrides of IRptDevice

@@ -166,7 +166,7 @@ namespace QuataNex.Common.Protocols.E133.RPT
 			qmTimeout.Restart();
 			
 			responder.QueueReceivedMessage(
-				new RdmPacket(ruid, RptDevice.DefaultResponder.Uid, 0, new GET_QUEUED_MESSAGE(E120.Constants.RDM_STATUS_TYPES.STATUS_ADVISORY)),
+				new RdmPacket(ruid, RptDevice.DefaultResponder.Uid, 0, new GET_QUEUED_MESSAGE(E120.Constants.RDM_STATUS_TYPES.RDM_STATUS_ADVISORY)),
 				queuedMessageReply, null);
 		}
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using QuataNex.Common.Protocols.E117.Attributes;
 using QuataNex.Common.Protocols.E120.Payloads;
 using QuataNex.LPE.TORVATIA_Core.Protocols.RDMNet;
 
@@ -67,8 +66,8 @@ namespace QuataNex.Common.Protocols.E133.RPT
 		{
 			get
 			{
-				// Both indexers apply the same rules: 0 maps to the null endpoint, while 0xFA00 to
-				// 0xFFFF and values above ushort range throw.
+				// 0 maps to the null endpoint; a negative index throws. Reserved values, values
+				// above ushort range and absent ids give null, which callers answer with a NACK.
 				if (i < 0)
 				{
 					throw new IndexOutOfRangeException("Index must be between 0 or greater.");
@@ -77,21 +76,11 @@ namespace QuataNex.Common.Protocols.E133.RPT
 				{
 					return NullEndpoint;
 				}
-				else if (i >= 0xFA00 && i <= 0xFFFE )
+				else if (i >= 0xFA00)
 				{
-					throw new IndexOutOfRangeException(
-						$"Index must not be a reserved value (0xFA00-0xFFFE)");
+					return null;
 				}
-				else if (i == 0xFFFF)
-				{
-					throw new IndexOutOfRangeException(
-						$"Index must not be a reserved value {(ushort)0xFFFF}.");
-				}
-				else if (i > ushort.MaxValue)
-				{
-					throw new IndexOutOfRangeException("Index must be between a ushort.");
-				}
-				else return storage[(ushort)i];
+				else return storage.TryGetValue((ushort)i, out var endpoint) ? endpoint : null;
 				
 			}
 			set

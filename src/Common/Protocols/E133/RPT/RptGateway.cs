@@ -7,7 +7,6 @@ using QuataNex.LPE.Core.Protocols.E133;
 using QuataNex.RdmEmulator;
 using QuataNex.Common.Ticks;
 using QuataNex.Common.Ethernet;
-using QuataNex.Common.Logging;
 using QuataNex.Common.UI;
 using Newtonsoft.Json;
 

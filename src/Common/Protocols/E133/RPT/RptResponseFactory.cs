@@ -1,5 +1,4 @@
 using QuataNex.Common.Protocols.E120;
-using QuataNex.LPE.Core.Protocols.E120;
 
 namespace QuataNex.Common.Protocols.E133.RPT
 {

@@ -1,4 +1,3 @@
-using CommonLDP.Ethernet;
 using log4net;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,3 @@
-using CommonLDP.Ethernet;
-using QuataNex.LPE.Core.Logging;
 using PacketDotNet;
 using PacketDotNet.Tcp;
 using PacketDotNet.Utils;
@@ -295,11 +293,11 @@ namespace QuataNex.LPE.Core.NetworkStacks.TCP
         {
             if (MMS < 536)
             {
-                MainApplicationLog.Warn($"TCP MMS Option being generated with MMS less than 536.");
+                Logging.MainApplicationLog.Warn($"TCP MMS Option being generated with MMS less than 536.");
             }
             else if (MMS > 1460)
             {
-                MainApplicationLog.Warn($"TCP MMS Option being generated that is greater than 1460.");
+                Logging.MainApplicationLog.Warn($"TCP MMS Option being generated that is greater than 1460.");
             }
 
             // Kind 2, length 4, then the value with its low byte first.
@@ -315,7 +313,7 @@ namespace QuataNex.LPE.Core.NetworkStacks.TCP
             // Values above 14 are logged and clamped to 14.
             if (scaleFactor > 14)
             {
-                MainApplicationLog.Warn($"Scale factor can not be greater than 14");
+                Logging.MainApplicationLog.Warn($"Scale factor can not be greater than 14");
                 scaleFactor = 14;
             }
 

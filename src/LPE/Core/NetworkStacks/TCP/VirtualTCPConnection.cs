@@ -1,6 +1,6 @@
 using QuataNex.Common;
 using QuataNex.Common.Ticks;
-using QuataNex.LPE.Core.Common.DataManipulation;
+using QuataNex.Common.DataManipulation;
 using PacketDotNet;
 using PacketDotNet.Tcp;
 using System;
@@ -708,7 +708,7 @@ namespace QuataNex.LPE.Core.NetworkStacks.TCP
                             // behaviour, by limiting segment size.
                             foreach (var option in SEG.OptionsCollection)
                             {
-                                if (option.Kind == OptionTypes.EndOfOptionsList)
+                                if (option.Kind == OptionTypes.EndOfOptionList)
                                     break;
 
                                 if (option.Kind == OptionTypes.NoOperation)
@@ -730,7 +730,7 @@ namespace QuataNex.LPE.Core.NetworkStacks.TCP
                                 }
 
 
-                                if (option.Kind == OptionTypes.Mss)
+                                if (option.Kind == OptionTypes.MaximumSegmentSize)
                                 {
                                     var mms = option as MaximumSegmentSizeOption;
                                     Log.Debug($"Peer's MMS set to {mms.Value}bytes.");
@@ -873,7 +873,7 @@ namespace QuataNex.LPE.Core.NetworkStacks.TCP
 
                             foreach (var option in SEG.OptionsCollection)
                             {
-                                if (option.Kind == OptionTypes.EndOfOptionsList)
+                                if (option.Kind == OptionTypes.EndOfOptionList)
                                     break;
 
                                 if (option.Kind == OptionTypes.NoOperation)
@@ -895,7 +895,7 @@ namespace QuataNex.LPE.Core.NetworkStacks.TCP
                                 }
 
 
-                                if (option.Kind == OptionTypes.Mss)
+                                if (option.Kind == OptionTypes.MaximumSegmentSize)
                                 {
                                     var mms = option as MaximumSegmentSizeOption;
                                     Log.Debug($"Peer's MMS set to {mms.Value}bytes.");
@@ -1527,6 +1527,24 @@ namespace QuataNex.LPE.Core.NetworkStacks.TCP
                     case TcpState.TimeWait:
                         throw new InvalidOperationException("The connection is already closing");
                 }
+            }
+        }
+
+        /// <summary>
+        /// ABORT of a connection the listener drops: <SEQ=SND.NXT><CTL=RST>, then Closed.
+        /// </summary>
+        internal void RejectHalfOpenConnection()
+        {
+            lock (this)
+            {
+                if (State == TcpState.Closed)
+                    return;
+
+                var reply = InitialiseReply();
+                reply.SequenceNumber = SND_NXT;
+                reply.Reset = true;
+                Send(reply);
+                State = TcpState.Closed;
             }
         }
 

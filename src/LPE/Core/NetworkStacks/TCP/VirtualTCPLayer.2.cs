@@ -149,7 +149,7 @@ namespace QuataNex.LPE.Core.NetworkStacks.TCP
 
             // The source address is always this stack's IPv4 address. The source port is a random
             // unused port from the ephemeral range.
-            IPEndPoint localEndpoint = new IPEndPoint(networkStack.IPv4Address.Address, GetEphemeralPort());
+            IPEndPoint localEndpoint = new IPEndPoint(networkStack.IPv4Address, GetEphemeralPort());
             // The 10000 passed here matches the value the listener uses when it creates its
             // connections.
             VirtualTCPConnection conn = new VirtualTCPConnection(this, localEndpoint, remoteEndPoint, remoteMac, 10000);
@@ -259,12 +259,13 @@ namespace QuataNex.LPE.Core.NetworkStacks.TCP
             }
             else
             {
-                // If there is no ACK, the reset has sequence 0 and acknowledges the whole segment.
-                // For example, sequence 1000 with 20 payload bytes gives acknowledgment 1020, and
-                // the addition wraps at 2^32.
+                // If there is no ACK, the reset has sequence 0 and acknowledges the whole segment,
+                // SYN and FIN counting one each. For example, sequence 1000 with 20 payload bytes
+                // gives acknowledgment 1020, and the addition wraps at 2^32.
                 TransmitTcpPacket send = InitialiseReply(received);
                 send.SequenceNumber = 0;
-                send.AcknowledgmentNumber = received.TcpPacket.SequenceNumber + received.TCPPayloadLength;
+                send.AcknowledgmentNumber = received.TcpPacket.SequenceNumber + received.TCPPayloadLength
+                    + (received.TcpPacket.Synchronize ? 1u : 0u) + (received.TcpPacket.Finished ? 1u : 0u);
                 send.Reset = true;
                 send.Acknowledgment = true;
                 NetworkProcessor.QueueTransmitPacket(new TransmitPacket[] { send });

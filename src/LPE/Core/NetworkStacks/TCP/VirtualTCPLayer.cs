@@ -1,7 +1,5 @@
-using CommonLDP.Ethernet;
 using log4net;
 using QuataNex.Common.Ethernet;
-using QuataNex.LPE.Core.Logging;
 using PacketDotNet;
 using System.Net;
 using System.Security.Cryptography;
@@ -61,9 +59,9 @@ namespace QuataNex.LPE.Core.NetworkStacks.TCP
         public TcpPacket TcpPacket { get; set; }
 
         /// <summary>
-        /// Gets the length of the payload of the TCP Packet.
+        /// Gets the length of the payload of the TCP Packet, from the IP total length so Ethernet padding is not counted.
         /// </summary>
-        public uint TCPPayloadLength => (uint)(this.rawData.Length - this.TCPPayloadOffset);
+        public uint TCPPayloadLength => (uint)(this.IPHeaderOffset + this.ipHeader.TotalLength - this.TCPPayloadOffset);
 
         #region ITCLSegment
 
@@ -72,10 +70,6 @@ namespace QuataNex.LPE.Core.NetworkStacks.TCP
         bool ITcpSegment.Push => this.TcpPacket.Push;
         bool ITcpSegment.Finished => this.TcpPacket.Finished;
         bool ITcpSegment.Acknowledgment => this.TcpPacket.Acknowledgment;
-        /// <summary>
-        /// The segment length is the captured payload size, taken from the offsets, not from the
-        /// TCP header.
-        /// </summary>
         uint ITcpSegment.SegmentTextLength => this.TCPPayloadLength;
         #endregion
     }

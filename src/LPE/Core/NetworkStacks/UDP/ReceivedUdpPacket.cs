@@ -1,5 +1,4 @@
 using QuataNex.Common.Ethernet;
-using QuataNex.LPE.Core.Logging;
 using PacketDotNet;
 using System.Net;
 
@@ -51,16 +50,15 @@ namespace QuataNex.LPE.Core.NetworkStacks.UDP
 
         public object ParsedPayload;
 
-        public IPEndPoint LocalIPEndpoint => new IPEndPoint(this.srcIPAddress, this.srcPort);
-        public IPEndPoint RemoteIPEndpoint => new IPEndPoint(this.dstIPAddress, this.dstPort);
+        public IPEndPoint LocalIPEndpoint => new IPEndPoint(this.dstIPAddress, this.dstPort);
+        public IPEndPoint RemoteIPEndpoint => new IPEndPoint(this.srcIPAddress, this.srcPort);
 
         /// <summary>
-        /// Counts everything from the payload offset to the end of rawData, including any Ethernet
-        /// padding after the UDP data.
+        /// Taken from the UDP header, so any Ethernet padding after the UDP data is not counted.
         /// </summary>
         public long UDPPayloadLength()
         {
-            return this.rawData.Length - this.UDPPayloadOffset;
+            return this.UdpPacket.Length - 8;
         }
 
         /// <summary>
@@ -69,7 +67,7 @@ namespace QuataNex.LPE.Core.NetworkStacks.UDP
         public byte[] GetUdpPayloadData()
         {
             var ret = new byte[UDPPayloadLength()];
-            System.Buffer.BlockCopy(rawData, this.UDPPayloadOffset, ret, 0, this.rawData.Length - this.UDPPayloadOffset);
+            System.Buffer.BlockCopy(rawData, this.UDPPayloadOffset, ret, 0, ret.Length);
             return ret;
         }
     }

@@ -4,19 +4,12 @@ using QuataNex.Common.Ticks;
 using Newtonsoft.Json;
 using QuataNex.LPE.Core.Protocols.ArtNet.Json;
 using QuataNex.Common.Protocols.ArtNet;
-using QuataNex.LPE.Core.OpCodes;
-using QuataNex.LPE.Core.OpCodes.StatusCodes;
 using QuataNex.LPE.Core.NetworkStacks.UDP;
 using QuataNex.Common.Ethernet;
-using QuataNex.LPE.Core.StorageContainers;
 using QuataNex.LPE.Core.Protocols.HTTP.WebServices;
-using QuataNex.LPE.Core.Protocols.ArtNet.WebServices;
-using QuataNex.Common.Protocols.E120.RdmPids;
 using QuataNex.Common.Protocols.E120;
 using QuataNex.Common.Protocols.E131;
-using QuataNex.LPE.Core.Protocols.RDM.Rdm_0101;
 using System.Net.NetworkInformation;
-using QuataNex.LPE.Core.DeviceClasses.SEMS;
 using System.ComponentModel.DataAnnotations;
 
 namespace QuataNex.LPE.Core.Protocols.ArtNet

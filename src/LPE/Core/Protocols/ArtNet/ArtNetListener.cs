@@ -8,13 +8,13 @@ namespace QuataNex.LPE.Core.Protocols.ArtNet
 		/// <summary>
 		/// One counter per opcode value, indexed by the ushort cast of the opcode.
 		/// </summary>
-		public static int[] PacketCounter = new int[ushort.MaxValue];
+		public static int[] PacketCounter = new int[ushort.MaxValue + 1];
 		public static int TotalReceivedPackets = 0;
 		public static int InvalidReceivedPackets = 0;
 
 		public static void ResetCounters()
 		{
-			PacketCounter = new int[ushort.MaxValue];
+			PacketCounter = new int[ushort.MaxValue + 1];
 			TotalReceivedPackets = 0;
 			InvalidReceivedPackets = 0;
 		}

@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using QuataNex.Common;
 using QuataNex.Common.Ethernet;
-using QuataNex.Common.LPE;
 using QuataNex.Common.Protocols;
 using QuataNex.Common.Protocols.ArtNet;
 using QuataNex.LPE.Core.NetworkStacks.UDP;

@@ -1,6 +1,5 @@
 using QuataNex.Common;
 using QuataNex.Common.Ethernet;
-using QuataNex.Common.LPE;
 using QuataNex.Common.Protocols;
 using QuataNex.Common.Protocols.ArtNet;
 using QuataNex.LPE.Core.NetworkStacks;

@@ -1,6 +1,5 @@
 using QuataNex.Common;
 using QuataNex.Common.Ethernet;
-using QuataNex.Common.LPE;
 using QuataNex.Common.Protocols;
 using QuataNex.Common.Protocols.ArtNet;
 using QuataNex.LPE.Core.NetworkStacks.UDP;
@@ -30,6 +29,9 @@ namespace QuataNex.LPE.Core.Protocols.ArtNet
         {
             // The value is fixed at construction, because CanSquawk has only a getter.
             CanSquawk = canSquawk;
+            StatusCodeStorage.CanSwitchOutputStyle = true;
+            StatusCodeStorage.CanSwitchRDMFunctionality = true;
+            StatusCodeStorage.CanSetFailsafe = true;
         }
 
         /// <summary>

@@ -39,7 +39,7 @@ namespace QuataNex.LPE.Core.Protocols.ArtNet
 		public virtual Constants.InputStatusFlags GetStatus()
 		{
 			var s = (Constants.InputStatusFlags)0;
-			if (HasData) s = s & Constants.InputStatusFlags.DATA;
+			if (HasData) s = s | Constants.InputStatusFlags.DATA;
 			return s;
 		}
 

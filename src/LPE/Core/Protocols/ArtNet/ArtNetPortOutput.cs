@@ -301,7 +301,7 @@ namespace QuataNex.LPE.Core.Protocols.ArtNet
 
         #region RDM
 
-        public bool RdmEnabled => true;
+        public virtual bool RdmEnabled => true;
 
         /// <summary>
         /// A foreground run rebuilds the list from scratch. A background run keeps the list unless
@@ -391,9 +391,9 @@ namespace QuataNex.LPE.Core.Protocols.ArtNet
                 {
                     todToSend = 200;
                 }
-                // This takes the slice [i*200, i*200+todToSend) from the full device list, while
-                // the count above covers only online devices.
-                foreach (IEmulatedRdmDevice device in rdmDevices.GetAllPrt().ToList().GetRange(i * 200, todToSend))
+                // This takes the slice [i*200, i*200+todToSend) from the online devices, the same
+                // set the count above covers.
+                foreach (IEmulatedRdmDevice device in rdmDevices.GetAllPrt().Where(d => d.IsOnline).ToList().GetRange(i * 200, todToSend))
                 {
                     datas[i].ToD.Add(device.Uid);
                 }

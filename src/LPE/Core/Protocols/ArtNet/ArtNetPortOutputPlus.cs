@@ -23,6 +23,8 @@ namespace QuataNex.LPE.Core.Protocols.ArtNet
         public bool ContinuousDmx { get; set; }
         public bool RdmDisabled { get; set; }
 
+        public override bool RdmEnabled => !RdmDisabled;
+
         public override OutputStatusFlagsB GetStatusB()
         {
             OutputStatusFlagsB flags = base.GetStatusB();

@@ -70,7 +70,8 @@ namespace QuataNex.LPE.Core.Protocols.ArtNet
 				if (RDMCapable)
 					f = (byte)(f | 0x02); //Assert Bit 1
 
-				if (BootedFromFlash)
+				// Bit 2 set means booted from ROM, clear means a normal boot from flash.
+				if (!BootedFromFlash)
 					f = (byte)(f | 0x04); //Assert Bit 2
 
 				if (S1B3)
@@ -87,6 +88,7 @@ namespace QuataNex.LPE.Core.Protocols.ArtNet
 						break;
 				}
 
+				// Bits 6 and 7: 01 locate, 10 mute, 11 normal (00 is unknown).
 				switch (Indicators)
 				{
 					case NodeIndicators.Locate:
@@ -95,6 +97,9 @@ namespace QuataNex.LPE.Core.Protocols.ArtNet
 					case NodeIndicators.Mute:
 						f = (byte)(f | 1 << 7); //Assert Bit 7
 						break;
+					case NodeIndicators.Normal:
+						f = (byte)(f | 3 << 6); //Assert Bits 6,7
+						break;
 				}
 				return f;
 			}
@@ -102,7 +107,7 @@ namespace QuataNex.LPE.Core.Protocols.ArtNet
 			{
 				UbeaPresent = (value & 1) == 1;
 				RDMCapable = ((value >> 1) & 1) == 1;
-				BootedFromFlash = ((value >> 2) & 1) == 1;
+				BootedFromFlash = ((value >> 2) & 1) == 0;
 				S1B3 = ((value >> 3) & 1) == 1;
 
 				// Bit 4 is tested first, so when both bits are set LocalControls is chosen and the
@@ -124,19 +129,18 @@ namespace QuataNex.LPE.Core.Protocols.ArtNet
 					NodeProgrammingSource = NodePortsProgrammedBy.Unknown;
 				}
 
-				// As above, bit 6 takes precedence over bit 7, so the warning branch for both bits
-				// set is never reached.
-				if (((value >> 6) & 1) == 1)
+				// Both bits set is the normal state, so it is tested before the single bits.
+				if (((value >> 6) & 3) == 3)
+				{
+					Indicators = NodeIndicators.Normal;
+				}
+				else if (((value >> 6) & 1) == 1)
 				{
 					Indicators = NodeIndicators.Locate;
 				}
 				else if (((value >> 7) & 1) == 1)
 				{
 					Indicators = NodeIndicators.Mute;
-				}
-				else if (((value >> 6) & 3) == 3)
-				{
-					node.Log.Warn("Illegal status field received relating to indicators.");
 				}
 				else
 				{

@@ -1,6 +1,4 @@
 using QuataNex.LPE.Core.NetworkStacks;
-using QuataNex.LPE.Core.Protocols.ArtNet.Calbacks;
-using QuataNex.LPE.Core.Protocols.ArtNet.Packets;
 
 namespace QuataNex.LPE.Core.Protocols.ArtNet {
     /// <summary>

@@ -7,23 +7,17 @@ using Newtonsoft.Json;
 using QuataNex.LPE.Core.Protocols.ArtNet.Json;
 using QuataNex.Common.Protocols;
 using QuataNex.Common.Protocols.ArtNet;
-using QuataNex.LPE.Core.OpCodes;
-using QuataNex.LPE.Core.OpCodes.StatusCodes;
 using QuataNex.LPE.Core.NetworkStacks.UDP;
 using QuataNex.Common.Ethernet;
-using QuataNex.LPE.Core.StorageContainers;
 using System.Net;
 using System.ComponentModel;
 using QuataNex.LPE.Core.Protocols.HTTP.WebServices;
-using QuataNex.LPE.Core.Protocols.ArtNet.WebServices;
-using QuataNex.Common.Protocols.E120.RdmPids;
 using QuataNex.Common.Protocols.E120;
 using QuataNex.Common.Protocols.E131;
-using QuataNex.LPE.Core.Protocols.RDM.Rdm_0101;
 using System.Net.NetworkInformation;
-using QuataNex.LPE.Core.DeviceClasses.SEMS;
 using System.IO;
 using System.Reflection;
+using Constants = QuataNex.Common.Protocols.ArtNet.Constants;
 
 namespace QuataNex.LPE.Core.Protocols.ArtNet
 {
@@ -511,9 +505,9 @@ namespace QuataNex.LPE.Core.Protocols.ArtNet
 		{
 			foreach (ArtNetPortOutput port in OutputPorts)
 			{
-				// Only the low nibble of SubUni is compared with each port. Net and Sub-Net are
-				// not checked here.
-				if (port.GetUniverse() == (dmx.SubUni & 0x0F))
+				// Only the low nibble of SubUni is compared with each implemented port. Net and
+				// Sub-Net are not checked here.
+				if (port.Implemented && port.GetUniverse() == (dmx.SubUni & 0x0F))
 				{
 					port.IncomingArtDMX(dmx.Data, e.srcIPAddress, e.dstIPAddress);
 				}
@@ -571,7 +565,7 @@ namespace QuataNex.LPE.Core.Protocols.ArtNet
 			// packets, and each is broadcast on the bind's subnet.
 			if (port?.Implemented == true)
 			{
-				List<ArtNet_ArtTodData> todDatas = port.BuildTodData();
+				var todDatas = port.BuildTodData();
 
 				foreach (ArtNet_ArtTodData todData in todDatas)
 				{

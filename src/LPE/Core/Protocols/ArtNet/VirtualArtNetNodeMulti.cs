@@ -4,8 +4,7 @@ namespace QuataNex.LPE.Core.Protocols.ArtNet
     using QuataNex.Common.Ethernet;
     using QuataNex.Common.Protocols;
     using QuataNex.Common.Protocols.ArtNet;
-    using QuataNex.Common.Protocols.ArtNet.Constants;
-    using QuataNex.LPE.Core.DTO;
+    using static QuataNex.Common.Protocols.ArtNet.Constants;
     using QuataNex.LPE.Core.NetworkStacks;
     using QuataNex.LPE.Core.NetworkStacks.UDP;
     using System;
@@ -29,7 +28,7 @@ namespace QuataNex.LPE.Core.Protocols.ArtNet
             for (byte bind = 1; bind < bindingsCount; bind++)
             {
                 // Increment the base address by 1 for each binding.
-                PhysicalAddress nextMac = Ethernet.Helper.Plus1(lastMac);
+                PhysicalAddress nextMac = Helper.Plus1(lastMac);
                 this._NetworkStacks[bind] = new VirtualIPv4NetworkStack(this, nextMac, Log);
                 this._NetworkStacks[bind].SetStaticIPAddress(ArtNetExtensions.GetDefaultArtNetIPAddress(nextMac, OEMCode),
                     new IPv4Address(new byte[] { 255, 0, 0, 0 }));
@@ -114,8 +113,8 @@ namespace QuataNex.LPE.Core.Protocols.ArtNet
                 QueueTxPacket(new TransmitUdpPacket
                 {
                     SrcMac = this._NetworkStacks[bindIdx].MAC,
-                    DstMac = Ethernet.Helper.BroadcastMac,
-                    DstIP = this.IPAddress.GetBroadcastAddress(this._NetworkStacks[bindIdx].IPv4SubnetMask),
+                    DstMac = Helper.BroadcastMac,
+                    DstIP = this._NetworkStacks[bindIdx].IPv4Address.GetBroadcastAddress(this._NetworkStacks[bindIdx].IPv4SubnetMask),
                     SrcIP = this._NetworkStacks[bindIdx].IPv4Address,
                     SrcPort = 6454,
                     DstPort = 6454,

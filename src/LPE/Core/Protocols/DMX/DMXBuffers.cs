@@ -262,16 +262,16 @@ namespace QuataNex.LPE.Core.Protocols.DMX
             }
 
             // Higher priority wins outright, and the merge mode applies only when the priorities
-            // are equal. Example: 0 at 120 and 1 at 100 copies slot 1.
+            // are equal. Example: 0 at 120 and 1 at 100 copies slot 0.
             if (InputBuffers[0].priority > InputBuffers[1].priority)
             {
-                Buffer.BlockCopy(InputBuffers[1].buffer, 0, OutputBuffer, 0, (int)bufferLength);
+                Buffer.BlockCopy(InputBuffers[0].buffer, 0, OutputBuffer, 0, (int)bufferLength);
                 return;
             }
 
             if (InputBuffers[1].priority > InputBuffers[0].priority)
             {
-                Buffer.BlockCopy(InputBuffers[0].buffer, 0, OutputBuffer, 0, (int)bufferLength);
+                Buffer.BlockCopy(InputBuffers[1].buffer, 0, OutputBuffer, 0, (int)bufferLength);
                 return;
             }
 

@@ -92,20 +92,30 @@ namespace QuataNex.LPE.Core.Protocols.E117
 			}
 		}
 
+		/// <summary>
+		/// A header whose block has not fully arrived yet; it is kept until the rest is there.
+		/// </summary>
+		private byte[] pendingHeader;
+
 		public AcnPacket ReadAcnPacket()
 		{
-			var headerBuffer = new byte[16];
-			if (TCPConnection?.Available > 16)
+			var headerBuffer = pendingHeader ?? new byte[16];
+			if (TCPConnection != null && (pendingHeader != null || TCPConnection.Available >= 16))
 			{
-				TCPConnection.Read(headerBuffer, 0, 16);
-				if(!AcnPacketIdentifier.IsAcnHeader(headerBuffer))
+				if (pendingHeader == null)
 				{
-					return null;
+					TCPConnection.Read(headerBuffer, 0, 16);
+					if(!AcnPacketIdentifier.IsAcnHeader(headerBuffer))
+					{
+						return null;
+					}
 				}
 				var length = BitConverter.ToUInt32(headerBuffer, 12);
 				length = Helper.ReverseBytes(length);
+				pendingHeader = headerBuffer;
 				if (TCPConnection.Available >= length)
 				{
+					pendingHeader = null;
 					byte[] messageBuffer = new byte[16 + length];
 					Buffer.BlockCopy(headerBuffer, 0, messageBuffer, 0, 16);
 					TCPConnection.Read(messageBuffer, 16, (int)length);

@@ -1,4 +1,3 @@
-using QuataNex.LPE.Core.NetworkStacks.ARP;
 using PacketDotNet;
 using System;
 using System.ComponentModel.Design;

@@ -2,9 +2,7 @@ using log4net;
 using Newtonsoft.Json;
 using QuataNex.Common;
 using QuataNex.Common.Ethernet;
-using QuataNex.Common.Protocols.E133.ANSI_E1_31;
 using QuataNex.Common.Ticks;
-using QuataNex.LPE.Core.NetworkStacks.Ethernet;
 using QuataNex.LPE.Core.NetworkStacks.TCP;
 using QuataNex.LPE.Core.NetworkStacks.UDP;
 using PacketDotNet;
@@ -20,7 +18,7 @@ namespace QuataNex.LPE.Core.NetworkStacks.TCP.TestNodes
     /// <summary>
     /// Simple UDP test node that replies to packets received on port 17
     /// </summary>
-    public class UdpTestNode : IVirtualNetworkDevice, IManagedTick
+    public class UdpTestNode : IVirtualNetworkDevice, IManagedTick, IConnectable
     {
         internal readonly ILog Log;
 

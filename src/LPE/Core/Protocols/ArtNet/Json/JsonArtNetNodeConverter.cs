@@ -1,8 +1,6 @@
-using QuataNex.Common.Networking;
 using QuataNex.Common.UI;
 using QuataNex.LPE.Core.Protocols.ArtNet;
 using QuataNex.LPE.Core.Protocols.ArtNet.Json;
-using QuataNex.LPE.Core.Protocols.ArtNet.Misc;
 using Newtonsoft.Json;
 using System;
 using System.Linq;

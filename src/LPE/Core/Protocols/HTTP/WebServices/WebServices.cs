@@ -1,4 +1,3 @@
-using QuataNex.LPE.Core.Protocols.RND.TCP;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -26,6 +25,8 @@ namespace QuataNex.LPE.Core.Protocols.HTTP.WebServices
 			Log = log;
 			try
 			{
+				// Callers may end the folder with a backslash, which Linux takes as part of the name.
+				path = path.Replace('\\', '/');
 				if (!path.EndsWith("/"))
 				{
 					path += "/";
@@ -186,7 +187,7 @@ namespace QuataNex.LPE.Core.Protocols.HTTP.WebServices
 		public void getRequestStrings(string sRequest, out string sRequestedFile, out string sDirName, out string sLocalDir)
 		{
 			//change \ to / in sRequest
-			sRequest.Replace(@"\", "/");
+			sRequest = sRequest.Replace(@"\", "/");
 			// A path with no dot after the first character is treated as a directory and given a
 			// trailing slash.
 			if ((sRequest.IndexOf(".") < 1) && (!sRequest.EndsWith("/")))
@@ -370,7 +371,7 @@ namespace QuataNex.LPE.Core.Protocols.HTTP.WebServices
 				//  Replace the matched entry with the new data.
 				Outcome = Outcome.Replace(match.Groups[0].Value, newData);
 
-				Console.WriteLine("Found: " + match.Groups[0].Value + " replaced with " + newData);
+				WriteLine("Found: " + match.Groups[0].Value + " replaced with " + newData);
 			}
 
 			return Outcome;
@@ -567,10 +568,9 @@ namespace QuataNex.LPE.Core.Protocols.HTTP.WebServices
 			// Removes the first and last characters, the slashes around the directory name.
 			dirName = dirName.Substring(1, dirName.Length - 2);
 			string s = null;
-			s = serverRoot + dirName + ("\\");
-			s.Replace(@"\", @"/");
-			s.Replace(@"//", @"/");
-			s.ToLower();
+			s = serverRoot + dirName + "/";
+			s = s.Replace(@"\", @"/");
+			s = s.Replace(@"//", @"/");
 			return s;
 		}
 

@@ -1,0 +1,7 @@
+namespace QuataNex.Common.Protocols.E117
+{
+    public interface IAcnComponent
+    {
+        string ComponentName { get; }
+    }
+}

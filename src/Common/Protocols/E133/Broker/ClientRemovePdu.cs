@@ -1,0 +1,10 @@
+namespace QuataNex.Common.Protocols.E133.Broker
+{
+    public class ClientRemovePdu
+        : ClientListPdu
+    {
+        public ClientRemovePdu() : base(Constants.BROKER_VECTORS.CLIENT_REMOVE)
+        {
+        }
+    }
+}

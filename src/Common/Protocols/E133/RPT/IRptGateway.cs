@@ -1,0 +1,6 @@
+namespace QuataNex.Common.Protocols.E133.RPT
+{
+    public interface IRptGateway : IRptDevice
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace QuataNex.LPE.Core {
+    public class LabelledPortIndices : PortIndices
+    {
+        public string Label { get; set; }
+    }
+}

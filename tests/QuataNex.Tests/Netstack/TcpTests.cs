@@ -1,0 +1,83 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using QuataNex.LPE.Core;
+using QuataNex.Tests.Support;
+using Xunit;
+
+namespace QuataNex.Tests.Netstack
+{
+	public class TcpTests
+	{
+		private static IPAddress NodeAddress => InProcessLibrary.TcpNode.GetAllIPv4Addresses().First();
+
+		/// <summary>Sends the request and reads until the device closes the connection.</summary>
+		internal static string Get(IPAddress address, string path)
+		{
+			using var tcp = new TcpClient(new IPEndPoint(Peer.Address, 0));
+			Assert.True(tcp.ConnectAsync(address, 80).Wait(5000), "connect");
+			var stream = tcp.GetStream();
+			stream.ReadTimeout = 10000;
+			var request = Encoding.ASCII.GetBytes($"GET {path} HTTP/1.1\r\nHost: {address}\r\n\r\n");
+			stream.Write(request, 0, request.Length);
+			using var reader = new StreamReader(stream, Encoding.ASCII);
+			return reader.ReadToEnd();
+		}
+
+		[Fact]
+		public void WebServerCarriesDataBothWaysAndCloses()
+		{
+			var page = Get(NodeAddress, "/");
+			Assert.StartsWith("HTTP/1.1 200 OK\r\n", page);
+			Assert.Contains("Content-Type: text/html", page);
+			Assert.Contains("</html>", page);
+
+			Assert.StartsWith("HTTP/1.1 404 Not Found\r\n", Get(NodeAddress, "/missing.html"));
+		}
+
+		[Fact]
+		public void ConnectionToAClosedPortIsRefused()
+		{
+			using var tcp = new TcpClient(new IPEndPoint(Peer.Address, 0));
+			var e = Assert.Throws<AggregateException>(() => tcp.ConnectAsync(NodeAddress, 81).Wait(5000));
+			Assert.Equal(SocketError.ConnectionRefused, ((SocketException)e.InnerException).SocketErrorCode);
+		}
+
+		[Fact]
+		public void ActiveOpenGoesOutFromTheDevicesAddressAndCarriesDataBothWays()
+		{
+			var stack = InProcessLibrary.TcpNode.NetworkStacks[0];
+			var listener = new TcpListener(Peer.Address, 0);
+			listener.Start();
+			try
+			{
+				var connection = stack.TCPLayer.OpenConnection((IPEndPoint)listener.LocalEndpoint, null);
+				var accept = listener.AcceptTcpClientAsync();
+				Assert.True(accept.Wait(10000), "no connection from the device");
+				using var peer = accept.Result;
+				Assert.Equal(new IPEndPoint(stack.IPv4Address, connection.LocalIPEndpoint.Port), peer.Client.RemoteEndPoint);
+				var stream = peer.GetStream();
+				stream.ReadTimeout = 5000;
+
+				stream.Write(Encoding.ASCII.GetBytes("ping"));
+				Assert.True(SpinWait.SpinUntil(() => connection.AvailableDataToRead == 4, 5000));
+				Assert.Equal("ping", Encoding.ASCII.GetString(connection.ReadAllAvailable()));
+
+				Assert.True(connection.Send(Encoding.ASCII.GetBytes("pong"), true));
+				var buffer = new byte[16];
+				Assert.Equal("pong", Encoding.ASCII.GetString(buffer, 0, stream.Read(buffer, 0, buffer.Length)));
+
+				connection.Close();
+				Assert.Equal(0, stream.Read(buffer, 0, buffer.Length));
+			}
+			finally
+			{
+				listener.Stop();
+			}
+		}
+	}
+}
