@@ -29,6 +29,7 @@ namespace QuataNex.Stubs.Broker
 		private readonly CancellationTokenSource stop = new CancellationTokenSource();
 		private Timer heartbeat;
 		private ServiceDiscovery discovery;
+		private MulticastService mdns;
 		private uint nextDynamicId = 1;
 		private int sequence;
 
@@ -76,7 +77,7 @@ namespace QuataNex.Stubs.Broker
 		}
 
 		/// <summary>Announces the broker by DNS-SD: _rdmnet._tcp with the scope as sub-type.</summary>
-		public void Advertise(string instanceName = "Stand-in Broker")
+		public void Advertise(string instanceName = "StandInBroker")
 		{
 			var profile = new ServiceProfile(instanceName, "_rdmnet._tcp", (ushort)Port, new[] { Address });
 			profile.Subtypes.Add("_" + Scope);
@@ -87,8 +88,9 @@ namespace QuataNex.Stubs.Broker
 			profile.AddProperty("UID", Uid.ToString());
 			profile.AddProperty("Model", "Stand-in Broker");
 			profile.AddProperty("Manuf", "QuataNex");
-			var mdns = new MulticastService(nics => nics.Where(n => n.GetIPProperties().UnicastAddresses.Any(a => a.Address.Equals(Address))));
+			mdns = new MulticastService(nics => nics.Where(n => n.GetIPProperties().UnicastAddresses.Any(a => a.Address.Equals(Address))));
 			discovery = new ServiceDiscovery(mdns);
+			mdns.QueryReceived += (s, e) => Log?.Invoke($"mDNS query from {e.RemoteEndPoint}: {string.Join(", ", e.Message.Questions)}");
 			mdns.Start();
 			discovery.Advertise(profile);
 		}
@@ -133,7 +135,7 @@ namespace QuataNex.Stubs.Broker
 			foreach (var client in Find(uid))
 			{
 				client.Send(packet, Cid, SplitMessages);
-				client.Close();
+				Forget(client);
 			}
 		}
 
@@ -141,7 +143,13 @@ namespace QuataNex.Stubs.Broker
 		public void Drop(RdmUid uid)
 		{
 			foreach (var client in Find(uid))
-				client.Close();
+				Forget(client);
+		}
+
+		private void Forget(Client client)
+		{
+			client.Close();
+			lock (clients) clients.Remove(client);
 		}
 
 		public void Dispose()
@@ -149,6 +157,7 @@ namespace QuataNex.Stubs.Broker
 			stop.Cancel();
 			heartbeat?.Dispose();
 			discovery?.Dispose();
+			mdns?.Dispose();
 			listener.Stop();
 			lock (clients)
 			{

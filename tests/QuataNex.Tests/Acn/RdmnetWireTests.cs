@@ -56,10 +56,10 @@ namespace QuataNex.Tests.Acn
 			return commands.Skip(1).Select(c => c.RdmData).ToArray();
 		}
 
-		private static RdmUid Connected(RdmnetBroker broker, EmulatorProcess emu, out ConnectPdu connect)
+		private static RdmUid Connected(RdmnetBroker broker, EmulatorProcess emu, out ConnectPdu connect, StringBuilder brokerLog = null)
 		{
 			connect = broker.WaitConnect(Wait);
-			Assert.True(connect != null, "No CONNECT reached the broker. Log:\n" + emu.Log);
+			Assert.True(connect != null, "No CONNECT reached the broker. Log:\n" + emu.Log + "\nBroker:\n" + brokerLog);
 			var uid = broker.ConnectedClients.Single().Uid;
 			Poll(emu, s => (bool?)Node(s, 1)?["connectedToBroker"] == true);
 			return uid;
@@ -150,23 +150,25 @@ namespace QuataNex.Tests.Acn
 		public void WithoutStaticSettingTheDeviceFindsTheBrokerByDnsSdAndReconnectsAfterLosingIt()
 		{
 			using var broker = StartBroker(advertise: true);
+			var log = new StringBuilder();
+			broker.Log += line => { lock (log) log.AppendLine(line); };
 			using var emu = EmulatorProcess.Start();
 			emu.Send("App /Start");
 			emu.Send(NewNode(Device, true));
 
-			var uid = Connected(broker, emu, out _);
+			var uid = Connected(broker, emu, out _, log);
 
 			// With nothing else to send, the device keeps the link with a NULL heartbeat after 15 s.
 			Assert.True(SpinWait.SpinUntil(() => broker.NullsReceived > 0, Wait));
 
 			// The broker says goodbye: the device goes back to finding a broker and connects again.
 			broker.Disconnect(uid, BrokerConstants.DisconectReasons.Shutdown);
-			Assert.NotNull(broker.WaitConnect(Wait));
+			Assert.True(broker.WaitConnect(Wait) != null, emu.Log + log);
 			uid = broker.ConnectedClients.Single().Uid;
 
-			// The link drops without a word: the same.
+			// The link drops without a word: once 45 s pass with nothing received, the same.
 			broker.Drop(uid);
-			Assert.NotNull(broker.WaitConnect(Wait));
+			Assert.True(broker.WaitConnect(TimeSpan.FromSeconds(60)) != null, emu.Log + log);
 			uid = broker.ConnectedClients.Single().Uid;
 			Ack(Responses(Ask(broker, uid, 0, RDM_COMMAND_CLASS.GET, RDM_PID.DEVICE_INFO)).Single());
 		}

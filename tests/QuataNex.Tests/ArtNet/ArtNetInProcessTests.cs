@@ -129,35 +129,44 @@ namespace QuataNex.Tests.ArtNet
 				r.Connect();
 			}
 			node.Connect();
-			// A responder gone offline since discovery is left out of the table.
-			offline.Disconnect();
+			// Tests that later start the library in this process must not meet this node on the wire.
+			try
+			{
+				// A responder gone offline since discovery is left out of the table.
+				offline.Disconnect();
 
-			Assert.Equal(new[] { responder.Uid }, binding.GetOutputPort(0).BuildTodData().Single().ToD);
-			Assert.Empty(binding.GetOutputPort(1).BuildTodData().Single().ToD);
+				Assert.Equal(new[] { responder.Uid }, binding.GetOutputPort(0).BuildTodData().Single().ToD);
+				Assert.Empty(binding.GetOutputPort(1).BuildTodData().Single().ToD);
 
-			node.OnPacketRx(Received(node, new ArtNet_ArtTodRequest { Net = 1, Address = new byte[] { 0x23, 0x24 } }, true));
-			node.Tick(DateTime.UtcNow.Ticks);
-			Assert.Equal(2, TxCount(node, Constants.OpCodes.OpTodData, true));
+				node.OnPacketRx(Received(node, new ArtNet_ArtTodRequest { Net = 1, Address = new byte[] { 0x23, 0x24 } }, true));
+				node.Tick(DateTime.UtcNow.Ticks);
+				Assert.Equal(2, TxCount(node, Constants.OpCodes.OpTodData, true));
 
-			node.OnPacketRx(Received(node, new ArtNet_ArtTodControl { Net = 1, Address = 0x23, Command = Constants.TODControlCommand.AtcFlush }, true));
-			node.Tick(DateTime.UtcNow.Ticks);
-			Assert.Equal(3, TxCount(node, Constants.OpCodes.OpTodData, true));
+				node.OnPacketRx(Received(node, new ArtNet_ArtTodControl { Net = 1, Address = 0x23, Command = Constants.TODControlCommand.AtcFlush }, true));
+				node.Tick(DateTime.UtcNow.Ticks);
+				Assert.Equal(3, TxCount(node, Constants.OpCodes.OpTodData, true));
 
-			// ArtRdm to the port reaches the responder, whose answer goes back as ArtRdm.
-			var request = new RdmPacket(responder.Uid, new RdmUid(0x7FF0, 1u), 0, new GET_DEVICE_INFO());
-			var artRdm = ArtNetParser.ArtNet_Parser(new ArtNet_ArtRdm(request, 0x123).ToArray(), out _);
-			node.OnPacketRx(Received(node, artRdm, false));
-			node.Tick(DateTime.UtcNow.Ticks);
-			responder.Tick(DateTime.UtcNow.Ticks);
-			Assert.Equal(1, TxCount(node, Constants.OpCodes.OpRdm, false));
+				// ArtRdm to the port reaches the responder, whose answer goes back as ArtRdm.
+				var request = new RdmPacket(responder.Uid, new RdmUid(0x7FF0, 1u), 0, new GET_DEVICE_INFO());
+				var artRdm = ArtNetParser.ArtNet_Parser(new ArtNet_ArtRdm(request, 0x123).ToArray(), out _);
+				node.OnPacketRx(Received(node, artRdm, false));
+				node.Tick(DateTime.UtcNow.Ticks);
+				responder.Tick(DateTime.UtcNow.Ticks);
+				Assert.Equal(1, TxCount(node, Constants.OpCodes.OpRdm, false));
 
-			// A port with RDM disabled lists no responders and passes no ArtRdm on.
-			((ArtNetPortOutputPlus)binding.GetOutputPort(0)).RdmDisabled = true;
-			Assert.Empty(binding.GetOutputPort(0).BuildTodData().Single().ToD);
-			node.OnPacketRx(Received(node, artRdm, false));
-			node.Tick(DateTime.UtcNow.Ticks);
-			responder.Tick(DateTime.UtcNow.Ticks);
-			Assert.Equal(1, TxCount(node, Constants.OpCodes.OpRdm, false));
+				// A port with RDM disabled lists no responders and passes no ArtRdm on.
+				((ArtNetPortOutputPlus)binding.GetOutputPort(0)).RdmDisabled = true;
+				Assert.Empty(binding.GetOutputPort(0).BuildTodData().Single().ToD);
+				node.OnPacketRx(Received(node, artRdm, false));
+				node.Tick(DateTime.UtcNow.Ticks);
+				responder.Tick(DateTime.UtcNow.Ticks);
+				Assert.Equal(1, TxCount(node, Constants.OpCodes.OpRdm, false));
+			}
+			finally
+			{
+				node.Disconnect();
+				responder.Disconnect();
+			}
 		}
 
 		[Fact]
@@ -166,12 +175,19 @@ namespace QuataNex.Tests.ArtNet
 			// The table is read once, from Protocols/ArtNet/Art-NetOemCodes.h under the working directory.
 			string dir = Path.Combine(Directory.GetCurrentDirectory(), "Protocols", "ArtNet");
 			Directory.CreateDirectory(dir);
-			File.WriteAllText(Path.Combine(dir, "Art-NetOemCodes.h"),
+			string file = Path.Combine(dir, "Art-NetOemCodes.h");
+			File.WriteAllText(file,
 				"#define OemTestNode 0x7ff0 //Manufacturer: Test Maker ProductName: Test Node NumDmxIn: 0 NumDmxOut: 4 DmxPortPhysical: y RdmSupported: y SupportEmail: a@b.c SupportName: Support CoWeb: example.com\n");
-
-			Assert.Equal("Test Node", OEM.GetProductName(0x7ff0));
-			Assert.Equal(4, OEM.GetOemListing(0x7ff0).NumDmxOut);
-			Assert.Equal("0x7FF1", OEM.GetProductName(0x7ff1));
+			try
+			{
+				Assert.Equal("Test Node", OEM.GetProductName(0x7ff0));
+				Assert.Equal(4, OEM.GetOemListing(0x7ff0).NumDmxOut);
+				Assert.Equal("0x7FF1", OEM.GetProductName(0x7ff1));
+			}
+			finally
+			{
+				File.Delete(file);
+			}
 		}
 
 		private sealed class RecordingPort : IDmxOutputGatewayPort

@@ -79,5 +79,31 @@ namespace QuataNex.Tests.Netstack
 				listener.Stop();
 			}
 		}
+
+		[Fact]
+		public void ActiveOpenAfterThePeerClosedMakesANewConnection()
+		{
+			var stack = InProcessLibrary.TcpNode.NetworkStacks[0];
+			var listener = new TcpListener(Peer.Address, 0);
+			listener.Start();
+			try
+			{
+				var first = stack.TCPLayer.OpenConnection((IPEndPoint)listener.LocalEndpoint, null);
+				var accept = listener.AcceptTcpClientAsync();
+				Assert.True(accept.Wait(10000), "no first connection");
+				accept.Result.Close();
+				Thread.Sleep(200);
+
+				var second = stack.TCPLayer.OpenConnection((IPEndPoint)listener.LocalEndpoint, null);
+				Assert.NotSame(first, second);
+				accept = listener.AcceptTcpClientAsync();
+				Assert.True(accept.Wait(5000), "no second connection");
+				accept.Result.Dispose();
+			}
+			finally
+			{
+				listener.Stop();
+			}
+		}
 	}
 }

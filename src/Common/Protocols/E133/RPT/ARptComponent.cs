@@ -408,6 +408,9 @@ namespace QuataNex.Common.Protocols.E133.RPT
                             {
                                 case Broker.Constants.ConnectionCodes.OK:
                                     State = States.ConnectedIdle;
+                                    // The connect-reply wait is over; it must not hold off the
+                                    // next broker search.
+                                    delayTimer = null;
                                     BrokerUid = pdu.BrokerUid;
                                     Log.Info(string.Format("Connected to broker {0} at IP: {1} Port: {2}.", BrokerUid, ActiveBroker.IpAddress, ActiveBroker.Port));
                                     

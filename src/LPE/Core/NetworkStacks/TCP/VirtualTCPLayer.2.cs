@@ -141,22 +141,23 @@ namespace QuataNex.LPE.Core.NetworkStacks.TCP
                 // An existing connection to the same remote endpoint is reused unless it is closed
                 // or closing down. A connection in a state such as SynSent is returned as is, and
                 // the caller still has to wait for IsConnected.
-                if (check != null && check.State != TcpState.Closed && check.State != TcpState.Closing && check.State != TcpState.TimeWait && check.State != TcpState.FinWait1 && check.State != TcpState.FinWait2)
+                if (check != null && check.State != TcpState.Closed && check.State != TcpState.Closing && check.State != TcpState.TimeWait && check.State != TcpState.FinWait1 && check.State != TcpState.FinWait2
+                    && check.State != TcpState.CloseWait && check.State != TcpState.LastAck)
                 {
                     return check;
                 }
-            }
 
-            // The source address is always this stack's IPv4 address. The source port is a random
-            // unused port from the ephemeral range.
-            IPEndPoint localEndpoint = new IPEndPoint(networkStack.IPv4Address, GetEphemeralPort());
-            // The 10000 passed here matches the value the listener uses when it creates its
-            // connections.
-            VirtualTCPConnection conn = new VirtualTCPConnection(this, localEndpoint, remoteEndPoint, remoteMac, 10000);
-            // This add happens after the lock is released, so two calls at once can both miss the
-            // check above.
-            connections.Add(conn);
-            return conn;
+                // The source address is always this stack's IPv4 address. The source port is a random
+                // unused port from the ephemeral range.
+                IPEndPoint localEndpoint = new IPEndPoint(networkStack.IPv4Address, GetEphemeralPort());
+                // The 10000 passed here matches the value the listener uses when it creates its
+                // connections.
+                VirtualTCPConnection conn = new VirtualTCPConnection(this, localEndpoint, remoteEndPoint, remoteMac, 10000);
+                // Added under the lock: with a known MAC the constructor sends the SYN, and Tick
+                // must find the connection when the SYN-ACK comes back.
+                connections.Add(conn);
+                return conn;
+            }
         }
 
         private bool IsPortInUse(int port)

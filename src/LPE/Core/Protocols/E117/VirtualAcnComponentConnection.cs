@@ -46,7 +46,9 @@ namespace QuataNex.LPE.Core.Protocols.E117
 		public void Close()
 		{
 			if(TCPConnection == null) { return; }
-			if (TCPConnection.IsConnected){ TCPConnection.Close(); }
+			// CanWrite also covers CloseWait, where the broker has already closed its side; left
+			// open, OpenConnection would hand that dead connection back on the next attempt.
+			if (TCPConnection.CanWrite){ TCPConnection.Close(); }
 		}
 		
 		public bool HasTcpConnection
