@@ -303,13 +303,16 @@ namespace QuataNex.Tests.ArtNet
 			controller.Send(new ArtNet_ArtPoll(), Broadcast);
 			controller.ReceiveMany<ArtNet_ArtPollReply>(r => r.IpAddress.Equals(nodeIp), 2);
 			emu.Send("Node 1 /Expand");
-			emu.WaitForState(s => Counter(s, 1, "rxTotalPackets") > 0 && Counter(s, 1, "txTotalPackets") >= 2);
+			var sent = Counter(emu.WaitForState(s => Counter(s, 1, "rxTotalPackets") > 0 && Counter(s, 1, "txTotalPackets") >= 2), 1, "txTotalPackets");
 			emu.Send("Node 1 /rc");
-			emu.WaitForState(s => Counter(s, 1, "txTotalPackets") == 0);
+			// The node's own replies may be counted again before the state line is written.
+			emu.WaitForState(s => Counter(s, 1, "txTotalPackets") < sent);
 			controller.Send(new ArtNet_ArtPoll(), Broadcast);
 			controller.ReceiveMany<ArtNet_ArtPollReply>(r => r.IpAddress.Equals(nodeIp), 2);
+			emu.Send("Node 1 /Expand");
+			sent = Counter(emu.WaitForState(s => Counter(s, 1, "txTotalPackets") >= 2), 1, "txTotalPackets");
 			emu.Send("Node 1 /ClearCounters");
-			emu.WaitForState(s => Counter(s, 1, "txTotalPackets") == 0);
+			emu.WaitForState(s => Counter(s, 1, "txTotalPackets") < sent);
 
 			emu.Send("Node 1 /Collapse");
 			emu.WaitForState(s => Node(s, 1)["counters"] == null);

@@ -9,7 +9,7 @@ using QuataNex.Tests.Support;
 namespace QuataNex.Tests.Netstack
 {
 	/// <summary>
-	/// The library started inside the test process on the card VArt-Net, as Program.Main starts it, for devices the
+	/// The library started inside the test process on the card VArt-Net, in Program.Main's order, for devices the
 	/// program's commands cannot make (the test nodes). The test nodes take 10.x.y.z from their MAC, so the peer
 	/// side gets a route to 10.0.0.0/8.
 	/// </summary>
@@ -40,7 +40,11 @@ namespace QuataNex.Tests.Netstack
 				QuataNex.LPE.Core.Program.SetupLogging();
 				Setup.SetupLibrary(new SetupConfig { DefaultEstaManufacturer = Constants.QuataNexEstaCode, ResponderType = typeof(RemoteRdmResponder) });
 				_ = LibrarySetup.Instance;
+				_ = QuataNex.RdmEmulator.LibrarySetup.Instance;
 				NetworkProcessor.GetNetworkCards(out _, true);
+				// The first licence check (reached here through the node cap) restarts the node manager, so it
+				// comes before any device exists, as in Program.Main.
+				_ = NodeManager.CanConnect();
 				Setup.StartLibrary();
 
 				tcpNode = new TcpTestNode(PhysicalAddress.Parse("02-00-00-7E-00-11"));
