@@ -72,7 +72,8 @@ namespace QuataNex.Tests.Netstack
 			peer.Send(bytes, bytes.Length, new IPEndPoint(Mdns, 5353));
 
 			IReadOnlyCollection<PTRRecord> ptr = null;
-			Assert.True(SpinWait.SpinUntil(() => (ptr = dns.ResolveMultiplePtr("_rdmnet", "_tcp", "local")).Count == 1, 5000));
+			// The answer's records are cached one after another.
+			Assert.True(SpinWait.SpinUntil(() => (ptr = dns.ResolveMultiplePtr("_rdmnet", "_tcp", "local")).Count == 1 && dns.ResolveAAddress("broker-host", "local") != null, 5000), dns.PrintDnsCache());
 			Assert.Equal("broker._rdmnet._tcp.local", ptr.Single().DomainName.ToCanonical().ToString());
 			Assert.Equal(Peer.Address, dns.ResolveAAddress("broker-host", "local"));
 			Assert.Contains("8888", dns.PrintDnsCache());
