@@ -192,18 +192,23 @@ namespace QuataNex.LPE.Core.NetworkStacks
             }
             
             //Not likely we will know all the answers, but may as well cache the ones we know.
-            foreach (var r in messageEvent.Message.Answers)
+            // The clean-up tick runs on another thread and holds the same lock, so it cannot delete
+            // a name entry between its creation here and the record being added to it.
+            lock (DNSCache)
             {
-                ProcessRR(r, tick);
+                foreach (var r in messageEvent.Message.Answers)
+                {
+                    ProcessRR(r, tick);
+                }
+                foreach (var r in messageEvent.Message.AuthorityRecords)
+                {
+                    ProcessRR(r, tick);
+                }
+                foreach (var r in messageEvent.Message.AdditionalRecords)
+                {
+                    ProcessRR(r, tick);
+                }
             }
-            foreach (var r in messageEvent.Message.AuthorityRecords)
-            {
-                ProcessRR(r, tick);
-            }
-            foreach (var r in messageEvent.Message.AdditionalRecords)
-            {
-                ProcessRR(r, tick);
-            }                    
         }
 
         private void ProcessRR(ResourceRecord record, long tick)
@@ -226,8 +231,6 @@ namespace QuataNex.LPE.Core.NetworkStacks
             if(!DNSCache.TryGetValue(key, out var dict))
             {
                 dict = new ConcurrentDictionary<DnsType, CachedResourceRecords>();
-                // A concurrent add can lose the race. The local dictionary is then not the one
-                // stored, so this record goes into a detached dictionary and is lost.
                 if (!DNSCache.TryAdd(key, dict))
                 {
                     Log.Warn("Failed to add " + key + " to cache.");
@@ -482,7 +485,8 @@ namespace QuataNex.LPE.Core.NetworkStacks
 
         void ITick.Tick(long tick)
         {
-            CleanUpDnsCache(tick);
+            lock (DNSCache)
+                CleanUpDnsCache(tick);
             CleanUpReceivedQueriesCache(tick);
         }
 
