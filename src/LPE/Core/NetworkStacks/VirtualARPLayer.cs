@@ -58,11 +58,14 @@ namespace QuataNex.LPE.Core.NetworkStacks
 					CacheARP(senderIP, arp.SenderHardwareAddress);
 
 					// check to see if any requests were waiting for this
-					tasks.Where(task => task.ip.Equals(senderIP)).ToList().ForEach(task =>
+					lock (taskLock)
 					{
-						task.task.SetResult(arp.SenderHardwareAddress);
-						tasks.Remove(task);
-					});
+						tasks.Where(task => task.ip.Equals(senderIP)).ToList().ForEach(task =>
+						{
+							task.task.SetResult(arp.SenderHardwareAddress);
+							tasks.Remove(task);
+						});
+					}
 
 					break;
 
@@ -99,22 +102,24 @@ namespace QuataNex.LPE.Core.NetworkStacks
 			// the ARP and throw an error instead
 			if (networkStack.IsConnected)
 			{
-				// send the ARP and wait
+				// wait, then send the ARP: the reply may be handled before the send returns
+				var arpTask = new TaskCompletionSource<PhysicalAddress>();
+				lock (taskLock)
+				{
+					tasks.Add(new RequestTask
+					{
+						ip = ip,
+						task = arpTask,
+						timeoutTimer = new TickTimer(TimeSpan.FromSeconds(3), true)
+					});
+				}
+
 				var transmittedARP = BuildArpRequest(ip);
 
 				if (transmittedARP != null)
 				{
 					NetworkProcessor.QueueTransmitPacket(transmittedARP);
 				}
-
-
-				var arpTask = new TaskCompletionSource<PhysicalAddress>();
-				tasks.Add(new RequestTask
-				{
-					ip = ip,
-					task = arpTask,
-					timeoutTimer = new TickTimer(TimeSpan.FromSeconds(3), true)
-				});
 
 				return arpTask.Task;
 			}
