@@ -27,8 +27,8 @@ namespace QuataNex.Tests.Acn
 			_ = QuataNex.RdmEmulator.LibrarySetup.Instance;
 			using var broker = StartBroker();
 			var gateway = new RptGateway("Endpoint test gateway", 80);
-			((IConnectable)gateway).Connect();
 			gateway.SetBrokerConfiguration(Peer.Address, (ushort)broker.Port);
+			((IConnectable)gateway).Connect();
 			var responder = new RdmDimmerPack();
 			responder.GatewayPort = gateway.Endpoints[1];
 			responder.Connect();
