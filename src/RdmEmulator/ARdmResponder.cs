@@ -466,11 +466,6 @@ namespace QuataNex.RdmEmulator
                 return null;
             }
 
-            if (cc == (byte)RDM_COMMAND_CLASS.DISCOVERY)
-            {
-                return ProcessDiscovery(packet, messageDirectedToMe);
-            }
-
             // Sub-device numbers run from 1 to SubDeviceCount, so any higher value is rejected
             // here except 0xFFFF, the all-sub-devices call, which is handled further down. A NACK
             // is only sent back for a directly addressed request; broadcasts are counted and
@@ -635,74 +630,6 @@ namespace QuataNex.RdmEmulator
             return GenerateResponse(packet, response.ResponsePayload, response.ResponseType);
         }
 
-        /// <summary>
-        /// Set by DISC_MUTE, cleared by DISC_UN_MUTE and on connect; a muted responder does not
-        /// answer DISC_UNIQUE_BRANCH.
-        /// </summary>
-        public bool IsMuted { get; private set; }
-
-        /// <summary>
-        /// DISC_UNIQUE_BRANCH is answered, broadcast or not, when this UID lies in the branch; the
-        /// answer is the encoded UID, not an RDM message. Mute and un-mute are answered only when
-        /// addressed to this UID.
-        /// </summary>
-        private RdmPacket ProcessDiscovery(RdmPacket packet, bool messageDirectedToMe)
-        {
-            switch ((RDM_PID)packet.ParameterId)
-            {
-                case RDM_PID.DISC_UNIQUE_BRANCH:
-                    var branch = packet.Payload as DISCOVERY_UNIQUE_BRANCH;
-                    if (IsMuted || branch == null || Uid < branch.LowerBound || Uid > branch.UpperBound)
-                    {
-                        return null;
-                    }
-                    return new RdmPacket(new IBuffer(EncodeDiscoveryResponse(Uid)));
-
-                case RDM_PID.DISC_MUTE:
-                case RDM_PID.DISC_UN_MUTE:
-                    IsMuted = packet.ParameterId == (ushort)RDM_PID.DISC_MUTE;
-                    if (!messageDirectedToMe)
-                    {
-                        return null;
-                    }
-                    var binding = BindingUid.IsEmpty ? null : BindingUid;
-                    var controlField = (RDM_Mute_Response_Control_Field)ControlField;
-                    return GenerateResponse(packet, IsMuted ? new DISCOVERY_RESPONSE_MUTE(binding, controlField) : new DISCOVERY_RESPONSE_UN_MUTE(binding, controlField));
-
-                default:
-                    Counters[packet.ParameterId].IllegalFormat++;
-                    return null;
-            }
-        }
-
-        /// <summary>
-        /// Seven 0xFE preamble bytes, the 0xAA separator, each UID byte sent twice (ORed with 0xAA
-        /// and 0x55), then the 16-bit sum of those twelve bytes encoded the same way.
-        /// </summary>
-        private static byte[] EncodeDiscoveryResponse(RdmUid uid)
-        {
-            var response = new byte[24];
-            int position = 0;
-            for (; position < 7; position++)
-            {
-                response[position] = 0xFE;
-            }
-            response[position++] = 0xAA;
-            ushort checksum = 0;
-            foreach (var b in uid.ToByteArray())
-            {
-                response[position] = (byte)(b | 0xAA);
-                response[position + 1] = (byte)(b | 0x55);
-                checksum += (ushort)(response[position] + response[position + 1]);
-                position += 2;
-            }
-            response[position++] = (byte)((checksum >> 8) | 0xAA);
-            response[position++] = (byte)((checksum >> 8) | 0x55);
-            response[position++] = (byte)(checksum | 0xAA);
-            response[position] = (byte)(checksum | 0x55);
-            return response;
-        }
-
         protected virtual RdmPacket GenerateResponse(
             RdmPacket packet,
             RdmPayload responsePayload,
@@ -854,7 +781,6 @@ namespace QuataNex.RdmEmulator
             queuedMessageStack.ClearQueue();
 
             GetShardData<DeviceCounterStore>()?.DevicePowerCycles.Increment();
-            IsMuted = false;
             IsOnline = true;
             Log.Info(string.Format("Connected to {0}", GatewayPort));
             // The timer is created on the first connect and resumed on later connects, so partial

@@ -49,21 +49,29 @@ namespace QuataNex.LPE.Core
         private static readonly string[] LogRepositories = { "main", "TCP", "Art-Net", "Networking" };
 
         /// <summary>
-        /// Creates the log repositories the loggers name, each logging to standard error. Must run before any class
-        /// with a static logger is touched; a repository that exists already is left as it is.
+        /// Creates the log repositories the loggers name, and configures the default one that loggers taken by type
+        /// use, each logging to standard error. Must run before any class with a static logger is touched; a
+        /// repository that exists or is configured already is left as it is.
         /// </summary>
         public static void SetupLogging()
         {
             foreach (var name in LogRepositories)
             {
-                if (Array.Exists(LogManager.GetAllRepositories(), r => r.Name == name))
-                    continue;
-                var layout = new PatternLayout("%date{HH:mm:ss.fff} %-5level [%logger] %message%newline%exception");
-                layout.ActivateOptions();
-                var appender = new ConsoleAppender { Target = ConsoleAppender.ConsoleError, Layout = layout, Threshold = Level.Info };
-                appender.ActivateOptions();
-                BasicConfigurator.Configure(LogManager.CreateRepository(name), appender);
+                if (!Array.Exists(LogManager.GetAllRepositories(), r => r.Name == name))
+                    BasicConfigurator.Configure(LogManager.CreateRepository(name), StandardErrorAppender());
             }
+            var defaultRepository = LogManager.GetRepository(typeof(Program).Assembly);
+            if (!defaultRepository.Configured)
+                BasicConfigurator.Configure(defaultRepository, StandardErrorAppender());
+        }
+
+        private static ConsoleAppender StandardErrorAppender()
+        {
+            var layout = new PatternLayout("%date{HH:mm:ss.fff} %-5level [%logger] %message%newline%exception");
+            layout.ActivateOptions();
+            var appender = new ConsoleAppender { Target = ConsoleAppender.ConsoleError, Layout = layout, Threshold = Level.Info };
+            appender.ActivateOptions();
+            return appender;
         }
     }
 }

@@ -32,42 +32,53 @@ namespace QuataNex.LPE.Core
 
         private static Dictionary<string, Type> rdmTemplates = new Dictionary<string, Type>();
 
-        public static IEnumerable<string> NodeTemplateNames => nodeTemplates.Keys;
-
-        public static IEnumerable<string> RdmTemplateNames => rdmTemplates.Keys;
-
         /// <summary>
         /// Lists the RDM responder templates the current licence edition allows.
         /// </summary>
         public static void rebuildTemplateLists()
         {
             var templates = new Dictionary<string, Type>();
-            foreach (var type in typeof(TemplateManager).Assembly.GetTypes().Where(t => t.IsClass && !t.IsAbstract && typeof(IEmulatedRdmDevice).IsAssignableFrom(t)))
+            foreach (var (type, attribute) in AddableRdmTemplates())
             {
-                var attribute = type.GetCustomAttribute<VirtualRdmResponderAttribute>(false);
-                if (attribute != null && attribute.CanBeAdded && Licencing.IsLicenceTypeAllowed(attribute.LicenceType))
+                if (Licencing.IsLicenceTypeAllowed(attribute.LicenceType))
                     templates[attribute.TemplateName] = type;
             }
             rdmTemplates = templates;
         }
 
+        private static IEnumerable<(Type, VirtualRdmResponderAttribute)> AddableRdmTemplates()
+        {
+            foreach (var type in typeof(TemplateManager).Assembly.GetTypes().Where(t => t.IsClass && !t.IsAbstract && typeof(IEmulatedRdmDevice).IsAssignableFrom(t)))
+            {
+                var attribute = type.GetCustomAttribute<VirtualRdmResponderAttribute>(false);
+                if (attribute != null && attribute.CanBeAdded)
+                    yield return (type, attribute);
+            }
+        }
+
         /// <summary>
-        /// Returns a new node built from the template, or null when no template has that name.
+        /// Returns a new node built from the template, or null, with a warning, when no template has that name.
         /// </summary>
         public static INode GenerateNodeFromTemplate(string template)
         {
             if (template != null && nodeTemplates.TryGetValue(template, out var create))
                 return create();
+            Logging.MainApplicationLog.Warn($"No node made: there is no node template '{template}'.");
             return null;
         }
 
         /// <summary>
-        /// Returns a new responder built from the template, or null when the licence allows no template of that name.
+        /// Returns a new responder built from the template, or null, with a warning naming the reason, when the licence
+        /// allows no template of that name.
         /// </summary>
         public static IEmulatedRdmDevice GenerateRdmResponderFromTemplate(string template)
         {
             if (template != null && rdmTemplates.TryGetValue(template, out var type))
                 return (IEmulatedRdmDevice)Activator.CreateInstance(type);
+            if (AddableRdmTemplates().Any(t => t.Item2.TemplateName == template))
+                Logging.MainApplicationLog.Warn($"No responder made: the {Licencing.LicenceDetails.LicenceType} does not allow the responder template '{template}'.");
+            else
+                Logging.MainApplicationLog.Warn($"No responder made: there is no responder template '{template}'.");
             return null;
         }
 

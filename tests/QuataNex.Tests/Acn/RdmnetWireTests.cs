@@ -15,6 +15,7 @@ using static QuataNex.Tests.ArtNet.ArtNetController;
 using static QuataNex.Tests.Rdm.RdmController;
 using BrokerConstants = QuataNex.Common.Protocols.E133.Broker.Constants;
 using E133Constants = QuataNex.Common.Protocols.E133.Constants;
+using RPT_STATUS_VECTORS = QuataNex.Common.Protocols.E133.RPT.Constants.RPT_STATUS_VECTORS;
 
 namespace QuataNex.Tests.Acn
 {
@@ -144,6 +145,29 @@ namespace QuataNex.Tests.Acn
 			Assert.Equal(4, Ack(Responses(Ask(broker, uid, 0, RDM_COMMAND_CLASS.GET, RDM_PID.ENDPOINT_LIST)).Single()).Length);
 			Nack(Responses(Ask(broker, uid, 0, RDM_COMMAND_CLASS.GET, RDM_PID.ENDPOINT_RESPONDERS, null, Bytes((ushort)7))).Single(),
 				RDM_COMMAND_CLASS.GET, RDM_NACK_REASONS.ENDPOINT_NUMBER_INVALID);
+		}
+
+		[Fact]
+		public void RequestsToAnUnknownEndpointOrResponderGetAnRptStatus()
+		{
+			using var broker = StartBroker();
+			using var emu = EmulatorProcess.Start();
+			emu.Send("App /Start");
+			emu.Send(NewNode(Gateway, true));
+			emu.WaitForState(s => (bool?)Node(s, 1)?["connected"] == true);
+			emu.Send(Command("SetBrokerConnection", $"\"device\":1,\"ipAddress\":\"{Peer.Address}\",\"port\":{broker.Port}"));
+			var uid = Connected(broker, emu, out _);
+
+			RptStatusPdu Status(ushort endpoint)
+			{
+				var sequence = broker.SendRequest(uid, endpoint, new RdmPacket(new RdmUid(0x7FF0, 0x00000042u), broker.Uid, 0, new RdmPayload(RDM_COMMAND_CLASS.GET, RDM_PID.DEVICE_INFO, new byte[0])));
+				var reply = broker.WaitNotification(n => n.RptPdu.SequenceNumber == sequence, Wait);
+				Assert.Equal((uid, endpoint, broker.Uid), (reply.RptPdu.SourceRptUid, reply.RptPdu.SourceEndPoint, reply.RptPdu.DestinationRptUid));
+				return Assert.IsType<RptStatusPdu>(reply.RptPdu.RptMessage);
+			}
+
+			Assert.Equal(RPT_STATUS_VECTORS.UNKNOWN_ENDPOINT, Status(7).StatusCode);
+			Assert.Equal(RPT_STATUS_VECTORS.UNKNOWN_RDM_UID, Status(1).StatusCode);
 		}
 
 		[Fact]

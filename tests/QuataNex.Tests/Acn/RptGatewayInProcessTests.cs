@@ -36,13 +36,13 @@ namespace QuataNex.Tests.Acn
 			Assert.NotNull(broker.WaitConnect(Wait));
 			var uid = broker.ConnectedClients.Single().Uid;
 
-			// Responders on an endpoint are known after the endpoint's background discovery.
+			// Responders on an endpoint are known after the endpoint's background discovery; until then a request gets an RPT status.
 			RptPacket info = null;
 			var until = DateTime.UtcNow + Wait;
 			while (info == null && DateTime.UtcNow < until)
 			{
 				var sequence = broker.SendRequest(uid, 1, new RdmPacket(responder.Uid, broker.Uid, 0, new RdmPayload(RDM_COMMAND_CLASS.GET, RDM_PID.DEVICE_INFO, new byte[0])));
-				info = broker.WaitNotification(n => n.RptPdu.SequenceNumber == sequence, TimeSpan.FromSeconds(2));
+				info = broker.WaitNotification(n => n.RptPdu.SequenceNumber == sequence && n.RptPdu.RptMessage is RptNotificationPdu, TimeSpan.FromSeconds(2));
 			}
 			Assert.NotNull(info);
 			Assert.Equal((uid, (ushort)1), (info.RptPdu.SourceRptUid, info.RptPdu.SourceEndPoint));

@@ -80,7 +80,7 @@ namespace QuataNex.Tests.Netstack
 		}
 
 		[Fact]
-		public void IgmpReportsTheGroupsAnswersAGeneralQueryAndLeavesOnDisconnect()
+		public void IgmpReportsTheGroupsAnswersAGeneralQueryAndLeavesAGroupNoLongerUsed()
 		{
 			DnsSD();
 			Stack.SubscribeToMulticastAddress(Llrp);
@@ -97,11 +97,13 @@ namespace QuataNex.Tests.Netstack
 			SendIgmp(wire, IgmpMessageType.MembershipQuery, IPAddress.Any, IPAddress.Parse("224.0.0.1"));
 			Assert.Equal(groups.OrderBy(g => g.ToString()), Messages(wire, IgmpMessageType.MembershipReportIGMPv2, groups.Length));
 
-			((IConnectable)InProcessLibrary.MulticastNode).Disconnect();
-			Assert.Equal(groups.OrderBy(g => g.ToString()), Messages(wire, IgmpMessageType.LeaveGroup, groups.Length));
+			// The node answered the query last, so it says when it stops using a group; a reconnect joins the others again.
+			Stack.UnsubscribeToMulticastAddress(Sacn);
+			Assert.Equal(new[] { Sacn }, Messages(wire, IgmpMessageType.LeaveGroup, 1));
 
+			((IConnectable)InProcessLibrary.MulticastNode).Disconnect();
 			((IConnectable)InProcessLibrary.MulticastNode).Connect();
-			Assert.Equal(groups.OrderBy(g => g.ToString()), Messages(wire, IgmpMessageType.MembershipReportIGMPv2, groups.Length));
+			Assert.Equal(new[] { Mdns, Llrp }, Messages(wire, IgmpMessageType.MembershipReportIGMPv2, 2));
 		}
 
 		private static void SendIgmp(PeerWire wire, IgmpMessageType type, IPAddress group, IPAddress to)

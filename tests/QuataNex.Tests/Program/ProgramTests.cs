@@ -23,6 +23,9 @@ namespace QuataNex.Tests.Program
 			var node = Node(state, 1);
 			Assert.Equal("ArtNetNode_IV", (string)node["typeName"]);
 			Assert.True((bool)node["connected"]);
+			// The OEM product table shipped with the program names the templates' OEM code.
+			Assert.Equal("Unknown product", (string)node["productName"]);
+			Assert.DoesNotContain("ERROR", emu.Log);
 			Assert.Equal("VArt-Net", (string)state["networkCard"]["name"]);
 			Assert.Equal("Unlicensed Edition", (string)state["licence"]["licenceType"]);
 		}
@@ -43,6 +46,8 @@ namespace QuataNex.Tests.Program
 			emu.Send("{\"commands\":[{\"command\":\"NewArtNetNode\",\"arguments\":{\"qty\":1}}]}");
 			emu.Send("Node 1 /Binding 0 /Port 9");
 			emu.Send("Node 1 /Disconnect /Nope");
+			emu.Send(NewNode.Replace("OC - Art-Net 4 Node", "OC - No such node").Replace("AUTO", "false"));
+			emu.Send("{\"commands\":[{\"command\":\"NewResponder\",\"arguments\":{\"template\":\"OC - Dimmer pack\",\"port\":{\"NodeIndex\":-1,\"BindIndex\":-1,\"PortIndex\":-1}}}]}");
 			emu.Send("Node -1 /Disconnect");
 
 			state = emu.WaitForState(s => (bool?)Node(s, 1)?["connected"] != true);
@@ -51,6 +56,8 @@ namespace QuataNex.Tests.Program
 			Assert.Contains("Refused JSON command: {\"commands\":[", emu.Log);
 			Assert.Contains("Port index must be between 1 and 8", emu.Log);
 			Assert.Contains("Unknown argument 'Nope'", emu.Log);
+			Assert.Contains("there is no node template 'OC - No such node'", emu.Log);
+			Assert.Contains("the Unlicensed Edition does not allow the responder template 'OC - Dimmer pack'", emu.Log);
 			Assert.False(emu.HasExited);
 		}
 	}

@@ -166,28 +166,5 @@ namespace QuataNex.Tests.Rdm
 			Assert.Equal((ushort)RDM_PID.STATUS_MESSAGES, Poll(RDM_STATUS_TYPES.RDM_STATUS_GET_LAST_MESSAGE).ParameterId);
 			Nack(Poll(RDM_STATUS_TYPES.RDM_STATUS_NONE), RDM_COMMAND_CLASS.GET, RDM_NACK_REASONS.DATA_OUT_OF_RANGE);
 		}
-
-		[Fact]
-		public void DiscoveryFindsMutesAndUnmutesTheResponder()
-		{
-			var responder = Online<RdmDimmerPackSubDevices>();
-			RdmPacket Discover(RDM_PID pid, RdmUid to, params byte[] data) => responder.ActionReceivedMessage(Request(to, RDM_COMMAND_CLASS.DISCOVERY, pid, 0, data));
-			RdmPacket Branch(RdmUid lower, RdmUid upper) => Discover(RDM_PID.DISC_UNIQUE_BRANCH, RDM_BROADCAST, lower.ToByteArray().Concat(upper.ToByteArray()).ToArray());
-
-			var found = new DISCOVERY_UNIQUE_BRANCH_RESPONSE(Branch(RdmUid.MinimumUid, RdmUid.MaximumUid).MakeCopyOfBuffer());
-			Assert.True(found.IsValid);
-			Assert.Equal(responder.Uid, found.UID);
-			Assert.Null(Branch(RdmUid.MinimumUid, new RdmUid(responder.Uid.ManufacturerCode, 0u)));
-
-			var mute = Discover(RDM_PID.DISC_MUTE, responder.Uid);
-			Assert.Equal((byte)RDM_COMMAND_CLASS.DISCOVERY_RESPONSE, mute.CommandClass);
-			Assert.True(Assert.IsType<DISCOVERY_RESPONSE_MUTE>(mute.Payload).IsSubDevice);
-			Assert.True(responder.IsMuted);
-			Assert.Null(Branch(RdmUid.MinimumUid, RdmUid.MaximumUid));
-
-			Assert.Null(Discover(RDM_PID.DISC_UN_MUTE, RDM_BROADCAST));
-			Assert.NotNull(Branch(RdmUid.MinimumUid, RdmUid.MaximumUid));
-			Assert.IsType<DISCOVERY_RESPONSE_UN_MUTE>(Discover(RDM_PID.DISC_UN_MUTE, responder.Uid).Payload);
-		}
 	}
 }

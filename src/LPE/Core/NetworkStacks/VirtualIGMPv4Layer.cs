@@ -188,7 +188,33 @@ namespace QuataNex.LPE.Core.NetworkStacks
 
 							if (multicastGroup.SendLeave)
 							{
-								TransmitLeave(multicastGroup.groupAddress);
+								// make a leave
+								IgmpV2Packet leave = new IgmpV2Packet(new ByteArraySegment(new byte[8]))
+								{
+									Type = IgmpMessageType.LeaveGroup,
+									MaxResponseTime = 0
+								};
+								var groupBytes = multicastGroup.groupAddress.GetAddressBytes();
+								leave.BytesSegment[4] = groupBytes[0];
+								leave.BytesSegment[5] = groupBytes[1];
+								leave.BytesSegment[6] = groupBytes[2];
+								leave.BytesSegment[7] = groupBytes[3];
+
+								// calculate the checksum
+								IGMPHelper.CalculateIGMPChecksum(leave);
+
+								// address it
+								TransmitInternetPacket packet = new TransmitInternetPacket
+								{
+									SrcMac = networkStack.MAC,
+									DstMac = IGMPHelper.DestinationMacForGroupAddress(IPv4Address.AllSystemsGroup),
+									SrcIP = networkStack.IPv4Address,
+									DstIP = IPv4Address.AllSystemsGroup, // leaves are always sent to the all systems group address as of V2
+									TTL = 1,
+									Packet = leave
+								};
+
+								NetworkProcessor.QueueTransmitPacket(packet);
 								multicastGroup.SendLeave = false;
 							}
 
@@ -196,52 +222,6 @@ namespace QuataNex.LPE.Core.NetworkStacks
 					}
 
 				}
-			}
-		}
-
-		private void TransmitLeave(IPAddress groupAddress)
-		{
-			// make a leave
-			IgmpV2Packet leave = new IgmpV2Packet(new ByteArraySegment(new byte[8]))
-			{
-				Type = IgmpMessageType.LeaveGroup,
-				MaxResponseTime = 0
-			};
-			var groupBytes = groupAddress.GetAddressBytes();
-			leave.BytesSegment[4] = groupBytes[0];
-			leave.BytesSegment[5] = groupBytes[1];
-			leave.BytesSegment[6] = groupBytes[2];
-			leave.BytesSegment[7] = groupBytes[3];
-
-			// calculate the checksum
-			IGMPHelper.CalculateIGMPChecksum(leave);
-
-			// address it
-			TransmitInternetPacket packet = new TransmitInternetPacket
-			{
-				SrcMac = networkStack.MAC,
-				DstMac = IGMPHelper.DestinationMacForGroupAddress(IPv4Address.AllSystemsGroup),
-				SrcIP = networkStack.IPv4Address,
-				DstIP = IPv4Address.AllSystemsGroup, // leaves are always sent to the all systems group address as of V2
-				TTL = 1,
-				Packet = leave
-			};
-
-			NetworkProcessor.QueueTransmitPacket(packet);
-		}
-
-		/// <summary>
-		/// Leaves every group on the wire when the stack disconnects. The membership is kept, and
-		/// OnNetworkReset joins the groups again on reconnect.
-		/// </summary>
-		internal void OnDisconnect()
-		{
-			if (!networkStack.IsConnected) { return; }
-
-			foreach (var groupAddress in GetMulticastSubscriptions())
-			{
-				if (!groupAddress.Equals(IPv4Address.AllSystemsGroup))
-					TransmitLeave(groupAddress);
 			}
 		}
 

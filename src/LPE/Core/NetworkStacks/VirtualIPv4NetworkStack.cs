@@ -420,7 +420,6 @@ namespace QuataNex.LPE.Core.NetworkStacks
         //This is to stop the stack.
         void IConnectable.Disconnect()
         {
-            IGMPLayer.OnDisconnect();
             IsConnected = false;
             this.stopStack();
         }

@@ -190,6 +190,10 @@ namespace QuataNex.Common.Protocols.E133.RPT
 				{
 					response.QueueReceivedMessage(commandPdu.RdmData, SendRdmResponse, e);
 				}
+				else
+				{
+					RptDevice.SendMessageToBroker(e.BuildStatusResponse(Constants.RPT_STATUS_VECTORS.UNKNOWN_RDM_UID, RptDevice));
+				}
 			}
 		}
 

@@ -155,6 +155,8 @@ namespace QuataNex.Common.Protocols.E133.RPT
 						e.IncomingRdm(req.Command, typed);
 						return true;
 					}
+					SendMessageToBroker(typed.BuildStatusResponse(Constants.RPT_STATUS_VECTORS.UNKNOWN_ENDPOINT, this));
+					return true;
 				}
 				else if (typed.RptPdu.RptMessage is RptNotificationPdu)
 				{
