@@ -217,7 +217,7 @@ namespace QuataNex.Common.Protocols.E111
                 if (value < 0)
                 {
                     TimingDisabled = true;
-                    packetInterval = 1;
+                    packetInterval = -1;
                 }
                 else if (value == 0)
                 {
@@ -287,7 +287,7 @@ namespace QuataNex.Common.Protocols.E111
         /// </summary>
         public void Tick(long tick)
         {
-            if (Disabled)
+            if (Disabled || packetInterval < 0)
                 return;
             // Without timing, queued alternate start code packets go first, then any changed
             // frame, at tick speed.
