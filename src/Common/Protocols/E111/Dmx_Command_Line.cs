@@ -407,15 +407,15 @@ namespace QuataNex.Common.Protocols.E111
                             break;
 
                         case "1/2":
-                            // Cuts the last seven characters, meant to drop the old level and
+                            // Keeps the selection before "@", dropping the old level and
                             // trailing "*" before adding the new level.
-                            Cmd = Cmd.Remove(Cmd.Length - 7);
+                            Cmd = Cmd.Split('@')[0].Trim() + " @";
                             Cmd += " Half *";
                             ProcessCommand(Cmd, Universe);
                             break;
 
                         case "Out":
-                            Cmd = Cmd.Remove(Cmd.Length - 7);
+                            Cmd = Cmd.Split('@')[0].Trim() + " @";
                             Cmd += " Out *";
                             ProcessCommand(Cmd, Universe);
                             break;
@@ -436,7 +436,7 @@ namespace QuataNex.Common.Protocols.E111
                                 if (VLS.Length == 1)
                                 {
                                     int value = VLS.First() + 1;
-                                    int? lvl = getLevel(Cmd);
+                                    int? lvl = getLevel(Cmd, Universe);
                                     if (value > 512)
                                         value = 1;
                                     if (lvl == null)
@@ -462,7 +462,7 @@ namespace QuataNex.Common.Protocols.E111
                                     int value = VLS.First() - 1;
                                     if (value < 1)
                                         value = 512;
-                                    int? lvl = getLevel(Cmd);
+                                    int? lvl = getLevel(Cmd, Universe);
                                     if (lvl == null)
                                     {
                                         Cmd = string.Format("{0} *", value);
@@ -478,6 +478,11 @@ namespace QuataNex.Common.Protocols.E111
                             break;
 
                         case "*":
+                            break;
+
+                        case "FF":
+                            Cmd = Cmd.Split('@')[0].Trim() + " @ Full *";
+                            ProcessCommand(Cmd, Universe);
                             break;
 
                         default:
@@ -515,12 +520,12 @@ namespace QuataNex.Common.Protocols.E111
                         case "+":
                             // A new "+" replaces a trailing "-" so two operators never stand next
                             // to each other.
-                            Cmd = Cmd.TrimEnd('-').Trim();
+                            Cmd = Cmd.TrimEnd('-', '+').Trim();
                             Cmd += " +";
                             break;
 
                         case "-":
-                            Cmd = Cmd.TrimEnd('+').Trim();
+                            Cmd = Cmd.TrimEnd('+', '-').Trim();
                             Cmd += " -";
                             break;
 
@@ -544,6 +549,16 @@ namespace QuataNex.Common.Protocols.E111
                             break;
 
                         case "Last":
+                            break;
+
+                        case "1/2":
+                            Cmd += " Half *";
+                            ProcessCommand(Cmd, Universe);
+                            break;
+
+                        case "Out":
+                            Cmd += " Out *";
+                            ProcessCommand(Cmd, Universe);
                             break;
 
                         default:
