@@ -157,10 +157,9 @@ namespace QuataNex.Common.Protocols.E120
                             break;
                         case DiscoverySubState.ProcessCollision:
                             // Passes the range and the current direction to MoveDownTree, which
-                            // narrows the range. The state then drops to Idle, so the process
-                            // stops until Start is called again.
+                            // narrows the range. The narrowed range is then sent again.
                             RdmUid.MoveDownTree(LowerBound, UpperBound, direction);
-                            this.State = DiscoveryState.Idle;
+                            SubState = DiscoverySubState.SendDUB;
                             break;
                         case DiscoverySubState.ProcessTimeout:
                             SubState = DiscoverySubState.SendDUB;
@@ -174,10 +173,9 @@ namespace QuataNex.Common.Protocols.E120
                             // port directly, so it is queued and retried like any other command.
                             var responder = RdmRemoteProcessor.GetRdmResponder(ResponseUid);
                             this.muteResponse = responder.SendPacketAsync(new RdmPacket(this.ResponseUid, Port.PortUid, 0, new DISCOVERY_DISC_MUTE()));
-                            SubState = DiscoverySubState.Initialise;
-                            // After a mute the process returns to Idle with SubState set to
-                            // Initialise, so the next Start un-mutes every device again.
-                            State = DiscoveryState.Idle;
+                            // After a mute is sent the process waits for it in ProcessMute and
+                            // then moves on through the rest of the range.
+                            SubState = DiscoverySubState.ProcessMute;
                             break;
                         case DiscoverySubState.ProcessMute:
                             // A missing or faulted mute repeats the unique-branch request for the
@@ -209,9 +207,9 @@ namespace QuataNex.Common.Protocols.E120
                 return;
             }
 
-            // The bounds are set from RdmUid.MaximumUid and RdmUid.MaximumRdmDiscoveryUid;
+            // The bounds are set from RdmUid.MinimumUid and RdmUid.MaximumRdmDiscoveryUid;
             // SubState is not reset here.
-            LowerBound = RdmUid.MaximumUid;
+            LowerBound = RdmUid.MinimumUid;
             UpperBound = RdmUid.MaximumRdmDiscoveryUid;
 
             this.State = DiscoveryState.Running;
