@@ -16,7 +16,7 @@ namespace QuataNex.Common.Protocols.E120.Payloads
             if (this.PDL == 0x02) { return; }
             else if (this.PDL == 0x08)
             {
-                this.BindingUID = new RdmUid(packet, 06);
+                this.BindingUID = new RdmUid(packet, 02);
             }
             else
             { throw new ArgumentException("Payload is the wrong size"); }
