@@ -828,9 +828,9 @@ namespace QuataNex.Common.Protocols.E120.Payloads
     #region Get
 
     /// <summary>
-    /// A GET with no parameter data.
+    /// A GET carrying one byte: the requested lock state number.
     /// </summary>
-    [RdmPayload(Constants.RDM_COMMAND_CLASS.GET, Constants.RDM_PID.LOCK_STATE_DESCRIPTION, Min_PDL = 0, Max_PDL = 0, PageNumber = "11", FormalName = "GET_LOCK_STATE_DESCRIPTION", StandardDocument = StandardDocuments.E137_1)]
+    [RdmPayload(Constants.RDM_COMMAND_CLASS.GET, Constants.RDM_PID.LOCK_STATE_DESCRIPTION, Min_PDL = 1, Max_PDL = 1, PageNumber = "11", FormalName = "GET_LOCK_STATE_DESCRIPTION", StandardDocument = StandardDocuments.E137_1)]
     public class GET_LOCK_STATE_DESCRIPTION : RdmPayload
     { 
         public GET_LOCK_STATE_DESCRIPTION(IBuffer packet) : base(packet) { }
