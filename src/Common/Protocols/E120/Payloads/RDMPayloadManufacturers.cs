@@ -6,11 +6,11 @@ namespace QuataNex.Common.Protocols.E120.Payloads
 {
     /// <summary>
     /// Payload body is a one-byte lock state index followed by its description text, so the
-    /// attribute's 3 byte length allows at most a two-character description.
+    /// attribute's length allows a description of up to 32 characters.
     /// </summary>
     [RdmPayloadAttribute(Constants.RDM_COMMAND_CLASS.GET_RESPONSE,
         Constants.RDM_PID.LOCK_STATE_DESCRIPTION,
-        Min_PDL = 3, Max_PDL = 3,
+        Min_PDL = 1, Max_PDL = 33,
         FormalName = "GET_RESPONSE_LOCK_STATE_DESCRIPTION",
         HelpfulName = "",
         Description = "",
