@@ -369,7 +369,7 @@ namespace QuataNex.Common.Protocols.E120.Payloads
                     {
                         str += Environment.NewLine;
                         str += "\t";
-                        str += $"{atts.DisplayString} = {p.GetValue(this)}";
+                        str += $"{p.Name} = {p.GetValue(this)}";
                     }
                 }
             }
