@@ -95,7 +95,7 @@ namespace QuataNex.Common.Protocols.E120.Payloads
 
                     this.RequestPayload = payload;
 
-                    this.task = this.Responder.SendPacketAsync(new RdmPacket(this.Responder.Uid, Responder.Port.PortUid, 0, payload));
+                    this.task = this.Responder.SendPacketAsync(new RdmPacket(this.Responder.Uid, Responder.Port.PortUid, this.Responder.SubDeviceIndex, payload));
 
                     this.Status = ParameterState.WaitingForGet;
                     break;
