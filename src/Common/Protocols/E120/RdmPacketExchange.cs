@@ -68,7 +68,11 @@ namespace QuataNex.Common.Protocols.E120
             // so commands never overlap.
             if ((transmitTask == null) && (State == RdmMessageState.Idle) && (!HasEmptyQueue))
             {
-                var txPacket = txPacketQueue.Dequeue();
+                Tuple<RdmPacket, TaskCompletionSource<RdmMessageEventArgs>> txPacket;
+                lock (txPacketQueue)
+                {
+                    txPacket = txPacketQueue.Dequeue();
+                }
                 transmitTask = txPacket.Item2;
                 QueueNextTxPacket(txPacket.Item1);
 
@@ -103,6 +107,15 @@ namespace QuataNex.Common.Protocols.E120
                         // can be matched to it.
                         SequencePackets[PacketCounter] = new RdmTxRxPackagePair(transactionNumber, current.CommandPacket, null);
                         TxRetryCount = 0;
+                    }
+                    else
+                    {
+                        TxRetryCount++;
+                        if (TxRetryCount > MAX_TX_RETRIES)
+                        {
+                            TxRetryCount = 0;
+                            State = RdmMessageState.Error;
+                        }
                     }
                 }
             }
@@ -232,7 +245,10 @@ namespace QuataNex.Common.Protocols.E120
         public Task<RdmMessageEventArgs> TransmitPacketAsync(RdmPacket Packet)
         {
             var source = new TaskCompletionSource<RdmMessageEventArgs>();
-            txPacketQueue.Enqueue(new Tuple<RdmPacket, TaskCompletionSource<RdmMessageEventArgs>>(Packet, source));
+            lock (txPacketQueue)
+            {
+                txPacketQueue.Enqueue(new Tuple<RdmPacket, TaskCompletionSource<RdmMessageEventArgs>>(Packet, source));
+            }
             return source.Task;
         }
 
