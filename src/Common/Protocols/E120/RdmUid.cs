@@ -502,7 +502,7 @@ namespace QuataNex.Common.Protocols.E120
             if (Right)
             {
                 //Set the uids: (Higher Float)
-                lowerBoundary.SetValue(lower + ((upper - lower) / 2));
+                lowerBoundary.SetValue(lower + ((upper - lower) / 2) + 1);
             }
             else
             {
