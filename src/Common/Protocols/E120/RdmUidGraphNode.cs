@@ -151,10 +151,10 @@ namespace QuataNex.Common.Protocols.E120
             if (lower == upper)
                 return null;
 
-            // Both halves share the midpoint. Example: 0..10 splits into left 0..5 and right
-            // 5..10.
+            // Both halves share the midpoint when the span is even; otherwise they meet at
+            // adjacent values. Example: 0..10 splits into left 0..5 and right 5..10.
             if (Direction)
-                lower = lower + (upper - lower) / 2;
+                lower = lower + (upper - lower + 1) / 2;
             else
                 upper = lower + (upper - lower) / 2;
 
