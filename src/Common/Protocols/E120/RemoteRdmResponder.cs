@@ -200,7 +200,7 @@ namespace QuataNex.Common.Protocols.E120
 
         public List<RdmSensorStatus> GetSensors()
         {
-            return Sensors.ToList();
+            return Sensors?.ToList() ?? new List<RdmSensorStatus>();
         }
 
 
@@ -355,8 +355,8 @@ namespace QuataNex.Common.Protocols.E120
 
                     break;
 
-                // On an unparseable reply the same index is requested again; SM_Sensor is not
-                // reset when an error drops to Idle.
+                // On an unparseable reply the same index is requested again; a request that fails
+                // with an error moves on to the next index.
                 case States.ProcessSensorsDefinitions:
                     if (result.MsgState == RdmMessageState.Complete)
                     {
@@ -370,7 +370,10 @@ namespace QuataNex.Common.Protocols.E120
                             State = States.GetSensorsDefinitions;
                     }
                     else if (result.MsgState == RdmMessageState.Error)
-                        State = States.Idle;
+                    {
+                        SM_Sensor++;
+                        State = States.GetSensorsDefinitions;
+                    }
 
                     break;
 
