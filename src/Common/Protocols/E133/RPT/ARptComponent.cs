@@ -595,8 +595,7 @@ namespace QuataNex.Common.Protocols.E133.RPT
         /// <param name="tick"></param>
         public virtual void Tick(long tick)
         {
-            // Tick dereferences vDevice without a null check, so it assumes the component is a
-            // virtual network device.
+            // Components without a virtual network skip the network check below.
             IVirtualNetworkDevice? vDevice = this as IVirtualNetworkDevice;
 
             if (State != States.Closed)
@@ -606,7 +605,7 @@ namespace QuataNex.Common.Protocols.E133.RPT
                 ProcessReceivedPacket();
             }
 
-            if (!vDevice.IsConnected)
+            if (vDevice != null && !vDevice.IsConnected)
             {
                 // Losing the network drops the session and expires the retry delay, so
                 // reconnection starts as soon as the network returns.
@@ -663,6 +662,7 @@ namespace QuataNex.Common.Protocols.E133.RPT
                         else
                         {
                             Log.Error("Attempted to open a network connection from an RPT component which does not have access to a network stack.");
+                            break;
                         }
                     }
 
