@@ -62,11 +62,12 @@ namespace QuataNex.Common.Protocols.E133.RPT
 		public virtual void StartRdmDiscovery(bool background = false)
 		{
 			bool doIncrement = false;
+			var previousUids = rdmDevices.Values.Select((v) => v.Uid).ToArray();
 			
 			if (!background)
 			{
-				// A foreground discovery always rebuilds the list and does not raise the change
-				// number.
+				// A foreground discovery always rebuilds the list and raises the change number
+				// only when the set of responders differs from the previous pass.
 				rdmDevices.Clear();
 			}
 			else
@@ -95,6 +96,12 @@ namespace QuataNex.Common.Protocols.E133.RPT
 					// port sends nothing.
 					if (background) doIncrement = true;
 				}
+			}
+			
+			if (!background && (previousUids.Length != rdmDevices.Values.Count() ||
+			    previousUids.Any((u) => !rdmDevices.ContainsUid(u))))
+			{
+				doIncrement = true;
 			}
 			
 			if (doIncrement)
