@@ -43,7 +43,7 @@ namespace QuataNex.Common.Protocols.E133.RPT
 
 		public override void SetIdentifying(bool identify)
 		{
-			IsIdentifying = true;
+			IsIdentifying = identify;
 		}
 
 		public override void SetLabel(string label)
