@@ -108,15 +108,12 @@ namespace QuataNex.Common.Ticks
 
         #region Internal Methods
         /// <summary>
-        /// Finds the runner holding this object's hash; throws NullReferenceException when none
-        /// does.
+        /// Flags every entry registered for this object, in any runner, to tick on the next cycle.
         /// </summary>
         public static void ResetTickDelay(object obj)
         {
-            // The key is the caller object's hash, while RequestTicks keys entries by the
-            // TickStruct hash, so the two match only if those hashes coincide.
-            var key = obj.GetHashCode();
-            tickRunners.Where(t => t.Value.HasObjectHash(key)).Select(t => t.Value).FirstOrDefault().ResetTickDelay(key);
+            // Entries are keyed by the TickStruct hash, so each runner matches the object itself.
+            foreach (var t in tickRunners.Values) t.ResetTickDelay(obj);
 
         }
         #endregion Internal Methods
@@ -317,14 +314,14 @@ namespace QuataNex.Common.Ticks
                 // Now is taken once per cycle so all tasks in a cycle see the same time.
                 Now = HighResolutionDateTime.Tick;
 
-                if (!Paused)
+                if (!Paused || stopRequested)
                 {
                     TickStruct[] ts;
                     // Snapshot under the lock so tasks may register more ticks while this cycle
                     // runs without changing the loop's collection.
                     lock (tickCollectionLock) ts = tickObjects.Values.ToArray();
 
-                    // Stop is checked only while not paused, so a paused runner never ends its
+                    // Stop is checked even while paused, so a paused runner still ends its
                     // thread.
                     if (stopRequested)
                     {
@@ -436,8 +433,13 @@ namespace QuataNex.Common.Ticks
 
         public void ResetTickDelay(object obj)
         {
-            ResetTickDelay(obj.GetHashCode());
-            
+            lock (tickCollectionLock)
+            {
+                foreach (var t in tickObjects.Values)
+                {
+                    if (ReferenceEquals(t.Object, obj)) t.OverrideTimer = true;
+                }
+            }
         }
 
         public void ResetTickDelay(int hash)
@@ -457,7 +459,7 @@ namespace QuataNex.Common.Ticks
 
         private bool Paused = false;
 
-
+        private Thread tickerThread;
 
         private string RunnerName;
 
@@ -474,15 +476,17 @@ namespace QuataNex.Common.Ticks
             if (Paused)
             {
                 Paused = false;
-                return;
+                if (!stopRequested) return;
             }
 
+            if (stopRequested && tickerThread != null && tickerThread != Thread.CurrentThread) tickerThread.Join();
             stopRequested = false;
             var thread = new Thread(this.Ticker)
             {
                 Name = RunnerName
 
             };
+            tickerThread = thread;
 
             thread.Start();
         }
@@ -511,7 +515,7 @@ namespace QuataNex.Common.Ticks
         {
             get
             {
-                return DateTime.FromFileTimeUtc(Tick);
+                return new DateTime(Tick, DateTimeKind.Utc);
             }
         }
 
