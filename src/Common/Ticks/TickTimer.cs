@@ -237,11 +237,12 @@ namespace QuataNex.Common.Ticks
         {
             this.IsPaused = false;
 
-            // A pausedAt of 0 means Pause was never called, so no extension is applied. pausedAt
-            // is never reset, so a repeated Continue extends the deadline again.
+            // A pausedAt of 0 means no Pause is pending, so no extension is applied. pausedAt
+            // is reset after use, so a repeated Continue does not extend the deadline again.
             if (this.pausedAt != 0)
             {
                 Extend(tick - pausedAt);
+                this.pausedAt = 0;
             }
         }
 
