@@ -50,13 +50,14 @@ namespace QuataNex.Common.UI
 
             writer.WritePropertyObject("items");
 
-            // GetElementType is only set for real arrays, so a List or other IEnumerable property
-            // throws NullReferenceException here.
-            if (info.PropertyType.GetElementType().IsClass && (info.PropertyType.GetElementType() != typeof(string) && !UseToString.Contains(info.PropertyType.GetElementType())))
+            // Arrays use their element type, generic collections their first type argument,
+            // and anything else is shown as strings.
+            Type itemType = GetItemType(info.PropertyType);
+            if (itemType.IsClass && (itemType != typeof(string) && !UseToString.Contains(itemType)))
             {
                 writer.WritePropertyName("type", "object");
                 writer.WritePropertyName("properties");
-                writer.WritePropertiesOfType(info.PropertyType.GetElementType());
+                writer.WritePropertiesOfType(itemType);
             }
             else
             {
@@ -70,6 +71,12 @@ namespace QuataNex.Common.UI
             writer.WriteEndObject();
 
             writer.WriteEndObject();
+        }
+
+        private static Type GetItemType(Type type)
+        {
+            if (type.GetElementType() != null) return type.GetElementType();
+            return type.IsGenericType ? type.GetGenericArguments()[0] : typeof(string);
         }
 
         public static void WritePropertiesOfType(this JsonWriter writer, Type type)
@@ -89,13 +96,12 @@ namespace QuataNex.Common.UI
                     // being expanded.
                     if (info.PropertyType.IsClass && (info.PropertyType != typeof(string) && !UseToString.Contains(info.PropertyType)))
                     {
-                        // Only direct self-reference is caught; a cycle through another type still
-                        // recurses until the stack overflows.
-                        if (info.PropertyType == type) 
+                        // Only direct self-reference or a collection of the same type is caught; a
+                        // cycle through another type still recurses until the stack overflows.
+                        if (info.PropertyType == type || (info.PropertyType.GetInterface("IEnumerable") != null && GetItemType(info.PropertyType) == type))
                             throw new ArgumentException("Can not process recursive types");
                     
-                        // Any class implementing IEnumerable goes to CreateArray, which needs an
-                        // array type.
+                        // Any class implementing IEnumerable goes to CreateArray.
                         if (info.PropertyType.GetInterface("IEnumerable") != null)
                         {
                             writer.CreateArray(info);
