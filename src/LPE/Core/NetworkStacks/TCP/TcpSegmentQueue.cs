@@ -163,18 +163,24 @@ namespace QuataNex.LPE.Core.NetworkStacks.TCP
                 }
 
                 // Otherwise, fully acknowledged segments are removed from the head, stopping at
-                // the first one that ends past the ack. The Lowest and Highest bounds are not
-                // updated in this loop.
+                // the first one that ends past the ack. The Lowest bound is updated when the
+                // loop stops.
                 while (true)
                 {
                     var node = SegmentStore.FirstOrDefault();
-                    if (node == null) return;
+                    if (node == null)
+                    {
+                        this.LowestSequenceNumberInQueue = 0;
+                        this.HighestSequenceNumberInQueue = 0;
+                        return;
+                    }
                     if ((node.SegmentTextLength + node.SequenceNumber).LessThanOrEqual(acknowledgmentNumber))
                     {
                         SegmentStore.Remove(node);
                     }
                     else
                     {
+                        this.LowestSequenceNumberInQueue = node.SequenceNumber;
                         return;
                     }
                 }
