@@ -300,8 +300,8 @@ namespace QuataNex.LPE.Core.NetworkStacks.TCP
                 Logging.MainApplicationLog.Warn($"TCP MMS Option being generated that is greater than 1460.");
             }
 
-            // Kind 2, length 4, then the value with its low byte first.
-            return new MaximumSegmentSizeOption(new byte[] { 2, 4, (byte)(MMS & 0xFF), (byte)((MMS >> 8) & 0xFF) }, 0, 4);
+            // Kind 2, length 4, then the value with its high byte first.
+            return new MaximumSegmentSizeOption(new byte[] { 2, 4, (byte)((MMS >> 8) & 0xFF), (byte)(MMS & 0xFF) }, 0, 4);
         }
 
         /// <summary>
@@ -326,8 +326,8 @@ namespace QuataNex.LPE.Core.NetworkStacks.TCP
         /// </summary>
         public static TimeStampOption GenerateWindowScaleFactorOption(uint TSValue, uint EchoReply)
         {
-            // Kind 8, length 10, then two 32-bit values, each with its low byte first.
-            return new TimeStampOption(new byte[] { 8, 10, (byte)(TSValue & 0xFF), (byte)((TSValue >> 8) & 0xFF), (byte)((TSValue >> 16) & 0xFF), (byte)((TSValue >> 24) & 0xFF), (byte)(EchoReply & 0xFF), (byte)((EchoReply >> 8) & 0xFF), (byte)((EchoReply >> 16) & 0xFF), (byte)((EchoReply >> 24) & 0xFF) }, 0, 10);
+            // Kind 8, length 10, then two 32-bit values, each with its high byte first.
+            return new TimeStampOption(new byte[] { 8, 10, (byte)((TSValue >> 24) & 0xFF), (byte)((TSValue >> 16) & 0xFF), (byte)((TSValue >> 8) & 0xFF), (byte)(TSValue & 0xFF), (byte)((EchoReply >> 24) & 0xFF), (byte)((EchoReply >> 16) & 0xFF), (byte)((EchoReply >> 8) & 0xFF), (byte)(EchoReply & 0xFF) }, 0, 10);
         }
         #endregion
 
