@@ -853,6 +853,8 @@ namespace QuataNex.LPE.Core.NetworkStacks.TCP
                             }
                             else
                             {
+                                ReceiveStream = new CircularMemoryBuffer((int)ReceiveBufferStartingSize);
+
                                 var reply = InitialiseReply();
 
                                 reply.SequenceNumber = ISS;
@@ -1289,15 +1291,20 @@ namespace QuataNex.LPE.Core.NetworkStacks.TCP
                                         //https://tools.ietf.org/html/rfc793#page-42
                                         //If the data in the new segment has already been received, it can be safely ignored..
                                         //If the received length is off the end of the expected data, only the data up to the end of the window should be accepted.
-                                        if (size < RCV_WND)
+                                        if (size <= RCV_WND)
                                         {
                                             //This handles both the situation of what we need accepted and if its smaller then the window.
-                                            if (size > 0)
+                                            if (size > 0 && SEG.SequenceNumber.LessThanOrEqual(RCV_NXT))
                                             {
-                                                // The payload is appended in arrival order at
-                                                // RCV_NXT.
-                                                ReceiveStream.Write(data, 0, size);
-                                                RCV_NXT += (uint)size;
+                                                // Only bytes from RCV_NXT onwards are appended;
+                                                // bytes already received are skipped, and a
+                                                // segment starting beyond RCV_NXT is not stored.
+                                                var offset = (int)(RCV_NXT - SEG.SequenceNumber);
+                                                if (offset < size)
+                                                {
+                                                    ReceiveStream.Write(data, offset, size - offset);
+                                                    RCV_NXT += (uint)(size - offset);
+                                                }
                                             }
 
 
