@@ -83,7 +83,13 @@ namespace QuataNex.LPE.Core.NetworkStacks.TCP
             }
 
             TaskCompletionSource<VirtualTCPConnection> newPending = new TaskCompletionSource<VirtualTCPConnection>();
-            pendingAcceptQueue.Enqueue(newPending);
+            lock (this)
+            {
+                if (State == ListenerState.Stopping || State == ListenerState.Stopped)
+                    newPending.TrySetCanceled();
+                else
+                    pendingAcceptQueue.Enqueue(newPending);
+            }
 
             // This blocks until a later Tick completes the task, so calling it from the tick
             // thread would deadlock.
@@ -98,9 +104,15 @@ namespace QuataNex.LPE.Core.NetworkStacks.TCP
                 throw new InvalidOperationException("Can not accept a connection before starting to listen");
 
             TaskCompletionSource<VirtualTCPConnection> newPending = new TaskCompletionSource<VirtualTCPConnection>();
-            // The queue is not locked here. Waiters are completed in first-in, first-out order by
-            // Tick, and only while the listener is Listening.
-            pendingAcceptQueue.Enqueue(newPending);
+            // The queue is locked here. Waiters are completed in first-in, first-out order by
+            // Tick, and only while the listener is Listening. A waiter added after stop is cancelled.
+            lock (this)
+            {
+                if (State == ListenerState.Stopping || State == ListenerState.Stopped)
+                    newPending.TrySetCanceled();
+                else
+                    pendingAcceptQueue.Enqueue(newPending);
+            }
 
             return newPending.Task;
         }
@@ -174,6 +186,9 @@ namespace QuataNex.LPE.Core.NetworkStacks.TCP
                             conn = null;
                     }
                 }
+
+                while (pendingAcceptQueue.Count > 0)
+                    pendingAcceptQueue.Dequeue().TrySetCanceled();
             }
 
             Log.Debug($"{tcpLayer.NetworkStack.MAC} - {tcpLayer.NetworkStack.IPv4Address} - {LocalIPEndPoint.Port} Listener stopped.");
@@ -240,19 +255,22 @@ namespace QuataNex.LPE.Core.NetworkStacks.TCP
                     }
 
                     // Waiters are paired with completed connections one for one. Waiters left over
-                    // stay queued for later ticks, and if the listener stops they are never
-                    // completed.
-                    while (pendingAcceptQueue.Count > 0 && Pending)
+                    // stay queued for later ticks, and if the listener stops they are
+                    // cancelled.
+                    lock (this)
                     {
-                        TaskCompletionSource<VirtualTCPConnection> source = pendingAcceptQueue.Dequeue();
+                        while (pendingAcceptQueue.Count > 0 && Pending)
+                        {
+                            TaskCompletionSource<VirtualTCPConnection> source = pendingAcceptQueue.Dequeue();
 
-                        VirtualTCPConnection conn = AcceptQueue.Dequeue();
-                        connections.Remove(conn);
-                        // The connection is handed to the TCP layer before the waiter's task
-                        // completes, so the layer already manages it when the caller resumes.
-                        OnConnectionReady(conn);
-                        source.SetResult(conn);
-                        Pending = AcceptQueue.Count > 0;
+                            VirtualTCPConnection conn = AcceptQueue.Dequeue();
+                            connections.Remove(conn);
+                            // The connection is handed to the TCP layer before the waiter's task
+                            // completes, so the layer already manages it when the caller resumes.
+                            OnConnectionReady(conn);
+                            source.SetResult(conn);
+                            Pending = AcceptQueue.Count > 0;
+                        }
                     }
                     break;
                 case ListenerState.Created:
