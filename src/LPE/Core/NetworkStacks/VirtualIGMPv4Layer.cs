@@ -435,6 +435,10 @@ namespace QuataNex.LPE.Core.NetworkStacks
 				{
 					return; // not a membership query
 				}
+				if (LeaveRequested)
+				{
+					return; // leave pending, let the timer finish it
+				}
 				timer.Stop();
 				LastHostFlag = false;
 				state = State.IdleMember;
