@@ -13,7 +13,7 @@ namespace QuataNex.LPE.Core.NetworkStacks
         IVirtualNetworkStack IVirtualNetworkLayer.NetworkStack => networkStack;
 
         /// <summary>
-        /// Maps each UDP port to one handler. Not locked, so it is shared between callers and the
+        /// Maps each UDP port to one handler. Locked, as it is shared between callers and the
         /// receive path.
         /// </summary>
         private Dictionary<ushort, Action<ReceivedUdpPacket>> ListeningPorts;
@@ -29,26 +29,32 @@ namespace QuataNex.LPE.Core.NetworkStacks
         /// </summary>
         public void StartListening(Action<ReceivedUdpPacket> onReceived, params ushort[] ports)
         {
-            foreach (var port in ports)
+            lock (ListeningPorts)
             {
-                if (ListeningPorts.ContainsKey(port))
+                foreach (var port in ports)
                 {
-                    ListeningPorts[port] = onReceived;
-                }
-                else
-                {
-                    ListeningPorts.Add(port, onReceived);
+                    if (ListeningPorts.ContainsKey(port))
+                    {
+                        ListeningPorts[port] = onReceived;
+                    }
+                    else
+                    {
+                        ListeningPorts.Add(port, onReceived);
+                    }
                 }
             }
         }
 
         public void StopListening(params ushort[] ports)
         {
-            foreach (var port in ports)
+            lock (ListeningPorts)
             {
-                if (ListeningPorts.ContainsKey(port))
+                foreach (var port in ports)
                 {
-                    ListeningPorts.Remove(port);
+                    if (ListeningPorts.ContainsKey(port))
+                    {
+                        ListeningPorts.Remove(port);
+                    }
                 }
             }
         }
@@ -60,7 +66,13 @@ namespace QuataNex.LPE.Core.NetworkStacks
         public bool OnReceivePacket(ReceivedUdpPacket udpPacket)
         {
             //Check to see if anything is listening.
-            if (ListeningPorts.TryGetValue(udpPacket.dstPort, out Action<ReceivedUdpPacket> update))
+            Action<ReceivedUdpPacket> update;
+            bool found;
+            lock (ListeningPorts)
+            {
+                found = ListeningPorts.TryGetValue(udpPacket.dstPort, out update);
+            }
+            if (found)
             {
                 update?.Invoke(udpPacket);
                 return true;
