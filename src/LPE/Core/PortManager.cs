@@ -117,7 +117,7 @@ namespace QuataNex.LPE.Core
 			while (_hasStarted && !_shouldStop && NIC != null)
 			{
 				//If it wasn't packets we received, we try to spin and wait for a few micro seconds and lock up less of the porcessor time. 
-				if (NIC.ReceivePackets() == false)
+				if (NIC?.ReceivePackets() == false)
 				{
 					ReceiveSpinWait.SpinOnce();
 				}
