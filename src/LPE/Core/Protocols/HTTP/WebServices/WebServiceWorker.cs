@@ -14,7 +14,7 @@ namespace QuataNex.LPE.Core.Protocols.HTTP.WebServices
 
 		private VirtualTCPListener listenerSocket;
 		private int httpPort;
-		ThreadStartDelegateWrapper[] mSocketWrapper;
+		ThreadStartDelegateWrapper[] mSocketWrapper = new ThreadStartDelegateWrapper[MaxThreads];
 		private bool mListen;
 		private ILog log;
 		private Task<VirtualTCPConnection> pendingConnection;
@@ -39,8 +39,10 @@ namespace QuataNex.LPE.Core.Protocols.HTTP.WebServices
 				mSocketWrapper = new ThreadStartDelegateWrapper[MaxThreads];
 				mListen = true;
 			}
-			catch
-			{ }
+			catch (Exception ex)
+			{
+				log?.Error("Failed to open HTTP listener on port " + thisPort + ". " + ex.Message);
+			}
 
 		}
 
@@ -128,7 +130,7 @@ namespace QuataNex.LPE.Core.Protocols.HTTP.WebServices
 				if (pendingConnection.IsCompleted)
 				{
 					VirtualTCPConnection client = pendingConnection.Result;
-					log.Debug("HTTP Client accepted");
+					log?.Debug("HTTP Client accepted");
 
 					int free = GetFreeThread();
 					if (free > -1)
@@ -137,7 +139,7 @@ namespace QuataNex.LPE.Core.Protocols.HTTP.WebServices
 					}
 					else
 					{
-						log.Warn("Connection exhausted on HTTP Server.");
+						log?.Warn("Connection exhausted on HTTP Server.");
 						// With every slot taken the new client is closed right away rather than
 						// queued.
 						pendingConnection.Result.Close();
@@ -148,7 +150,10 @@ namespace QuataNex.LPE.Core.Protocols.HTTP.WebServices
 				}
 				
 			}
-			catch { }
+			catch
+			{
+				pendingConnection = null;
+			}
 		}
 
 
@@ -193,7 +198,7 @@ namespace QuataNex.LPE.Core.Protocols.HTTP.WebServices
 				Active = false;
 				
 				
-				log.Info("Closing HTTP connection");
+				log?.Info("Closing HTTP connection");
 				try
 				{
 					if(tcpClient != null)
@@ -203,7 +208,7 @@ namespace QuataNex.LPE.Core.Protocols.HTTP.WebServices
 				}
 				catch (Exception ex)
 				{
-					log.Error("Failed to graciously close a virtual TCP connection for a web service worker. " + ex.Message);
+					log?.Error("Failed to graciously close a virtual TCP connection for a web service worker. " + ex.Message);
 				}
 				return true;
 			}
