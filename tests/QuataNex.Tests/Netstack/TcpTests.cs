@@ -16,13 +16,13 @@ namespace QuataNex.Tests.Netstack
 		private static IPAddress NodeAddress => InProcessLibrary.TcpNode.GetAllIPv4Addresses().First();
 
 		/// <summary>Sends the request and reads until the device closes the connection.</summary>
-		internal static string Get(IPAddress address, string path)
+		internal static string Get(IPAddress address, string path, string method = "GET")
 		{
 			using var tcp = new TcpClient(new IPEndPoint(Peer.Address, 0));
 			Assert.True(tcp.ConnectAsync(address, 80).Wait(5000), "connect");
 			var stream = tcp.GetStream();
 			stream.ReadTimeout = 10000;
-			var request = Encoding.ASCII.GetBytes($"GET {path} HTTP/1.1\r\nHost: {address}\r\n\r\n");
+			var request = Encoding.ASCII.GetBytes($"{method} {path} HTTP/1.1\r\nHost: {address}\r\n\r\n");
 			stream.Write(request, 0, request.Length);
 			using var reader = new StreamReader(stream, Encoding.ASCII);
 			return reader.ReadToEnd();
@@ -37,6 +37,8 @@ namespace QuataNex.Tests.Netstack
 			Assert.Contains("</html>", page);
 
 			Assert.StartsWith("HTTP/1.1 404 Not Found\r\n", Get(NodeAddress, "/missing.html"));
+			// A method longer than GET still finds the directory: the page is served, not dropped.
+			Assert.StartsWith("HTTP/1.1 200 OK\r\n", Get(NodeAddress, "/", "POST"));
 		}
 
 		[Fact]

@@ -211,7 +211,7 @@ namespace QuataNex.LPE.Core.Protocols.HTTP.WebServices
 			}
 
 			//Remove PathTo This Web Server
-			sDirName = System.Web.HttpUtility.UrlDecode(sRequest.Substring(sRequest.IndexOf("/"), sRequest.LastIndexOf("/") - 3));
+			sDirName = System.Web.HttpUtility.UrlDecode(sRequest.Substring(sRequest.IndexOf("/"), sRequest.LastIndexOf("/") - sRequest.IndexOf("/") + 1));
 			if (sDirName == "/")
 			{
 				sLocalDir = rootWebServer;
@@ -317,7 +317,7 @@ namespace QuataNex.LPE.Core.Protocols.HTTP.WebServices
 				string fileContents = System.IO.File.ReadAllText(sPhysicalFilePath); ;
 				fileContents = ProcessDynamicText(fileContents);
 				SendHeader(e.ConnectionId, sHttpVersion, sMimeType, " 200 OK");
-				Log.Debug("Sending text file " + sPhysicalFilePath);
+				WriteLine("Sending text file " + sPhysicalFilePath);
 
 				Worker.SendLine(e.ConnectionId, fileContents);
 				WriteLine("HTTP sent file: " + sPhysicalFilePath + " segments.");
@@ -388,7 +388,7 @@ namespace QuataNex.LPE.Core.Protocols.HTTP.WebServices
 
 				// Send the data
 				byte[] b = new byte[20 * 219000];
-				Log.Debug("Sending file " + sPhysicalFilePath);
+				WriteLine("Sending file " + sPhysicalFilePath);
 
 				int count;
 				int segments = 0;
@@ -438,7 +438,7 @@ namespace QuataNex.LPE.Core.Protocols.HTTP.WebServices
 		{
 			int i;
 
-			System.IO.StreamReader tr2;                     // StreamReader object
+			System.IO.StreamReader tr2 = null;              // StreamReader object
 			string sLine = "";                              // Temp string to hold sLine
 			string sMimeType = "";                          // Temp to hold Mime type
 			string sExtension = "";                         // Extension of the requested file
@@ -485,6 +485,10 @@ namespace QuataNex.LPE.Core.Protocols.HTTP.WebServices
 			}
 			catch
 			{
+			}
+			finally
+			{
+				tr2?.Close();
 			}
 			// When the file cannot be read, or no key matches, the result is "" and SendHeader
 			// then sends text/html.
@@ -577,7 +581,7 @@ namespace QuataNex.LPE.Core.Protocols.HTTP.WebServices
 
 		public string GetTheDefaultFileName(string sLocalDirectory)
 		{
-			System.IO.StreamReader tr2; // StreamReader object
+			System.IO.StreamReader tr2 = null; // StreamReader object
 			string sLine = "";  // Tem string
 
 			try
@@ -593,6 +597,10 @@ namespace QuataNex.LPE.Core.Protocols.HTTP.WebServices
 			}
 			catch
 			{ }
+			finally
+			{
+				tr2?.Close();
+			}
 			// Checked again because the loop may end on end of file, or in the catch, without
 			// finding a file.
 			if (System.IO.File.Exists(sLocalDirectory + sLine))
