@@ -62,7 +62,7 @@ namespace QuataNex.LPE.Json
 								{
 									// Universes come in nice blocks of 16, so don't allow wraparounds while inserting a new universe.
 									// Machines usually have contiguous universes, blocks of 16.
-									while ((nextUniv & 0x7FF0) != ((nextUniv + reqNumUniv) & 0x7FF0))
+									while ((nextUniv & 0x7FF0) != ((nextUniv + reqNumUniv - 1) & 0x7FF0))
 									{
 										nextUniv++;
 									}
