@@ -41,9 +41,8 @@ namespace Makaretu.Dns
                 }
             }
 
-            // Invoked without a null check, so a handler must be subscribed before the first
-            // packet arrives.
-            MessageReceived(result, msg);
+            // Packets that arrive before any handler is subscribed are dropped.
+            MessageReceived?.Invoke(result, msg);
         }
 
         public MulticastClientBase(ILog log)
