@@ -39,14 +39,13 @@ namespace QuataNex.RdmEmulator
             PidHandlerStorage = new PidHandlerStorage(this);
             DeviceIndex = RegisterWithManager();
             Counters = new RdmCounters(DeviceIndex);
-            // Log is only assigned further down, so the personality storage gets the value Log
-            // holds at this point.
+            Log = Logging.CreateNewEmulatedDeviceLog("RDM", uid.DisplayString, string.Format("RDM\\{0} {1}", uid.SafeString, DeviceIndex));
+            // Log is assigned above, so the personality storage gets the device log.
             personalityStorage = new DmxPersonalityStorage(Log);
             queuedMessageStack = new QueuedMessageStack(this);
             SubDevices = new SubDeviceStorage(this);
             RootSensorStorage = new SensorStorage(this, true);
             SubDeviceSensorStorage = new SensorStorage(this, false);
-            Log = Logging.CreateNewEmulatedDeviceLog("RDM", uid.DisplayString, string.Format("RDM\\{0} {1}", uid.SafeString, DeviceIndex));
             Log.Info("*******************************************");
             Log.Info("RDM responder initialised UID " + uid.DisplayString);
         }
@@ -581,7 +580,7 @@ namespace QuataNex.RdmEmulator
             }
 
             // With a bad PDL a directly addressed request returns a FORMAT_ERROR NACK here. A
-            // broadcast with a bad PDL is not returned early and still reaches the handler below.
+            // broadcast with a bad PDL is dropped without a reply and never reaches the handler.
             if (!RdmPayload.IsLegalLength(packet.Payload))
             {
                 Counters[pid].IllegalFormat++;
@@ -591,6 +590,7 @@ namespace QuataNex.RdmEmulator
                 {
                     return GenerateResponse(packet, new RDM_NACK_REASON(cc, pid, RDM_NACK_REASONS.FORMAT_ERROR), RDM_RESPONSE_TYPE.ACK);
                 }
+                return null;
             }
 
             // The handler runs for broadcasts too, so broadcast SETs still change state. Only the
