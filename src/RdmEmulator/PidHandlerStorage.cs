@@ -75,7 +75,7 @@ namespace QuataNex.RdmEmulator
 
             // On a sub device the PID's payload attribute must allow sub-device use; the root
             // device, index 0, skips this check.
-            if(this.Host.SubDeviceIndex != 0 && !RdmPayload.GetPayloadAttribute((byte)cc, pid).CanSendToSubDevices)
+            if(this.Host.SubDeviceIndex != 0 && RdmPayload.GetPayloadAttribute((byte)cc, pid)?.CanSendToSubDevices == false)
             {
                 this.Host.Log.Error($"Can not add pid {pid} to a sub device");
                 return;
