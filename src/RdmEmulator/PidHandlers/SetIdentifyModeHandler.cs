@@ -19,9 +19,9 @@ namespace QuataNex.RdmEmulator.PidHandlers {
         public override RdmResponseInfo ProcessMessage(RdmPacket rdmPacket) {
             SET_IDENTIFY_MODE request = rdmPacket.Payload as SET_IDENTIFY_MODE;
             if (request != null) {
-                // Only the two boundary values 0x00 and 0xFF are rejected; every other byte is
-                // stored as given.
-                if (request.IdentifyMode == 0x00 || request.IdentifyMode == 0xFF) {
+                // Only the two defined values 0x00 and 0xFF are stored; every other byte is
+                // rejected.
+                if (request.IdentifyMode != 0x00 && request.IdentifyMode != 0xFF) {
                     this.RootDevice.Log.Warn("SET_IDENTIFY_MODE containined a mode that is undefined.");
                     return this.Nack(rdmPacket, RDM_NACK_REASONS.DATA_OUT_OF_RANGE);
                 }
