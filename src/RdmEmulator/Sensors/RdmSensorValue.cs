@@ -138,7 +138,16 @@ namespace QuataNex.RdmEmulator.Sensors
 
 		public void ClearRecords()
 		{
-			// Re-applies the present value; lowest, highest and recorded values stay as they are.
+			// Resets lowest, highest and recorded values to the present value, then re-applies it.
+			if (Definition.RecordLowestAndHighest)
+			{
+				LowestValue = PresentValue;
+				HighestValue = PresentValue;
+			}
+			if (Definition.Recordable)
+			{
+				RecordedValue = PresentValue;
+			}
 			SetSensorValue(PresentValue);
 		}
 
