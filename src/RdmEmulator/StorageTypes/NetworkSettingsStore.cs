@@ -89,9 +89,9 @@ namespace QuataNex.RdmEmulator.StorageTypes
 
 		public void ApplyConfiguration()
 		{
-			// A static address is applied only when a mask is also pending; these two values are
-			// not cleared afterwards, so they are applied again on every call.
-			if (StaticIPToBeApplied != null)
+			// A static address is applied only when a mask is also pending and DHCP is neither
+			// active nor being enabled; these two values are not cleared afterwards.
+			if (StaticIPToBeApplied != null && (DHCPEnableToBeApplied == false || (DHCPEnableToBeApplied == null && !IsDHCPEnabled)))
 			{
 				if(NetMaskToBeApplied != null)
 				{
