@@ -176,6 +176,7 @@ namespace QuataNex.Tests.ArtNet
 			string dir = Path.Combine(Directory.GetCurrentDirectory(), "Protocols", "ArtNet");
 			Directory.CreateDirectory(dir);
 			string file = Path.Combine(dir, "Art-NetOemCodes.h");
+			string shipped = File.Exists(file) ? File.ReadAllText(file) : null;
 			File.WriteAllText(file,
 				"#define OemTestNode 0x7ff0 //Manufacturer: Test Maker ProductName: Test Node NumDmxIn: 0 NumDmxOut: 4 DmxPortPhysical: y RdmSupported: y SupportEmail: a@b.c SupportName: Support CoWeb: example.com\n");
 			try
@@ -186,7 +187,8 @@ namespace QuataNex.Tests.ArtNet
 			}
 			finally
 			{
-				File.Delete(file);
+				// The program's own table, copied beside the tests, stays for the tests that start it.
+				if (shipped == null) File.Delete(file); else File.WriteAllText(file, shipped);
 			}
 		}
 
