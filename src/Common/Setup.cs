@@ -15,7 +15,7 @@ namespace QuataNex.Common
         
     public static class Setup
     {
-        public static ushort DefaultEataManufacturer { get; private set; } = 0x4f43;
+        public static ushort DefaultEataManufacturer { get; private set; } = Protocols.E120.Constants.QuataNexEstaCode;
         private static bool init = false;
         private enum States
         {
@@ -83,7 +83,7 @@ namespace QuataNex.Common
             {
                 // Starting without prior setup applies these built-in defaults, so a custom config
                 // must go through SetupLibrary before StartLibrary.
-                SetupLibrary(new SetupConfig() { DefaultEstaManufacturer = 0x4f43, ResponderType = typeof(RemoteRdmResponder) });
+                SetupLibrary(new SetupConfig() { DefaultEstaManufacturer = Protocols.E120.Constants.QuataNexEstaCode, ResponderType = typeof(RemoteRdmResponder) });
             }
             // STOPPED is final: once StopLibrary has run, starting again throws.
             if(State == States.STOPPED)

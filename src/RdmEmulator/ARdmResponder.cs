@@ -469,7 +469,7 @@ namespace QuataNex.RdmEmulator
             // here except 0xFFFF, the all-sub-devices call, which is handled further down. A NACK
             // is only sent back for a directly addressed request; broadcasts are counted and
             // dropped.
-            if (packet.SubDevice > SubDeviceCount && packet.SubDevice != 0xFFFF)
+            if (packet.SubDevice > SubDeviceCount && packet.SubDevice != RDM_ADDRESSING.SUB_DEVICE_AND_SENSOR.ALL_DEVICES)
             {
                 Log.Warn(string.Format("Received an RDM message for sub device {0} which is not valid for this responder.", packet.SubDevice));
                 Counters[pid].NACK++;
@@ -512,7 +512,7 @@ namespace QuataNex.RdmEmulator
             // NACKed when addressed to this device and counted as an illegal format when
             // broadcast. A SET to all sub-devices is only allowed when the handler declares
             // SupportsSubDeviceAllCall.
-            if (packet.SubDevice == 0xFFFF)
+            if (packet.SubDevice == RDM_ADDRESSING.SUB_DEVICE_AND_SENSOR.ALL_DEVICES)
             {
                 if (cc == RDM_CC.GET_COMMAND)
                 {

@@ -28,7 +28,7 @@ namespace QuataNex.RdmEmulator.PidHandlers
                 if (request.PanInversionRaw > 0x01)
                     return Nack(rdmPacket, RDM_NACK_REASONS.DATA_OUT_OF_RANGE);
 
-                if (rdmPacket.SubDevice == 0xffff) {
+                if (rdmPacket.SubDevice == RDM_ADDRESSING.SUB_DEVICE_AND_SENSOR.ALL_DEVICES) {
                     foreach (var sd in RootDevice.SubDevices) {
                         var store = sd.GetShardData<MovingSettingsStore>();
                         store?.PanInvert.Set(newPIP, true);
@@ -91,7 +91,7 @@ namespace QuataNex.RdmEmulator.PidHandlers
                 if (request.TiltInversionRaw > 0x01)
                     return Nack(rdmPacket, RDM_NACK_REASONS.DATA_OUT_OF_RANGE);
 
-                if (rdmPacket.SubDevice == 0xffff) {
+                if (rdmPacket.SubDevice == RDM_ADDRESSING.SUB_DEVICE_AND_SENSOR.ALL_DEVICES) {
                     foreach (var sd in RootDevice.SubDevices) {
                         var store = sd.GetShardData<MovingSettingsStore>();
                         store?.TiltInvert.Set(newTIP, true);
@@ -153,7 +153,7 @@ namespace QuataNex.RdmEmulator.PidHandlers
                 if (request.PanTiltSwapRaw > 0x01)
                     return Nack(rdmPacket, RDM_NACK_REASONS.DATA_OUT_OF_RANGE);
 
-                if (rdmPacket.SubDevice == 0xffff) {
+                if (rdmPacket.SubDevice == RDM_ADDRESSING.SUB_DEVICE_AND_SENSOR.ALL_DEVICES) {
                     foreach (var sd in RootDevice.SubDevices) {
                         var store = sd.GetShardData<MovingSettingsStore>();
                         store?.PanTiltSwap.Set(newTIP, true);

@@ -87,7 +87,7 @@ namespace QuataNex.RdmEmulator.PidHandlers
             if (rdmPacket.Payload is SET_SENSOR_VALUE request)
             {
                 // all sub devices
-                if (rdmPacket.SubDevice == 0xffff) {
+                if (rdmPacket.SubDevice == RDM_ADDRESSING.SUB_DEVICE_AND_SENSOR.ALL_DEVICES) {
                     // setup for response
                     response.SensorIndex= request.SensorIndex;
                     response.Present = 0;
@@ -97,7 +97,7 @@ namespace QuataNex.RdmEmulator.PidHandlers
 
                     foreach (var subDevice in RootDevice.SubDevices)
                     {
-                        if(request.SensorIndex == 0xff)
+                        if(request.SensorIndex == RDM_ALL_SENSORS)
                         {
                             foreach (var sv in subDevice.SensorValues.Values)
                             {
@@ -126,7 +126,7 @@ namespace QuataNex.RdmEmulator.PidHandlers
                     var subDevice = Device.RootDevice.SubDevices[rdmPacket.SubDevice];
 
                     // special case of reseting all sensor values
-                    if (request.SensorIndex == 0xff)
+                    if (request.SensorIndex == RDM_ALL_SENSORS)
                     {
                         // send back all zeros
                         response.Present = 0;
@@ -178,12 +178,12 @@ namespace QuataNex.RdmEmulator.PidHandlers
             if (rdmPacket.Payload is SET_RECORD_SENSOR request)
             {
                 // all sub devices
-                if (rdmPacket.SubDevice == 0xffff)
+                if (rdmPacket.SubDevice == RDM_ADDRESSING.SUB_DEVICE_AND_SENSOR.ALL_DEVICES)
                 {
                     // cycle through all subdevices as per spec
                     foreach (var subDevice in RootDevice.SubDevices)
                     {
-                        if(request.SensorIndex == 0xff)
+                        if(request.SensorIndex == RDM_ALL_SENSORS)
                         {
                             foreach (var sv in subDevice.SensorValues.Values)
                             {
@@ -216,7 +216,7 @@ namespace QuataNex.RdmEmulator.PidHandlers
                     var subDevice = Device.RootDevice.SubDevices[rdmPacket.SubDevice];
 
                     // special case of recording all sensors
-                    if (request.SensorIndex == 0xff)
+                    if (request.SensorIndex == RDM_ALL_SENSORS)
                     {
                         foreach (var sensorValue in subDevice.SensorValues.Values)
                         {

@@ -29,7 +29,7 @@ namespace QuataNex.RdmEmulator.PidHandlers
                 else
                     RootDevice.Log.Info("Starting burn in process.");
 
-                if (rdmPacket.SubDevice == 65535) // Send to subdevices too
+                if (rdmPacket.SubDevice == RDM_ADDRESSING.SUB_DEVICE_AND_SENSOR.ALL_DEVICES) // Send to subdevices too
                 {
                     foreach (IEmulatedSubDevice device in RootDevice.SubDevices)
                     {

@@ -34,7 +34,7 @@ namespace QuataNex.RdmEmulator.PidHandlers
                 }
                 else
                 {
-                    if (rdmPacket.SubDevice == 65535)
+                    if (rdmPacket.SubDevice == RDM_ADDRESSING.SUB_DEVICE_AND_SENSOR.ALL_DEVICES)
                     {
                         foreach (IEmulatedSubDevice device in RootDevice.SubDevices)
                         {

@@ -43,7 +43,7 @@ namespace QuataNex.RdmEmulator.Sensors
 			IsSubDeviceSensor = subDeviceSensor;
 			// Index 0xFF is reserved as the broadcast sensor address, so a sensor may use only 0
 			// to 254.
-			if (sensorIndex == 255) throw new ArgumentException("Sensor Index can not be the broadcast sensor address (0xFF).");
+			if (sensorIndex == RDM_ALL_SENSORS) throw new ArgumentException("Sensor Index can not be the broadcast sensor address (0xFF).");
 			if (description == null) description = "";
 
 			//set values

@@ -52,7 +52,7 @@ namespace QuataNex.RdmEmulator.Sensors
 			get
 			{
 				//check index isn't broadcast index
-				if (sensorIndex == 255)
+				if (sensorIndex == RDM_ALL_SENSORS)
 				{
 					Device.Log.Error("Can not get sensor 0xff this is reserved as a broadcast address.");
 					// Returns null rather than throwing, both for 0xFF and for an unknown index.

@@ -58,7 +58,7 @@ namespace QuataNex.RdmEmulator.SubDevices
                     return this.RootDevice;
                 }
 
-                if (subDeviceIndex == 0xFFFF)
+                if (subDeviceIndex == RDM_ADDRESSING.SUB_DEVICE_AND_SENSOR.ALL_DEVICES)
                 {
                     RootDevice.Log.Error("Can not get sub device 0xffff this is reserved as a broadcast address.");
                     return null;

@@ -28,14 +28,14 @@ namespace QuataNex.Common.Protocols.ArtNet
         internal virtual void ReadPacket(EthernetBinaryReader r)
         {
             // Skips the 8-byte ID without checking it.
-            r.ReadBytes(8);
+            r.ReadBytes(Constants.Art_Net_IDLength);
             // The op code comes from the packet as read, replacing the constructor value.
             OpCode = (Constants.OpCodes)r.ReadUInt16();
         }
 
         public override void WritePacket(EthernetBinaryWriter w)
         {
-            ((BinaryWriter)w).Write(32762483742896705L);
+            ((BinaryWriter)w).Write(Constants.Art_Net_ID);
             ((BinaryWriter)w).Write((ushort)OpCode);
         }
     }
@@ -45,7 +45,7 @@ namespace QuataNex.Common.Protocols.ArtNet
         /// <summary>
         /// Art-Net protocol revision 14, which reading requires exactly.
         /// </summary>
-        public UInt16 ProtocolVersion { get; protected set; } = 14;
+        public UInt16 ProtocolVersion { get; protected set; } = Constants.Art_Net_ProtocolVersion;
 
         public ArtNetPacketProtocol(Constants.OpCodes opCode) : base(opCode) { }
 
@@ -54,7 +54,7 @@ namespace QuataNex.Common.Protocols.ArtNet
             base.ReadPacket(r);
             ProtocolVersion = r.ReadOctet2();
             // Any other revision aborts parsing with an exception.
-            if (ProtocolVersion != 14)
+            if (ProtocolVersion != Constants.Art_Net_ProtocolVersion)
                 throw new Exception("Invalid Protocol Version for Art-Net");
         }
 

@@ -57,13 +57,12 @@ namespace QuataNex.Common.Protocols.ArtNet
         /// <param name="r">The data stream to read from</param>
         internal override void ReadPacket(EthernetBinaryReader r)
         {
-            // The field order and widths here must match WritePacket byte for byte. The 18 and 64
-            // widths equal Art_Net_ShortNameLength and Art_Net_LongNameLength.
+            // The field order and widths here must match WritePacket byte for byte.
             base.ReadPacket(r);
             NetSwitch = r.ReadByte();
             BindIndex = r.ReadByte();
-            ShortName = r.ReadUtf8String(18);
-            LongName = r.ReadUtf8String(64);
+            ShortName = r.ReadUtf8String(Constants.Art_Net_ShortNameLength);
+            LongName = r.ReadUtf8String(Constants.Art_Net_LongNameLength);
 
             PortCollectionReader.Read(SwIn, r);
             PortCollectionReader.Read(SwOut, r);
@@ -85,8 +84,8 @@ namespace QuataNex.Common.Protocols.ArtNet
 
             w.Write(NetSwitch);
             w.Write(BindIndex);
-            w.WriteUtf8String(ShortName, 18);
-            w.WriteUtf8String(LongName, 64);
+            w.WriteUtf8String(ShortName, Constants.Art_Net_ShortNameLength);
+            w.WriteUtf8String(LongName, Constants.Art_Net_LongNameLength);
 
             PortCollectionReader.Write(SwIn, w);
             PortCollectionReader.Write(SwOut, w);

@@ -35,7 +35,7 @@ namespace QuataNex.Common.Protocols.E111
             // Chooses the packet type by start code; any unlisted code is treated as plain DMX.
             switch (StartCode)
             {
-                case 0xcc:
+                case E120.Constants.RDM_SC_RDM_STD:
                     return new RdmPacket(Frame);
 
                 case 0xaa:

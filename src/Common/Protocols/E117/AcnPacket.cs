@@ -81,12 +81,12 @@ namespace QuataNex.Common.Protocols.E117
                 ushort preamble = reader.ReadOctet2();
                 reader.ReadOctet2();
 
-                if (preamble < 16 || !AcnPacketIdentifier.IsAcnHeader(reader.ReadBytes(12)))
+                if (preamble < UdpPreambleSize || !AcnPacketIdentifier.IsAcnHeader(reader.ReadBytes(12)))
                 {
                     return null;
                 }
 
-                reader.Position += preamble - 16;
+                reader.Position += preamble - UdpPreambleSize;
 
                 return ReadRootLayer(reader);
             }

@@ -18,7 +18,7 @@ namespace QuataNex.Common.Protocols.E120
         /// The PDL limits default to 0 and 231. WillHavePD is false when either limit is 0.
         /// </summary>
         public byte Min_PDL { get; set; }
-        public byte Max_PDL { get; set; } = 231;
+        public byte Max_PDL { get; set; } = Constants.RDM_MAX_PARAMETER_DATA_LENGTH;
 
         public string Description { get; set; }
 

@@ -129,13 +129,13 @@ namespace QuataNex.Common.Protocols.E120
                 return new IReadOnlyProperty<IRemoteRdmSubDevice>(
                     (UInt32 index) =>
                     {
-                        if (index > 512)
+                        if (index > Constants.RDM_MAX_SUB_DEVICE)
                             throw new IndexOutOfRangeException("Max sub device is 512");
                         return subDevices.Where(s => s.SubDeviceIndex == index).FirstOrDefault();
                     },
                     (UInt32 index) =>
                     {
-                        return index <= 512;
+                        return index <= Constants.RDM_MAX_SUB_DEVICE;
                     });
 
             }

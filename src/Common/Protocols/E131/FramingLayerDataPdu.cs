@@ -26,7 +26,7 @@ namespace QuataNex.Common.Protocols.E131
         /// <summary>
         /// Gets or sets the name of the source of the data.
         /// </summary>
-        [AcnDataFixedField("SourceName", 64)]
+        [AcnDataFixedField("SourceName", SOURCE_NAME_LENGTH)]
         public string SourceName { get; set; }
 
         /// <summary>

@@ -88,8 +88,8 @@ namespace QuataNex.Common.Protocols.E120.Payloads
             if (packet == null) { throw new ArgumentNullException(); }
             // The parser accepts only 17 to 24 bytes, which covers the 16 encoded bytes plus the
             // separator and up to 7 preamble bytes.
-            if (packet.Length < 17) { return; } //Minimum Length is 17 bytes
-            if (packet.Length > 24) { return; }
+            if (packet.Length < Constants.RDM_MIN_DISC_RESPONSE_LENGTH) { return; }
+            if (packet.Length > Constants.RDM_MAX_DISC_RESPONSE_LENGTH) { return; }
 
             // Skips leading 0xFE preamble bytes up to the 0xAA separator; any other byte aborts
             // the parse.

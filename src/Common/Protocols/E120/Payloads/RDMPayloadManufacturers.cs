@@ -390,7 +390,7 @@ namespace QuataNex.Common.Protocols.E120.Payloads
 
         private static void RetrieveManufacturersFromStorage()
         {
-            Manufactuers.Add(new ESTAManufacturer("QuataNex", 0x4F43));
+            Manufactuers.Add(new ESTAManufacturer("QuataNex", Constants.QuataNexEstaCode));
         }
 
         public static void UpdateManufacturerList()

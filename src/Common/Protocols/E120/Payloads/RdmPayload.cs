@@ -77,7 +77,7 @@ namespace QuataNex.Common.Protocols.E120.Payloads
         public void ReSetPayload(byte PayloadSize)
         {
             // 231 is the limit checked here and again in IsLegalLength.
-            if (PayloadSize > 231)
+            if (PayloadSize > Constants.RDM_MAX_PARAMETER_DATA_LENGTH)
             {
                 throw new ArgumentException("Payload over sized");
             }
@@ -324,7 +324,7 @@ namespace QuataNex.Common.Protocols.E120.Payloads
         /// </summary>
         public static bool IsLegalLength(RdmPayload payload)
         {
-            if (payload.PDL > 231)
+            if (payload.PDL > Constants.RDM_MAX_PARAMETER_DATA_LENGTH)
             {
                 Logging.MainApplicationLog.Warn($"PDL is too large: PID: 0x{payload.PID:X4} CC: 0x{payload.CommandClass:X2}.");
             }

@@ -177,7 +177,7 @@ namespace QuataNex.Common.Protocols.E133.EPT
             {
                 // The status text is capped at 1024 characters. Reading enforces the same cap on
                 // byte length before decoding.
-                if (value.Length > 1024)
+                if (value.Length > Constants.StatusMessageMaximumStringLength)
                     throw new InvalidPacketException("Status message is too long");
                 statusMessage = value;
             }
@@ -203,7 +203,7 @@ namespace QuataNex.Common.Protocols.E133.EPT
             // Whatever remains after the 4-byte vector field is the status string. For example, a
             // PDU length of 20 with 6 header bytes leaves 20 - 6 - 4 = 10 bytes.
             var len = Offsets.Length + Offsets.LengthOffset - Offsets.DataOffset.Value - 4;
-            if (len > 1024)
+            if (len > Constants.StatusMessageMaximumStringLength)
                 throw new InvalidPacketException("Status string is too long");
             StatusMessage = reader.ReadNullTerminatedString(len); 
         }
@@ -226,7 +226,7 @@ namespace QuataNex.Common.Protocols.E133.EPT
             this.UnknownCid = reader.ReadGuid();
             // The same rule as for the unknown-vector status, but after a 16-byte CID.
             long len = Offsets.Length + Offsets.LengthOffset - Offsets.DataOffset.Value - 16;
-            if (len > 1024)
+            if (len > Constants.StatusMessageMaximumStringLength)
                 throw new InvalidPacketException("Status string is too long");
             StatusMessage = reader.ReadNullTerminatedString(len);
         }

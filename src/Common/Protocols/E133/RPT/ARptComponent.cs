@@ -364,7 +364,7 @@ namespace QuataNex.Common.Protocols.E133.RPT
             pdu.Scope = Scope;
             // The client entry requests a dynamic UID whenever this component's UID is dynamic, so
             // the broker assigns one.
-            pdu.E133Version = 1;
+            pdu.E133Version = E133.Constants.E133_VERSION;
             pdu.SearchDomain = SearchDomain;
             pdu.ConnectionFlags = 0;
             ClientEntryRptPdu clientEntryPdu = new ClientEntryRptPdu()
@@ -508,7 +508,7 @@ namespace QuataNex.Common.Protocols.E133.RPT
                     {
 
                         //Handle default responder messages only at endpoint 0.
-                        if (rptPacket.RptPdu.DestinationEndPoint == 0)
+                        if (rptPacket.RptPdu.DestinationEndPoint == Constants.NULL_ENDPOINT)
                         {
                             if (rptPacket.RptPdu.RptMessage is RptRequestPdu)
                             {
@@ -788,15 +788,15 @@ namespace QuataNex.Common.Protocols.E133.RPT
                     {
                         // Reason codes 6, 7 and 8 are used when the scope is changed through RPT,
                         // through LLRP, or by any other means.
-                        disconnect.DisconectReason = 6;
+                        disconnect.DisconectReason = (ushort)Broker.Constants.DisconectReasons.RptReconfigure;
                     }
                     else if (setByLLRP)
                     {
-                        disconnect.DisconectReason = 7;
+                        disconnect.DisconectReason = (ushort)Broker.Constants.DisconectReasons.LlrpReconfigure;
                     }
                     else
                     {
-                        disconnect.DisconectReason = 8;
+                        disconnect.DisconectReason = (ushort)Broker.Constants.DisconectReasons.UserReconfigure;
                     }
 
                     packet.Root.SenderCid = Cid;

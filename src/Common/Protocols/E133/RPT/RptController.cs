@@ -158,7 +158,7 @@ namespace QuataNex.Common.Protocols.E133.RPT
 
                     // Controllers accept traffic on endpoint 0 only; anything else is logged and
                     // treated as handled.
-                    if (rptPacket.RptPdu.DestinationEndPoint != 0)
+                    if (rptPacket.RptPdu.DestinationEndPoint != Constants.NULL_ENDPOINT)
                     {
                         Log.Info("Received a packet that was not on the null end point which is illegal for controllers.");
                         return true;

@@ -40,9 +40,9 @@ namespace QuataNex.Common.Protocols.E133.RPT
 		{
 			// IDs above 63999 are refused, which also keeps physical ports out of the 0xFA00 to
 			// 0xFFFE range that the store rejects.
-			if (endpointID == 0) throw 
+			if (endpointID == Constants.NULL_ENDPOINT) throw 
 				new ArgumentException("Endpoint ID can not be null for a physical port.");
-			else if (endpointID == 0xFFFF) throw
+			else if (endpointID == Constants.BROADCAST_ENDPOINT) throw
 				new ArgumentException("Endpoint ID can not be the broadcast ID for a physical port.");
 			else if (endpointID > 63999) throw 
 				new ArgumentException($"Endpoint {endpointID} outside of range.");

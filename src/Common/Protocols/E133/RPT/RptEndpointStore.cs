@@ -104,7 +104,7 @@ namespace QuataNex.Common.Protocols.E133.RPT
 					throw new IndexOutOfRangeException(
 						$"Index must not be a reserved value (0xFA00-0xFFFE)");
 				}
-				else if (i == 0xFFFF)
+				else if (i == Constants.BROADCAST_ENDPOINT)
 				{
 					throw new IndexOutOfRangeException(
 						$"Index must not be a reserved value {(ushort)0xFFFF}.");

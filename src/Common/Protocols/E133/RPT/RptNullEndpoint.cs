@@ -19,7 +19,7 @@ namespace QuataNex.Common.Protocols.E133.RPT
 		{
 			get { return Constants.EndpointMode.DISABLED; }
 		}
-		public RptNullEndpoint(IRptDevice device) : base(0, device)
+		public RptNullEndpoint(IRptDevice device) : base(Constants.NULL_ENDPOINT, device)
 		{
 		}
 		#endregion

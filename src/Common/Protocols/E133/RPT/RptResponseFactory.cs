@@ -14,7 +14,7 @@ namespace QuataNex.Common.Protocols.E133.RPT
 			p.RptPdu.SourceEndPoint = rptPacket.RptPdu.DestinationEndPoint;
 			// A request sent to the broadcast endpoint 0xFFFF is answered from the null endpoint,
 			// since a reply cannot come from broadcast.
-			if (p.RptPdu.SourceEndPoint == 0xFFFF) p.RptPdu.SourceEndPoint = 0;
+			if (p.RptPdu.SourceEndPoint == Constants.BROADCAST_ENDPOINT) p.RptPdu.SourceEndPoint = Constants.NULL_ENDPOINT;
 			p.RptPdu.DestinationRptUid = rptPacket.RptPdu.SourceRptUid;
 			p.RptPdu.DestinationEndPoint = rptPacket.RptPdu.SourceEndPoint;
 			return p;
@@ -32,14 +32,14 @@ namespace QuataNex.Common.Protocols.E133.RPT
 				p.RptPdu.SequenceNumber = rptPacket.RptPdu.SequenceNumber;
 				p.RptPdu.SourceRptUid = sender.DefaultResponder.Uid;
 				p.RptPdu.SourceEndPoint = rptPacket.RptPdu.DestinationEndPoint;
-				if (p.RptPdu.SourceEndPoint == 0xFFFF) p.RptPdu.SourceEndPoint = 0;
+				if (p.RptPdu.SourceEndPoint == Constants.BROADCAST_ENDPOINT) p.RptPdu.SourceEndPoint = Constants.NULL_ENDPOINT;
 				// The original command is echoed first, then the responses, in every notification.
 				if (typed.Command.RdmData.IsSet)
 				{
 					// 7.4.2.3.4 Set Commands. RPT Responders and Controllers SHALL always 
 					// send set notifications to "all" controllers.
 					p.RptPdu.DestinationRptUid = Constants.RptAllControllers;
-					p.RptPdu.DestinationEndPoint = 0x0000;  // NULL Endpoint. Set notification _always_
+					p.RptPdu.DestinationEndPoint = Constants.NULL_ENDPOINT;  // Set notification _always_
 					// goes to the null endpoint.
 				}
 				else
@@ -84,7 +84,7 @@ namespace QuataNex.Common.Protocols.E133.RPT
 			// 7.4.2.3.4 Set Commands. RPT Responders and Controllers SHALL always 
 			// send set notifications to "all" controllers.
 			p.RptPdu.DestinationRptUid = Constants.RptAllControllers;
-			p.RptPdu.DestinationEndPoint = 0x0000;  // NULL Endpoint. Set notification _always_
+			p.RptPdu.DestinationEndPoint = Constants.NULL_ENDPOINT;  // Set notification _always_
 			// goes to the null endpoint.
 			
 			var notification = p.RptPdu.RptMessage as RptNotificationPdu;

@@ -32,7 +32,7 @@ namespace QuataNex.LPE.Core.Protocols.ArtNet
 
 			// 0x1936 is 6454, the Art-Net UDP port. Other traffic counts toward the total but is
 			// not parsed.
-			if (e.dstPort != 0x1936)
+			if (e.dstPort != Constants.ARTNET_PORT)
 				return false;
 
 			var data = e.GetUdpPayloadData();

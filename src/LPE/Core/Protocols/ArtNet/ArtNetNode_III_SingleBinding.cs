@@ -103,8 +103,8 @@ namespace QuataNex.LPE.Core.Protocols.ArtNet
                     DstMac = Helper.BroadcastMac,
                     DstIP = IPAddress.GetBroadcastAddress(DefaultNetworkStack.IPv4SubnetMask),
                     SrcIP = IPAddress,
-                    SrcPort = 6454,
-                    DstPort = 6454,
+                    SrcPort = Constants.ARTNET_PORT,
+                    DstPort = Constants.ARTNET_PORT,
                     Payload = EthernetBinaryWriter.ToArray(binding.BuildArtPollReply())
                 },
                 Constants.OpCodes.OpPollReply, 0);

@@ -165,8 +165,8 @@ namespace QuataNex.LPE.Core.Protocols.ArtNet
                         DstMac = Helper.BroadcastMac,
                         DstIP = IPAddressExtensions.GetBroadcastAddress(IPAddress, _NetworkStacks[0].IPv4SubnetMask),
                         SrcIP = IPAddress,
-                        SrcPort = 6454,
-                        DstPort = 6454,
+                        SrcPort = Constants.ARTNET_PORT,
+                        DstPort = Constants.ARTNET_PORT,
                         Payload = EthernetBinaryWriter.ToArray(binding.BuildArtPollReply())
                     },
                     Constants.OpCodes.OpPollReply, 0);

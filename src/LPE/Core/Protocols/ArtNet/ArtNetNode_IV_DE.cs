@@ -86,8 +86,8 @@ namespace QuataNex.LPE.Core.Protocols.ArtNet
                         DstMac = ArtPollReplyUnicastMACAddress ?? Helper.BroadcastMac,
                         DstIP = ArtPollReplyUnicastAddress ?? IPAddressExtensions.GetBroadcastAddress(IPAddress, _NetworkStacks[0].IPv4SubnetMask),
                         SrcIP = IPAddress,
-                        SrcPort = 6454,
-                        DstPort = 6454,
+                        SrcPort = Constants.ARTNET_PORT,
+                        DstPort = Constants.ARTNET_PORT,
                         Payload = EthernetBinaryWriter.ToArray(binding.BuildArtPollReply())
                     },
                     Constants.OpCodes.OpPollReply, 0);

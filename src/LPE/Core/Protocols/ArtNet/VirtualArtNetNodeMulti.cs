@@ -116,8 +116,8 @@ namespace QuataNex.LPE.Core.Protocols.ArtNet
                     DstMac = Helper.BroadcastMac,
                     DstIP = this._NetworkStacks[bindIdx].IPv4Address.GetBroadcastAddress(this._NetworkStacks[bindIdx].IPv4SubnetMask),
                     SrcIP = this._NetworkStacks[bindIdx].IPv4Address,
-                    SrcPort = 6454,
-                    DstPort = 6454,
+                    SrcPort = Constants.ARTNET_PORT,
+                    DstPort = Constants.ARTNET_PORT,
                     Payload = this.GetBinding(bind).BuildArtPollReply().ToArray()
                 }, OpCodes.OpPollReply, bind);
             }
@@ -305,7 +305,7 @@ namespace QuataNex.LPE.Core.Protocols.ArtNet
             {
                 ProgIp = GetIPv4Address(bindIndex),
                 ProgSm = GetIPv4SubnetMask(bindIndex),
-                ProgPort = 0x1936
+                ProgPort = Constants.ARTNET_PORT
             };
             QueueTxPacket(new TransmitUdpPacket
             {
@@ -313,8 +313,8 @@ namespace QuataNex.LPE.Core.Protocols.ArtNet
                 DstMac = dstMac,
                 DstIP = dstAddress,
                 SrcIP = GetIPv4Address(bindIndex),
-                SrcPort = 6454,
-                DstPort = 6454,
+                SrcPort = Constants.ARTNET_PORT,
+                DstPort = Constants.ARTNET_PORT,
                 Payload = reply.ToArray()
             }, OpCodes.OpIpProgReply, 0);
         }
