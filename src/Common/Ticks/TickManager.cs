@@ -260,12 +260,12 @@ namespace QuataNex.Common.Ticks
 
         // a new thread wakes up when the tick arrives
         //Manual Mode event lets the ticker reset the event and go back to sleep one tick got too big
-        private ManualResetEventBool _autoResetEvent = new ManualResetEventBool(false);
+        private ManualResetEventBool _manualResetEvent = new ManualResetEventBool(false);
 
         // Configures the Thread Runner to tick the now
         internal void TickNow()
         {
-            _autoResetEvent.Set();
+            _manualResetEvent.Set();
         }
         #endregion Constructors
 
@@ -309,8 +309,8 @@ namespace QuataNex.Common.Ticks
 
                 // Waits up to threadSleepTime ms; the reset right after makes the next wait block
                 // again even if TickNow was signaled.
-                _autoResetEvent.WaitOne(threadSleepTime);
-                _autoResetEvent.Reset();
+                _manualResetEvent.WaitOne(threadSleepTime);
+                _manualResetEvent.Reset();
                 // Now is taken once per cycle so all tasks in a cycle see the same time.
                 Now = HighResolutionDateTime.Tick;
 

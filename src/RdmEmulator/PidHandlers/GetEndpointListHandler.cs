@@ -333,21 +333,21 @@ namespace QuataNex.RdmEmulator.PidHandlers
         {
             RDM_RESPONSE_TYPE responseType = RDM_RESPONSE_TYPE.ACK;
 
-            GET_ENDPOINT_MODE getMAth = rdmPacket.Payload as GET_ENDPOINT_MODE;
+            GET_ENDPOINT_MODE request = rdmPacket.Payload as GET_ENDPOINT_MODE;
 
-            if (getMAth == null)
+            if (request == null)
                 return null;
 
-            if (getMAth.EndpointId == 0)
+            if (request.EndpointId == 0)
                 return Nack(rdmPacket, RDM_NACK_REASONS.ENDPOINT_NUMBER_INVALID);
 
-            if (defaultResponder.Endpoints.Contains(getMAth.EndpointId))
+            if (defaultResponder.Endpoints.Contains(request.EndpointId))
             {
-                RptSAcnEndpoint endpoint = defaultResponder.Endpoints[getMAth.EndpointId] as RptSAcnEndpoint;
+                RptSAcnEndpoint endpoint = defaultResponder.Endpoints[request.EndpointId] as RptSAcnEndpoint;
 
                 if (endpoint != null)
                 {
-                    response.EndpointId = getMAth.EndpointId;
+                    response.EndpointId = request.EndpointId;
                     response.EndpointMode = endpoint.Mode; 
                     return new RdmResponseInfo(rdmPacket, response, responseType);
                 }
@@ -374,35 +374,35 @@ namespace QuataNex.RdmEmulator.PidHandlers
         {
             RDM_RESPONSE_TYPE responseType = RDM_RESPONSE_TYPE.ACK;
 
-            SET_ENDPOINT_MODE setMAth = rdmPacket.Payload as SET_ENDPOINT_MODE;
+            SET_ENDPOINT_MODE request = rdmPacket.Payload as SET_ENDPOINT_MODE;
 
-            if (setMAth == null)
+            if (request == null)
                 return null;
 
-            if (setMAth.EndpointId == 0)
+            if (request.EndpointId == 0)
                 return Nack(rdmPacket, RDM_NACK_REASONS.ENDPOINT_NUMBER_INVALID);
 
-            if (defaultResponder.Endpoints.Contains(setMAth.EndpointId))
+            if (defaultResponder.Endpoints.Contains(request.EndpointId))
             {
-                RptSAcnEndpoint endpoint = defaultResponder.Endpoints[setMAth.EndpointId] as RptSAcnEndpoint;
+                RptSAcnEndpoint endpoint = defaultResponder.Endpoints[request.EndpointId] as RptSAcnEndpoint;
 
                 if (endpoint != null)
                 {
 
                     // The raw value is checked before it is interpreted, so an undefined mode byte
                     // never reaches SetMode.
-                    if(setMAth.EndpointModeRaw > 2)
+                    if(request.EndpointModeRaw > 2)
                         return Nack(rdmPacket, RDM_NACK_REASONS.DATA_OUT_OF_RANGE);
 
                     // NOTE: This code does not supported dynamically changing the mode of an endpoints between input and output.
                     // It's possible, but for now we will assume that Input endpoints are input-only and output endpoints are output-only.
-                    if (setMAth.EndpointMode == QuataNex.Common.Protocols.E133.RPT.Constants.EndpointMode.INPUT)
+                    if (request.EndpointMode == QuataNex.Common.Protocols.E133.RPT.Constants.EndpointMode.INPUT)
                         return Nack(rdmPacket, RDM_NACK_REASONS.ACTION_NOT_SUPPORTED);
 
                     // The mode is applied before the reply is filled, and a rejected request
                     // changes nothing.
-                    endpoint.SetMode(setMAth.EndpointMode);
-                    response.EndpointId = setMAth.EndpointId;
+                    endpoint.SetMode(request.EndpointMode);
+                    response.EndpointId = request.EndpointId;
 
 
                     return new RdmResponseInfo(rdmPacket, response, responseType);

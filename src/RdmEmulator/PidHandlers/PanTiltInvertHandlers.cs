@@ -149,20 +149,20 @@ namespace QuataNex.RdmEmulator.PidHandlers
         {
             if (rdmPacket.Payload is SET_PAN_TILT_SWAP request)
             {
-                var newTIP = request.PanTiltSwap;
+                var newPanTiltSwap = request.PanTiltSwap;
                 if (request.PanTiltSwapRaw > 0x01)
                     return Nack(rdmPacket, RDM_NACK_REASONS.DATA_OUT_OF_RANGE);
 
                 if (rdmPacket.SubDevice == RDM_ADDRESSING.SUB_DEVICE_AND_SENSOR.ALL_DEVICES) {
                     foreach (var sd in RootDevice.SubDevices) {
                         var store = sd.GetShardData<MovingSettingsStore>();
-                        store?.PanTiltSwap.Set(newTIP, true);
+                        store?.PanTiltSwap.Set(newPanTiltSwap, true);
                     }
                 }
                 else {
                     var subDevice = RootDevice.SubDevices[rdmPacket.SubDevice];
                     var store = subDevice.GetShardData<MovingSettingsStore>();
-                    store.PanTiltSwap.Set(newTIP, false);
+                    store.PanTiltSwap.Set(newPanTiltSwap, false);
                 }
                 return new RdmResponseInfo(rdmPacket, response);
             }

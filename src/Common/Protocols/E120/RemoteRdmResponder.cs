@@ -839,10 +839,10 @@ namespace QuataNex.Common.Protocols.E120
                         var rdmPacket = item.ResponsePacket as RdmPacket;
                         if (rdmPacket != null)
                         {
-                            var gSD = rdmPacket?.Payload as GET_RESPONSE_SENSOR_VALUE;
-                            if (gSD != null)
+                            var gSV = rdmPacket?.Payload as GET_RESPONSE_SENSOR_VALUE;
+                            if (gSV != null)
                             {
-                                response = gSD;
+                                response = gSV;
                             }
                         }
                     }

@@ -201,8 +201,8 @@ namespace QuataNex.Common.Protocols.E120.Payloads
         {
             // Bytes with bit 7 set and control bytes other than zero make the result null, so
             // callers must handle a null string.
-            var fds = new IBuffer(this, RDM_PAYLOAD_HEADER_SIZE + position, length).ToArray();
-            foreach (var b in fds)
+            var bytes = new IBuffer(this, RDM_PAYLOAD_HEADER_SIZE + position, length).ToArray();
+            foreach (var b in bytes)
             {
                 if ((b & 0b1000_0000) == 0b1000_0000) //If Bit 7 is 1 then message is illegal
                 { return null; }
@@ -210,7 +210,7 @@ namespace QuataNex.Common.Protocols.E120.Payloads
                 { return null; }
             }
 
-            return Helper.CharArrayToStr(fds);
+            return Helper.CharArrayToStr(bytes);
         }
 
         public string GetString(uint position, int length)
