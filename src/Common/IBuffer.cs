@@ -434,7 +434,7 @@ namespace QuataNex.Common {
                 l = (uint)array.Length;
             }
             for(uint i = 0; i < l; i++) {
-                this[position + i] = (byte)array[i];
+                this[position + i] = array[i];
             }
             // Counting carries on from l, so this loop runs only when array was shorter than
             // length.

@@ -557,8 +557,7 @@ namespace QuataNex.Common.Ticks
             try
             {
                 // The offset equals the DateTime ticks at the file-time epoch of 1601.
-                var time = System.DateTime.FromFileTimeUtc(0);
-                fileTimeDifference = time.Ticks;
+                fileTimeDifference = System.DateTime.FromFileTimeUtc(0).Ticks;
 
                 // Called once only to detect whether the precise API exists; the value is
                 // discarded.

@@ -93,9 +93,7 @@ namespace QuataNex.RdmEmulator.PidHandlers
                 response.EndpointData[i] = new Tuple<ushort, byte>(endPoints[i].EndpointID, (byte)endPoints[i].EndpointType);
             }
 
-            var info = new RdmResponseInfo(rdmPacket, response, responseType);
-
-            return info;
+            return new RdmResponseInfo(rdmPacket, response, responseType);
         }
     }
 
@@ -200,9 +198,7 @@ namespace QuataNex.RdmEmulator.PidHandlers
                 response.ResponderUids[i] = responders[i];
             }
 
-            var info = new RdmResponseInfo(rdmPacket, response, responseType);
-
-            return info;
+            return new RdmResponseInfo(rdmPacket, response, responseType);
         }
     }
 

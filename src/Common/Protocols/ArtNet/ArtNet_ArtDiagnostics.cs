@@ -43,10 +43,9 @@ namespace QuataNex.Common.Protocols.ArtNet
             UInt16 LengthOfText = r.ReadOctet2();
             byte[] Data = r.ReadBytes(LengthOfText);
 
-            Encoding enc = Encoding.ASCII;
             // The bytes are decoded exactly as received, so a terminating zero byte becomes a '\0'
             // character in the string.
-            DiagnosticMessage = enc.GetString(Data);
+            DiagnosticMessage = Encoding.ASCII.GetString(Data);
         }
 
         public override void WritePacket(EthernetBinaryWriter w)

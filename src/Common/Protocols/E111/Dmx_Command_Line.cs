@@ -277,7 +277,7 @@ namespace QuataNex.Common.Protocols.E111
         /// </summary>
         static void LevelChange(double level, ushort Universe, int[] SelectedValues = null)
         {
-            byte slotValue = (byte)((double)level / 100d * 255d);
+            byte slotValue = (byte)(level / 100d * 255d);
             if (!(SelectedValues == null))
             {
                 var selectedUniverse = DmxUniverseManager.GetUniverse(Universe);

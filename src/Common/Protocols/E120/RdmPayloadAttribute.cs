@@ -31,7 +31,7 @@ namespace QuataNex.Common.Protocols.E120
         public RdmPayloadAttribute(byte CommandClass, ushort PID)
         {
             this.CommandClass = CommandClass;
-            this.PID = (ushort)PID;
+            this.PID = PID;
         }
 
         /// <summary>

@@ -131,8 +131,8 @@ namespace QuataNex.Common.Protocols.E120.Payloads
                     {
                         //new RDM Command that hasn't been built yet
                         attribute = new RdmUnknownPayload(this.CommandClass, this.PID);
-                        attribute.Min_PDL = (byte)(this.PDL);
-                        attribute.Max_PDL = (byte)(this.PDL);
+                        attribute.Min_PDL = this.PDL;
+                        attribute.Max_PDL = this.PDL;
                         attribute.FormalName = $"Unrecognised PID {this.PID}";
                     }
 
@@ -330,9 +330,7 @@ namespace QuataNex.Common.Protocols.E120.Payloads
             }
             else if (RdmAttributes.TryGetValue((payload.CommandClass, payload.PID), out var att))
             {
-                var MinLen = att.Min_PDL;
-                var MaxLen = att.Max_PDL;
-                return payload.PDL >= MinLen && payload.PDL <= MaxLen;
+                return payload.PDL >= att.Min_PDL && payload.PDL <= att.Max_PDL;
             }
             else
             {

@@ -68,7 +68,7 @@ namespace QuataNex.Common.Protocols.E120.Payloads
                 // Issue a GET command for this parameter. If the parameter is unsuported then revert to Idle. If it is supported then
                 // move to WaitingForGet
                 case ParameterState.Getting:
-                    var payloadType = RdmPayload.GetPayloadType((byte)RDM_COMMAND_CLASS.GET, (ushort)this.PID);
+                    var payloadType = RdmPayload.GetPayloadType((byte)RDM_COMMAND_CLASS.GET, this.PID);
 
                     if (payloadType == null)
                     {
@@ -167,11 +167,11 @@ namespace QuataNex.Common.Protocols.E120.Payloads
 
             if (Get)
             {
-                payload = RdmPayload.GetPayload((byte)RDM_COMMAND_CLASS.GET, (ushort)this.PID);
+                payload = RdmPayload.GetPayload((byte)RDM_COMMAND_CLASS.GET, this.PID);
             }
             else
             {
-                payload = RdmPayload.GetPayload((byte)RDM_COMMAND_CLASS.SET, (ushort)this.PID);
+                payload = RdmPayload.GetPayload((byte)RDM_COMMAND_CLASS.SET, this.PID);
             }
             if (payload == null)
             {

@@ -13,7 +13,7 @@ namespace QuataNex.Common.Protocols.E133.RPT
         /// <summary>
         /// The vector is a single byte, which is why VECTOR_RDM_CMD_RDM_DATA is declared as a byte.
         /// </summary>
-        public RptCommandPdu() : base((byte)Constants.VECTOR_RDM_CMD_RDM_DATA)
+        public RptCommandPdu() : base(Constants.VECTOR_RDM_CMD_RDM_DATA)
         {
         }
 

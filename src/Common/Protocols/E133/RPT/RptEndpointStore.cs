@@ -158,7 +158,6 @@ namespace QuataNex.Common.Protocols.E133.RPT
 		{
 			if (storage.ContainsKey(endpointId))
 			{
-				var ep = storage[endpointId];
 				storage.Remove(endpointId);
 				// Removing an id that is not present sends no notification.
 				updateEndpointList();

@@ -226,9 +226,7 @@ namespace QuataNex.LPE.Core.NetworkStacks.TCP
         {
             var bytes = new byte[4];
             ISSRandomGenerator.GetBytes(bytes);
-            uint output = BitConverter.ToUInt32(bytes, 0);
-
-            return output;
+            return BitConverter.ToUInt32(bytes, 0);
         }
 
 

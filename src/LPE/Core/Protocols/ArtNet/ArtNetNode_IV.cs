@@ -295,7 +295,7 @@ namespace QuataNex.LPE.Core.Protocols.ArtNet
             // Only the low 8 bits are kept for the port, while the binding gets the full 16-bit
             // universe.
             port.SetUniverse((byte)universe);
-            binding.SetUniverse((ushort)universe);
+            binding.SetUniverse(universe);
         }
 
         /// <summary>
@@ -339,8 +339,7 @@ namespace QuataNex.LPE.Core.Protocols.ArtNet
         /// <returns>List of all Art-Net bindings requested</returns>
         public override VirtualArtNetBinding[] GetBindings()
         {
-            VirtualArtNetBinding[] b = Bindings;
-            return b;
+            return Bindings;
         }
 
 
