@@ -107,5 +107,34 @@ namespace QuataNex.Tests.Netstack
 				listener.Stop();
 			}
 		}
+
+		[Fact]
+		public void SynDiscardedWhileTheNetworkIsStoppedIsSentAgainAfterStart()
+		{
+			var stack = InProcessLibrary.TcpNode.NetworkStacks[0];
+			var listener = new TcpListener(Peer.Address, 0);
+			listener.Start();
+			try
+			{
+				// With the peer's MAC known, the constructor sends the SYN, which App /Stop discards.
+				Assert.True(stack.ARPLayer.GetMac(Peer.Address).Wait(5000), "no ARP reply");
+				NetworkProcessor.Pause();
+				try
+				{
+					stack.TCPLayer.OpenConnection((IPEndPoint)listener.LocalEndpoint, null);
+				}
+				finally
+				{
+					NetworkProcessor.Start();
+				}
+				var accept = listener.AcceptTcpClientAsync();
+				Assert.True(accept.Wait(5000), "the SYN was not sent again");
+				accept.Result.Dispose();
+			}
+			finally
+			{
+				listener.Stop();
+			}
+		}
 	}
 }

@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using log4net.Appender;
+using log4net.Repository.Hierarchy;
 using QuataNex.Common.Protocols.E120;
 using QuataNex.Common.Protocols.E133.RPT;
 using QuataNex.RdmEmulator;
@@ -68,6 +70,26 @@ namespace QuataNex.Tests.Rdm
 			Nack(responder.Get(RDM_PID.SLOT_DESCRIPTION, 0, 0, 2), RDM_COMMAND_CLASS.GET, RDM_NACK_REASONS.DATA_OUT_OF_RANGE);
 			Nack(responder.Set(RDM_PID.DMX_PERSONALITY, 0, 3), RDM_COMMAND_CLASS.SET, RDM_NACK_REASONS.DATA_OUT_OF_RANGE);
 			Nack(responder.Get(RDM_PID.DMX_PERSONALITY_DESCRIPTION, 0, 3), RDM_COMMAND_CLASS.GET, RDM_NACK_REASONS.DATA_OUT_OF_RANGE);
+		}
+
+		[Fact]
+		public void OnlyADeviceWithPersonalitiesWarnsOfOneItLacks()
+		{
+			var withNone = Online<RdmRGBLedDriver>();
+			var withTwo = Online<RdmWLedDriver>();
+			var memory = new MemoryAppender();
+			var root = ((Hierarchy)withNone.Log.Logger.Repository).Root;
+			root.AddAppender(memory);
+			try
+			{
+				Assert.Empty(withNone.GetCurrentPersonality().Slots);
+				Assert.Empty(withTwo.GetPersonality(3).Slots);
+				Assert.Equal(new[] { "There is no DMX personality 3." }, memory.GetEvents().Select(e => e.RenderedMessage).Where(m => m.Contains("DMX personality")));
+			}
+			finally
+			{
+				root.RemoveAppender(memory);
+			}
 		}
 
 		[Fact]

@@ -33,7 +33,7 @@ namespace QuataNex.Common.Protocols.E120
 
         /// <summary>
         /// The personality with the given 1-based index; an index with no personality gives one
-        /// with no slots.
+        /// with no slots, with a warning only when the device has personalities.
         /// </summary>
         public DmxPersonality this[byte index]
         {
@@ -41,7 +41,10 @@ namespace QuataNex.Common.Protocols.E120
             {
                 if (index == 0 || index > personalities.Count)
                 {
-                    log?.Warn(string.Format("There is no DMX personality {0}.", index));
+                    if (personalities.Count > 0)
+                    {
+                        log?.Warn(string.Format("There is no DMX personality {0}.", index));
+                    }
                     return noPersonality;
                 }
                 return personalities[index - 1];

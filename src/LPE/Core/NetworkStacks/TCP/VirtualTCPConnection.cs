@@ -406,6 +406,8 @@ namespace QuataNex.LPE.Core.NetworkStacks.TCP
 
                 State = TcpState.SynSent;
                 Send(reply);
+                ReTransmitQueue.Enqueue(reply);
+                retransmissionTimeout.Restart();
             }
             else
             {
@@ -428,8 +430,8 @@ namespace QuataNex.LPE.Core.NetworkStacks.TCP
 
             #region Connection attemps 
             // An active open whose MAC was unknown at construction waits in Listen until the ARP
-            // task finishes. The SYN is sent here, and it is also queued for retransmission, which
-            // the constructor path does not do.
+            // task finishes. The SYN is sent here and queued for retransmission, as in the
+            // constructor.
             if (State == TcpState.Listen &&
                 getMacTask != null &&
                 getMacTask.IsCompleted)
@@ -590,6 +592,11 @@ namespace QuataNex.LPE.Core.NetworkStacks.TCP
 
                 if (retransmissionTimeout.HasElapsed(tick))
                 {
+                    // The oldest unacknowledged segment, the queue's head, is sent again.
+                    if (ReTransmitQueue.Peek() is TransmitTcpPacket oldest)
+                    {
+                        Send(oldest);
+                    }
                     retransmissionTimeout.Restart();
                 }
             }
