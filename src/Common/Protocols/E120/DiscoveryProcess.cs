@@ -133,9 +133,11 @@ namespace QuataNex.Common.Protocols.E120
                             else if (DubReplies.Count == 1)
                             {
                                 // One reply that fails IsValid is treated as several devices
-                                // answering together.
-                                if (DubReplies.Dequeue().IsValid)
+                                // answering together; a valid one gives the UID to mute.
+                                var reply = DubReplies.Dequeue();
+                                if (reply.IsValid)
                                 {
+                                    ResponseUid = reply.UID;
                                     SubState = DiscoverySubState.ProcessCleanResponse;
                                 }
                                 else
