@@ -59,19 +59,13 @@ namespace QuataNex.Common.Protocols.E120
 
         public void Tick(long tick)
         {
-            // Only Running gets past this guard, so the Idle case below that checks IdleTimer is
-            // never reached from Tick; only Start moves the process out of Idle.
-            if (State != DiscoveryState.Running)
-            {
-                return;
-            }
-
             switch (State)
             {
                 case DiscoveryState.Idle:
+                    // Start sets the bounds, so the run that follows has a range to search.
                     if (IdleTimer.HasElapsed())
                     {
-                        State = DiscoveryState.Running;
+                        Start();
                     }
                     break;
                 case DiscoveryState.Running:
