@@ -47,7 +47,15 @@ namespace QuataNex.RdmEmulator.PidHandlers
         {
             if (rdmPacket.Payload is SET_REAL_TIME_CLOCK request)
             {
-                var setTimeToThis = new DateTime((int)request.Year, (int)request.Month, (int)request.Day, (int)request.Hour, (int)request.Minute, (int)request.Second);
+                DateTime setTimeToThis;
+                try
+                {
+                    setTimeToThis = new DateTime((int)request.Year, (int)request.Month, (int)request.Day, (int)request.Hour, (int)request.Minute, (int)request.Second);
+                }
+                catch (ArgumentOutOfRangeException)
+                {
+                    return Nack(rdmPacket, RDM_NACK_REASONS.DATA_OUT_OF_RANGE);
+                }
                 if (rdmPacket.SubDevice == RDM_ADDRESSING.SUB_DEVICE_AND_SENSOR.ALL_DEVICES) {
                     foreach (var sd in RootDevice.SubDevices) {
                         var store = sd.GetShardData<RTCStore>();

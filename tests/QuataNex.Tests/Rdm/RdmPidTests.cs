@@ -167,6 +167,8 @@ namespace QuataNex.Tests.Rdm
 			var clock = Ack(responder.Get(RDM_PID.REAL_TIME_CLOCK));
 			var time = new DateTime(UInt16(clock, 0), clock[2], clock[3], clock[4], clock[5], clock[6]);
 			Assert.InRange(time, new DateTime(2024, 2, 29, 23, 59, 58), new DateTime(2024, 3, 1, 0, 0, 1));
+
+			Nack(responder.Set(RDM_PID.REAL_TIME_CLOCK, 0, 0x07, 0xE9, 2, 29, 0, 0, 0), RDM_COMMAND_CLASS.SET, RDM_NACK_REASONS.DATA_OUT_OF_RANGE);
 		}
 
 		[Fact]
