@@ -33,7 +33,7 @@ namespace QuataNex.RdmEmulator.PidHandlers
             {
                 // Sub-devices read their own DeviceInfoStore shard; a missing store gives a
                 // HARDWARE_FAULT NACK.
-                info = ((IEmulatedSubDevice)RootDevice).GetShardData<DeviceInfoStore>();
+                info = RootDevice.SubDevices[rdmPacket.SubDevice].GetShardData<DeviceInfoStore>();
             }
 
             if (info == null)
