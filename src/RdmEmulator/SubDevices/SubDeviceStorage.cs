@@ -30,11 +30,7 @@ namespace QuataNex.RdmEmulator.SubDevices
         }
 
 
-        /// <summary>
-        /// The count is cast to byte, so more than 255 sub devices wraps around; for example, 256
-        /// gives 0.
-        /// </summary>
-        public virtual byte Count
+        public virtual ushort Count
         {
             get
             {
@@ -42,7 +38,7 @@ namespace QuataNex.RdmEmulator.SubDevices
                 {
                     throw new Exception($"Too many sub devices for {RootDevice}.");
                 }
-                return (byte)this.storage.Count;
+                return (ushort)this.storage.Count;
             }
         }
 
