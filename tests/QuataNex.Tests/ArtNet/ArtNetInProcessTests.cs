@@ -94,6 +94,17 @@ namespace QuataNex.Tests.ArtNet
 			Assert.True(port.Status.HasFlag(VirtualArtNetPort.PortStatusFlags.ApplyingPriority));
 		}
 
+		[Fact]
+		public void AnExtendedInputPortKeepsItsNetAndSubNetWhenItsUniverseIsSet()
+		{
+			var node = new ArtNetNode_IV(Esta, Oem, 1);
+			node.SetupPort(0, 0x0123, output: false);
+			var port = node.GetBinding(1).GetInputPort(0);
+
+			port.SetUniverse(7);
+			Assert.Equal(0x0127, port.Universe);
+		}
+
 		private static ReceivedUdpPacket Received(VirtualArtNetNode node, ArtNetPacket packet, bool broadcast)
 		{
 			return new ReceivedUdpPacket

@@ -90,9 +90,8 @@ namespace QuataNex.LPE.Core.Protocols.ArtNet
 		public override void SetUniverse(byte universe)
 		{
 			var oldUniverse = Universe;
-			// The argument is a byte, so the mask can keep only 8 bits. The whole Universe is
-			// replaced, upper bits included.
-			Universe = (ushort)((universe & 0x7FFF));
+			// Replaces only the low nibble, so the net and sub-net set earlier are kept.
+			Universe = (ushort)((Universe & 0x7FF0) + (universe & 0x000F));
 			UniverseChanged(oldUniverse, Universe);
 		}
 
