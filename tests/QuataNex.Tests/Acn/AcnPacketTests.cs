@@ -73,6 +73,26 @@ namespace QuataNex.Tests.Acn
 		}
 
 		[Fact]
+		public void SacnDataPacketReadsBackWhatItWrites()
+		{
+			var packet = new sAcnPacket(QuataNex.Common.Protocols.E131.Constants.SACN_ROOT_VECTORS.DATA);
+			packet.Root.SenderCid = Cid;
+			packet.Pdu.SourceName = "Desk A";
+			packet.Pdu.Priority = 150;
+			packet.Pdu.Universe = 0x1234;
+			packet.Pdu.DMPLayer = new DMPLayerPdu { AddressType = 0xA1, AddressIncrement = 1, PropertyValueCount = 3, PropertyValues = new byte[] { 0, 10, 20 } };
+
+			var bytes = AcnPacket.WritePacketToArray(packet);
+			var read = RoundTrip<sAcnPacket>(packet);
+			// The framing layer's length covers everything to the end of the packet.
+			Assert.Equal(bytes.Length, read.Pdu.Offsets.LengthOffset + read.Pdu.Offsets.Length);
+			Assert.Equal(0x1234, read.Pdu.Universe);
+			Assert.Equal(150, read.Pdu.Priority);
+			Assert.Equal("Desk A", read.Pdu.SourceName);
+			Assert.Equal(new byte[] { 0, 10, 20 }, read.Pdu.DMPLayer.PropertyValues);
+		}
+
+		[Fact]
 		public void EptDataAndStatusReadBackWhatTheyWrite()
 		{
 			var data = new EptPacket(EptConstants.EPT_VECTORS.DATA);

@@ -56,14 +56,13 @@ namespace QuataNex.Common.Protocols.E131
         /// <summary>
         /// Gets or sets the Universe of this data.
         /// </summary>
-        [AcnDataFixedField("Universe", 1)]
+        [AcnDataFixedField("Universe", 2)]
         public ushort Universe { get; set; }
 
         /// <summary>
-        /// Set only by ReadData, so a newly constructed PDU writes a null DMP layer and WriteData
-        /// fails until a packet has been read.
+        /// Gets or sets the DMP layer carrying the slot data. ReadData replaces it.
         /// </summary>
-        public DMPLayerPdu DMPLayer { get; private set; }
+        public DMPLayerPdu DMPLayer { get; set; }
 
         /// <summary>
         /// Field order must match WriteData exactly: a 64-byte name, priority, a 2-byte sync
@@ -104,6 +103,11 @@ namespace QuataNex.Common.Protocols.E131
             writer.WriteOctet(Universe);
 
             DMPLayer.WritePdu(writer);
+        }
+
+        protected override uint CalculateDataLength()
+        {
+            return base.CalculateDataLength() + DMPLayer.CalculatedPduLength;
         }
 
         public override string ToString()
