@@ -98,9 +98,8 @@ namespace QuataNex.LPE.Core.NetworkStacks.TCP
             StopListening(localEndPoint.Port);
 
             VirtualTCPListener newListener = new VirtualTCPListener(this, localEndPoint);
-            // The list is changed here without taking the lock, unlike the other list updates in
-            // this class.
-            passiveOpenings.Add(newListener);
+            lock (this)
+                passiveOpenings.Add(newListener);
             newListener.OnConnectionReady += NewConnectionReady;
             Log.Debug($"{NetworkStack.MAC} - {NetworkStack.IPv4Address} Listener opened for port {localEndPoint.Port}.");
             return newListener;
