@@ -6,6 +6,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using QuataNex.LPE.Core;
+using QuataNex.LPE.Core.Protocols.HTTP.WebServices;
 using QuataNex.Tests.Support;
 using Xunit;
 
@@ -39,6 +40,17 @@ namespace QuataNex.Tests.Netstack
 			Assert.StartsWith("HTTP/1.1 404 Not Found\r\n", Get(NodeAddress, "/missing.html"));
 			// A method longer than GET still finds the directory: the page is served, not dropped.
 			Assert.StartsWith("HTTP/1.1 200 OK\r\n", Get(NodeAddress, "/", "POST"));
+		}
+
+		[Fact]
+		public void ClientsThatCloseWithoutARequestFreeTheirWebServerSlots()
+		{
+			for (int i = 0; i <= WebServiceWorker.MaxThreads; i++)
+			{
+				using var tcp = new TcpClient(new IPEndPoint(Peer.Address, 0));
+				Assert.True(tcp.ConnectAsync(NodeAddress, 80).Wait(5000), "connect");
+			}
+			Assert.StartsWith("HTTP/1.1 200 OK\r\n", Get(NodeAddress, "/"));
 		}
 
 		[Fact]

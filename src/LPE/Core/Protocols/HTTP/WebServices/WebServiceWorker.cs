@@ -171,6 +171,14 @@ namespace QuataNex.LPE.Core.Protocols.HTTP.WebServices
 			{
 				thread?.Tick(tick);
 			}
+			// A client that closed or reset its side, or that TCP dropped after its idle timeout,
+			// frees its slot; a request still unread in CloseWait is passed on by the next tick first.
+			for (int i = 0; i < MaxThreads; i++)
+			{
+				var client = mSocketWrapper[i]?.mClient;
+				if (client != null && !client.IsConnected && (!client.CanWrite || client.Available == 0))
+					Disconnect(i);
+			}
 		}
 
 
