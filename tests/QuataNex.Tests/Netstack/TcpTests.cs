@@ -17,7 +17,7 @@ namespace QuataNex.Tests.Netstack
 		private static IPAddress NodeAddress => InProcessLibrary.TcpNode.GetAllIPv4Addresses().First();
 
 		/// <summary>Sends the request and reads until the device closes the connection.</summary>
-		internal static string Get(IPAddress address, string path, string method = "GET")
+		internal static string Get(IPAddress address, string path, string method = "GET", bool shutDownAfterRequest = false)
 		{
 			using var tcp = new TcpClient(new IPEndPoint(Peer.Address, 0));
 			Assert.True(tcp.ConnectAsync(address, 80).Wait(5000), "connect");
@@ -25,6 +25,8 @@ namespace QuataNex.Tests.Netstack
 			stream.ReadTimeout = 10000;
 			var request = Encoding.ASCII.GetBytes($"{method} {path} HTTP/1.1\r\nHost: {address}\r\n\r\n");
 			stream.Write(request, 0, request.Length);
+			if (shutDownAfterRequest)
+				tcp.Client.Shutdown(SocketShutdown.Send);
 			using var reader = new StreamReader(stream, Encoding.ASCII);
 			return reader.ReadToEnd();
 		}
@@ -40,6 +42,8 @@ namespace QuataNex.Tests.Netstack
 			Assert.StartsWith("HTTP/1.1 404 Not Found\r\n", Get(NodeAddress, "/missing.html"));
 			// A method longer than GET still finds the directory: the page is served, not dropped.
 			Assert.StartsWith("HTTP/1.1 200 OK\r\n", Get(NodeAddress, "/", "POST"));
+			// A client that shuts down its side right after the request still gets the page.
+			Assert.StartsWith("HTTP/1.1 200 OK\r\n", Get(NodeAddress, "/", shutDownAfterRequest: true));
 		}
 
 		[Fact]

@@ -286,7 +286,8 @@ namespace QuataNex.LPE.Core.Protocols.HTTP.WebServices
 				}
 
 
-				if(!tcpClient.IsConnected)
+				// A request sent before the client's FIN is still passed on, as CloseWait can still write.
+				if(!tcpClient.CanWrite)
 				{
 					return;
 				}
