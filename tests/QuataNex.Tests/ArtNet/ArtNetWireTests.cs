@@ -143,11 +143,12 @@ namespace QuataNex.Tests.ArtNet
 			emu.WaitForState(s => MergeMode(s) == "1");
 			PollFor(controller, nodeIp, r => r.BindIndex == 1 && r.GoodOutput[0].HasFlag(Constants.OutputStatusFlags.LTP));
 
+			// Clearing the merge keeps the merge mode.
 			emu.Send("Node 1 /Binding 1 /Port 1 /ClearMerge");
-			emu.WaitForState(s => MergeMode(s) == "0" && !(bool)FirstPort(s)["hasData"]);
+			Assert.Equal("1", MergeMode(emu.WaitForState(s => !(bool)FirstPort(s)["hasData"])));
 			reply = PollFor(controller, nodeIp, r => r.BindIndex == 1);
 			Assert.False(reply.GoodOutput[0].HasFlag(Constants.OutputStatusFlags.DATA));
-			Assert.False(reply.GoodOutput[0].HasFlag(Constants.OutputStatusFlags.LTP));
+			Assert.True(reply.GoodOutput[0].HasFlag(Constants.OutputStatusFlags.LTP));
 		}
 
 		[Fact]

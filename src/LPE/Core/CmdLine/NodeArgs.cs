@@ -45,7 +45,7 @@ namespace QuataNex.LPE.Core.CmdLine
         public bool SendArtPollReply { get; set; }
 
         [Description("HTP - Highest takes precedence, LTP - Latest takes precedence")]
-        public MergeModes? Merge { get; set; } = MergeModes.HTP;
+        public MergeModes? Merge { get; set; }
 
         public bool ClearMerge { get; set; }
 
@@ -241,8 +241,6 @@ namespace QuataNex.LPE.Core.CmdLine
                     }
                 }
 
-                // Merge defaults to HTP, so it is applied whenever a port is given, even if the
-                // user did not specify a merge mode.
                 if (bNodeIsImplementedAndExists && bPortIsImplementedAndExists)
                 {
                     if (Merge.HasValue)
