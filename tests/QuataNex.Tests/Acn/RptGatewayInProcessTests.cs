@@ -1,11 +1,16 @@
 using System;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 using QuataNex.Common;
 using QuataNex.Common.Protocols.E120;
 using QuataNex.Common.Protocols.E120.Payloads;
 using QuataNex.Common.Protocols.E133.RPT;
+using QuataNex.LPE.Core.Protocols.E117;
 using QuataNex.RdmEmulator.StandardResponders;
 using QuataNex.Tests.Netstack;
+using QuataNex.Stubs.Broker;
 using QuataNex.Tests.Support;
 using Xunit;
 using static QuataNex.Common.Protocols.E120.Constants;
@@ -60,6 +65,30 @@ namespace QuataNex.Tests.Acn
 			Assert.Equal(Enumerable.Range(1, 80), Enumerable.Range(0, entries.Length / 3).Select(i => (int)UInt16(entries, i * 3)));
 
 			((IConnectable)gateway).Disconnect();
+		}
+
+		[Fact]
+		public void AConnectionThatFailedToOpenOrWasClosedOpensAgain()
+		{
+			var probe = new TcpListener(Peer.Address, 0);
+			probe.Start();
+			var port = (ushort)((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			var connection = new VirtualAcnComponentConnection(Peer.Address, port, InProcessLibrary.TcpNode.NetworkStacks.First().TCPLayer, null);
+			bool? Open()
+			{
+				bool? opened = null;
+				SpinWait.SpinUntil(() => (opened = connection.OpenAsync()) != null, Wait);
+				return opened;
+			}
+
+			Assert.False(Open());
+			using var broker = new RdmnetBroker(Peer.Address, port);
+			broker.Start();
+			Assert.True(Open());
+			connection.Close();
+			Assert.True(Open());
+			connection.Close();
 		}
 	}
 }

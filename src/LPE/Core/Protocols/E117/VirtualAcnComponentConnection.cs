@@ -35,6 +35,7 @@ namespace QuataNex.LPE.Core.Protocols.E117
 			try
 			{
 				TCPConnection = TCPLayer.OpenConnection(RemoteIPEndPoint, null);
+				pendingHeader = null;
 				return true;
 			}
 			catch(Exception)
@@ -45,6 +46,7 @@ namespace QuataNex.LPE.Core.Protocols.E117
 
 		public void Close()
 		{
+			connectingTask = null;
 			if(TCPConnection == null) { return; }
 			// CanWrite also covers CloseWait, where the broker has already closed its side; left
 			// open, OpenConnection would hand that dead connection back on the next attempt.
@@ -151,6 +153,7 @@ namespace QuataNex.LPE.Core.Protocols.E117
 				connectingTask = new TaskCompletionSource<bool>();
 				if (!Open())
 				{
+					connectingTask = null;
 					return false;
 				}
 			}
@@ -164,6 +167,7 @@ namespace QuataNex.LPE.Core.Protocols.E117
 				   )
 				{
 					connectingTask.SetException(new Exception("Failed to open a TCP connection"));
+					connectingTask = null;
 					return false;
 				}
 				//can still write
